@@ -1,0 +1,4 @@
+namespace ObservatoryLib
+{
+    public enum ArrowDirection { Up, Down, Left, Right }
+}

@@ -1,0 +1,4 @@
+namespace ObservatoryLib
+{
+    public enum AxisEqualSymbolType { None, AutoHide, AlwaysShowing }
+}

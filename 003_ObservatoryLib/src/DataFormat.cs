@@ -1,0 +1,4 @@
+namespace ObservatoryLib
+{
+    public enum DataFormat { Text, Numeric, Datetime, Timespan, Other }
+}

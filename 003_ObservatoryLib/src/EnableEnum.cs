@@ -1,0 +1,7 @@
+namespace ObservatoryLib
+{
+    /// <summary>
+    /// Capabilities toggled through IGLCore.Enable and Disable.
+    /// </summary>
+    public enum EnableEnum { DepthTest, MultiSample, PointSmooth, Blend, Texture2d, ProgramPointSize, PointSprite }
+}

@@ -1,0 +1,13 @@
+namespace ObservatoryLib;
+
+/// <summary>
+/// None is 0, so it is the default value.
+/// </summary>
+public enum MenuModalGroup
+{
+    None,
+
+    Mouse,
+
+    Wheel
+}

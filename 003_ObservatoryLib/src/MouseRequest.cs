@@ -1,0 +1,6 @@
+namespace ObservatoryLib;
+
+/// <summary>
+/// Receives the click-pick frame request.
+/// </summary>
+public delegate void MouseRequest(ClickPickFrameRequest request);

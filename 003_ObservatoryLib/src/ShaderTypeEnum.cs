@@ -1,0 +1,10 @@
+namespace ObservatoryLib;
+
+/// <summary>
+/// Has the same members in the same order as ShaderStage.
+/// </summary>
+public enum ShaderTypeEnum
+{
+    Vertex,
+    Fragment,
+}

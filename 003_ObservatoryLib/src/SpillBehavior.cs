@@ -1,0 +1,11 @@
+namespace ObservatoryLib;
+
+/// <summary>
+/// Spill is 0, so it is the default value.
+/// </summary>
+public enum SpillBehavior
+{
+    Spill,
+
+    ShiftToFit
+}

@@ -1,0 +1,20 @@
+namespace ObservatoryLib;
+
+/// <summary>
+/// The members combine an average or median with none, StdDev or StdError.
+/// </summary>
+public enum TrendType
+{
+    AverageOnly,
+
+    AverageWithStdDev,
+
+    AverageWithStdError,
+
+
+    MedianOnly,
+
+    MedianWithStdDev,
+
+    MedianWithStdError
+}

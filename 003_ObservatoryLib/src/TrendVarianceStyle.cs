@@ -1,0 +1,21 @@
+namespace ObservatoryLib;
+
+/// <summary>
+/// None is 0, so it is the default value.
+/// </summary>
+public enum TrendVarianceStyle
+{
+    None,
+
+    Ticks,
+
+    TicksAndCaps,
+
+    Band,
+
+    Terrace,
+
+    Density,
+
+    MultiDensities
+}
