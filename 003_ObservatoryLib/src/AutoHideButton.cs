@@ -1,3 +1,4 @@
+using ObservatoryLib.Drawing;
 using System;
 
 namespace ObservatoryLib
@@ -45,7 +46,7 @@ namespace ObservatoryLib
         /// The first mouse move hides the label and then unsubscribes, so later moves leave it
         /// alone.
         /// </summary>
-        void Actions_MouseMoveOccurred(Actions.MouseEventArgs obj)
+        void Actions_MouseMoveOccurred(MouseEventArgs obj)
         {
             DoAtSync(() =>
             {
@@ -54,7 +55,7 @@ namespace ObservatoryLib
             this.Actions.MouseMoveOccurred -= Actions_MouseMoveOccurred;
         }
 
-        void Actions_MouseLeaveAny(Actions.MouseEventArgs obj)
+        void Actions_MouseLeaveAny(MouseEventArgs obj)
         {
             DoAtSync(() =>
             {
@@ -62,7 +63,7 @@ namespace ObservatoryLib
             });
         }
 
-        void Actions_MouseEnterAny(Actions.MouseEventArgs obj)
+        void Actions_MouseEnterAny(MouseEventArgs obj)
         {
             DoAtSync(() =>
             {
@@ -76,7 +77,7 @@ namespace ObservatoryLib
 
         public static ScreenBorder Border()
         {
-            return new ScreenBorder("", new Actions.TargetStateSet<Color>(Colors.White, Colors.FaintBlue, Colors.LightBlue), ScreenBorder.SelectableBorderWhite(), 0);
+            return new ScreenBorder("", new TargetStateSet<Color>(Colors.White, Colors.FaintBlue, Colors.LightBlue), ScreenBorder.SelectableBorderWhite(), 0);
 
         }
 
@@ -86,13 +87,13 @@ namespace ObservatoryLib
             switch (dir)
             {
                 case ControlDirection.Up:
-                    return Placement.Literal(new Vector2d(size * 0.5, 0), Actions.AlignmentType.Center, Actions.AlignmentType.High);
+                    return Placement.Literal(new Vector2d(size * 0.5, 0), AlignmentType.Center, AlignmentType.High);
                 case ControlDirection.Down:
-                    return Placement.Literal(new Vector2d(size * 0.5, size), Actions.AlignmentType.Center, Actions.AlignmentType.Low);
+                    return Placement.Literal(new Vector2d(size * 0.5, size), AlignmentType.Center, AlignmentType.Low);
                 case ControlDirection.Left:
-                    return Placement.Literal(new Vector2d( 0, size * 0.5), Actions.AlignmentType.High, Actions.AlignmentType.Center);
+                    return Placement.Literal(new Vector2d( 0, size * 0.5), AlignmentType.High, AlignmentType.Center);
                 case ControlDirection.Right:
-                    return Placement.Literal(new Vector2d(size, size * 0.5), Actions.AlignmentType.Low, Actions.AlignmentType.Center);
+                    return Placement.Literal(new Vector2d(size, size * 0.5), AlignmentType.Low, AlignmentType.Center);
                 default:
                     throw new Exception();
             }
@@ -121,7 +122,7 @@ namespace ObservatoryLib
             var p2 = Pos(x2, y2);
 
 
-            _Stage.PlaceChildLiteral(new ScreenLine(p1, p2, _Thickness, _Color), new Vector2d(0,0), Actions.AlignmentType.Low, Actions.AlignmentType.Low);
+            _Stage.PlaceChildLiteral(new ScreenLine(p1, p2, _Thickness, _Color), new Vector2d(0,0), AlignmentType.Low, AlignmentType.Low);
         }
 
     }

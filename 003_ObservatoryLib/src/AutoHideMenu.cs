@@ -83,7 +83,7 @@ namespace ObservatoryLib
         {
             DoAtSync(() =>
             {
-                if (Actions.MouseTargetState.MouseState == MouseOver.None &&
+                if (Actions.MouseTargetState.MouseState == MouseState.None &&
                 _Chaser.Target != 0)
                 {
                     _Chaser.SetTarget(0, UpdateHidingState, () => { });

@@ -214,7 +214,7 @@ namespace ObservatoryLib
             {
                 V3<TX, TY, TZ> start = GetVertex(edge.P1);
                 V3<TX, TY, TZ> end = GetVertex(edge.P2);
-                builder.AddLine(start.X, start.Y, start.Z, end.X, end.Y, end.Z, color, name : name, glCoords: true);
+                builder.AddLine(start.X, start.Y, start.Z, end.X, end.Y, end.Z, color, name : name);
             }
 
             // Fill the faces spanned by axes held equal
@@ -235,7 +235,7 @@ namespace ObservatoryLib
                         GetVertex(cornerIndices[1]).X, GetVertex(cornerIndices[1]).Y, GetVertex(cornerIndices[1]).Z,
                         GetVertex(cornerIndices[2]).X, GetVertex(cornerIndices[2]).Y, GetVertex(cornerIndices[2]).Z,
                         GetVertex(cornerIndices[3]).X, GetVertex(cornerIndices[3]).Y, GetVertex(cornerIndices[3]).Z, color, 
-                        name : name, glCoords : true); 
+                        name : name); 
                 }
             }
         }

@@ -32,11 +32,11 @@ namespace ObservatoryLib
         /// gives 14.
         /// </summary>
         public double AutoTextSize { get { return Math.Max(_MinFontSize, _WindowScale * _FontFracSize); } }
-        public double FontSizePixels(Labeling.FontSize fs)
+        public double FontSizePixels(FontSize fs)
         {
             switch (fs.Method)
             {
-                case Labeling.FontSizingMethod.Number:
+                case FontSize.Rule.Explicit:
                     return fs.Value;
                 default:
                     // Any method other than Number treats Value as a multiple of AutoTextSize.

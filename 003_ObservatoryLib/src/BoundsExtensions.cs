@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 namespace ObservatoryLib;
 
 public static class BoundsExtensions
@@ -38,20 +40,20 @@ public static class BoundsExtensions
 	public static D3CSet<Bounds<V3<TX, TY, TZ>>> Union<TX, TY, TZ>(this IEnumerable<D3CSet<Bounds<V3<TX, TY, TZ>>>> bounds)
 		where TX : IReal<TX> where TY : IReal<TY> where TZ : IReal<TZ>
 	{
-		return new([
+		return new(new[] {
 			Union(bounds.Select(i => i.X)),
 			Union(bounds.Select(i => i.Y)),
 			Union(bounds.Select(i => i.Z)),
-			Union(bounds.Select(i => i.C))]);
+			Union(bounds.Select(i => i.C))});
 	}
 
 	public static D2CSet<Bounds<V2<TX, TY>>> Union<TX, TY>(this IEnumerable<D2CSet<Bounds<V2<TX, TY>>>> bounds)
 		where TX : IReal<TX> where TY : IReal<TY>
 	{
-		return new([
+		return new(new[] {
 			Union(bounds.Select(i => i.X)),
 			Union(bounds.Select(i => i.Y)),
-			Union(bounds.Select(i => i.C))]);
+			Union(bounds.Select(i => i.C))});
 	}
 
 	/// <summary>
@@ -67,19 +69,19 @@ public static class BoundsExtensions
 	public static D3Set<Bounds<V3<TX, TY, TZ>>> Union<TX, TY, TZ>(this IEnumerable<D3Set<Bounds<V3<TX, TY, TZ>>>> bounds)
 		where TX : IReal<TX> where TY : IReal<TY> where TZ : IReal<TZ>
 	{
-		return new([
+		return new(new[] {
 			Union(bounds.Select(i => i.X)),
 			Union(bounds.Select(i => i.Y)),
-			Union(bounds.Select(i => i.Z))]);
+			Union(bounds.Select(i => i.Z))});
 	}
 
 	public static D2Set<Bounds<V2<TX, TY>>> Union<TX, TY>(this IEnumerable<D2Set<Bounds<V2<TX, TY>>>> bounds)
 		where TX : IReal<TX> where TY : IReal<TY>
 
 	{
-		return new([
+		return new(new[] {
 			Union(bounds.Select(i => i.X)),
-			Union(bounds.Select(i => i.Y))]);
+			Union(bounds.Select(i => i.Y))});
 	}
 	public static D3Set<Bounds<V3<TX, TY, TZ>>> Union<TX, TY, TZ>(this D3Set<Bounds<V3<TX, TY, TZ>>> bounds, params D3Set<Bounds<V3<TX, TY, TZ>>>[] more)
 		where TX : IReal<TX> where TY : IReal<TY> where TZ : IReal<TZ> =>

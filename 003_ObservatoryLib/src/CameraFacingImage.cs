@@ -1,7 +1,5 @@
-using ObservatoryLib.Collections;
 using ObservatoryLib.Drawing;
 using ObservatoryLib.Extensions;
-using ObservatoryLib.Maths;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -138,7 +136,7 @@ namespace ObservatoryLib
                 var frame = GetFrameScaled();
                 // Applied before serializing so the texture uses the current colour scale.
                 MaybeUpdateColorConversion();
-                var im2 = new WorldImageSerializer(_SourceId, _Source.Texture, frame, Actions.PickNames.Auto(0), Stencil, TexCorners, _Source.RespondsToColorScale ? VaoType.ColoredImage : VaoType.Image, _Alpha, IsVisible);
+                var im2 = new WorldImageSerializer(_SourceId, _Source.Texture, frame, Actions.PickNames.Auto(0), Stencil, TexCorners, _Source.RespondsToColorScale ? VaoType.WorldValueImage : VaoType.WorldImage, _Alpha, IsVisible);
                 _Sync.BufferSet.World.AddOrUpdateItem(SyncableOwnerId, im2, Layer);
                 base.Synchronize();
             }

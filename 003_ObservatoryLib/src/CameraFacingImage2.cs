@@ -1,5 +1,4 @@
 using ObservatoryLib;
-using ObservatoryLib.Collections;
 using ObservatoryLib.Drawing;
 using ObservatoryLib.Extensions;
 using System;

@@ -1,7 +1,5 @@
-using ObservatoryLib.Collections;
 using ObservatoryLib.Drawing;
 using ObservatoryLib.Extensions;
-using ObservatoryLib.Maths;
 
 
 namespace ObservatoryLib

@@ -1,4 +1,3 @@
-using ObservatoryLib.Logging;
 using System;
 using System.Linq;
 using ObservatoryLib.Drawing;

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using ObservatoryLib.MathX.Vectors;
 using ObservatoryLib.Drawing;
 
 namespace ObservatoryLib
@@ -64,7 +63,7 @@ namespace ObservatoryLib
         /// Right is Up rotated, so for the default Up of (0, -1) the quad spans along Right and
         /// down along -Up.
         /// </summary>
-        public Vector2d Right { get { return Up.PerpendicularLeft; } }
+        public Vector2d Right { get { return Up.LeftPerpendicular(); } }
 
         Vector2d UpperLeft;
         public Vector2d DisplaySize { get; private set; }

@@ -154,8 +154,8 @@ namespace ObservatoryLib
 
             totalContentMinMax = totalContentMinMax.SanitizeExt();
 
-            double? contentMin = (totalContentMinMax.MinValue as RealColor?)?.Value;
-            double? contentMax = (totalContentMinMax.MaxValue as RealColor?)?.Value;
+            double? contentMin = (totalContentMinMax.MinValue as RealColor)?.Value;
+            double? contentMax = (totalContentMinMax.MaxValue as RealColor)?.Value;
             double? userMin = _UserMinValue != null ? _UserMinValue.Value : contentMin;
             double? userMax = _UserMaxValue != null ? _UserMaxValue.Value : contentMax;
 

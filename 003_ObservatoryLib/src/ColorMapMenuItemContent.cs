@@ -21,7 +21,7 @@ namespace ObservatoryLib
         private List<IRadioButton> _StandardMapsRadios = new List<IRadioButton>();
         private ColorMapDrawing _CustomDrawing;
 
-        public ColorMapMenuItemContent(ColorViewManager presenter) : base(default(Screen.ScreenSubpixelContext), default(ScreenBase.ScreenSizePlus), "canvas")
+        public ColorMapMenuItemContent(ColorViewManager presenter) : base(null, null, "canvas")
         {
             _Presenter = presenter;
             _Map = _Presenter.Map;

@@ -15,6 +15,7 @@ namespace ObservatoryLib
         Inferno,
         Plasma,
         Viridis,
-        Cividis
+        Cividis,
+        Turbo
     }
 }

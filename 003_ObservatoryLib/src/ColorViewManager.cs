@@ -1,6 +1,4 @@
 using ObservatoryLib.Drawing;
-using ObservatoryLib.Logging;
-using ObservatoryLib.Math;
 using System;
 using System.Collections.Generic;
 

@@ -1,3 +1,4 @@
+using ObservatoryLib.Drawing;
 namespace ObservatoryLib
 {
     public class ColumnOptionsButton : AutoHideButton
@@ -14,7 +15,7 @@ namespace ObservatoryLib
             PlaceLine(0.3, 0.6, 0.5, 0.8);
             PlaceLine(0.7, 0.6, 0.5, 0.8);
 
-            ScreenBorder border = new ScreenBorder("", new Actions.TargetStateSet<Color>(Colors.LightGray, Colors.FaintBlue, Colors.LightBlue), ScreenBorder.SelectableBorderTransparent(), 0);
+            ScreenBorder border = new ScreenBorder("", new TargetStateSet<Color>(Colors.LightGray, Colors.FaintBlue, Colors.LightBlue), ScreenBorder.SelectableBorderTransparent(), 0);
             Init(_Stage, border);
 
             // The button stays awake while the mouse is within the given distances of it.

@@ -1,5 +1,4 @@
 using System;
-using ObservatoryLib.Actions;
 
 namespace ObservatoryLib
 {

@@ -16,12 +16,12 @@ namespace ObservatoryLib
             else
                 return DataFormat.Other;
         }
-        public static double NumericValue(DateTime time)
+        public static double NumericValue(this DateTime time)
         {
             // Dates map to tick counts, 100 ns units, so numeric axes can use them directly.
             return time.Ticks;
         }
-        public static DateTime TimeValue(double value)
+        public static DateTime TimeValue(this double value)
         {
             // Values outside the DateTime tick range are clamped so the DateTime constructor never
             // gets an out-of-range count.

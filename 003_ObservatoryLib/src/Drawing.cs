@@ -1,8 +1,6 @@
 using ObservatoryLib;
-using ObservatoryLib.Collections;
 using ObservatoryLib.Drawing;
 using ObservatoryLib.Extensions;
-using ObservatoryLib.Maths;
 using System;
 
 

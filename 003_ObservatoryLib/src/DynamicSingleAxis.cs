@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ObservatoryLib.Interop;
 using ObservatoryLib.Drawing;
 using ObservatoryLib.Forms;
 
@@ -240,7 +239,7 @@ namespace ObservatoryLib
             // Drag color wins over hover color. Otherwise the mouse strip is transparent, yet it
             // is still drawn so it can be picked.
             if (_Builder.Actions.HasMouseCapture) { cForDrag = Settings.MouseDragColor; }
-            else if (_Builder.Actions.MouseTargetState.MouseState == MouseTarget.Direct)
+            else if (_Builder.Actions.MouseTargetState.MouseState == MouseState.Direct)
                 { cForDrag = Settings.MouseOverColor; }
             else { cForDrag = Colors.Transparent; }
 
@@ -610,7 +609,7 @@ namespace ObservatoryLib
             Vector2d labelCenter = (lowerPixel + upperPixel) / 2;
             // The perpendicular is chosen to point away from the volume center's side. The sign
             // test keeps this true whichever way the axis runs on screen.
-            Vector2d pLabel = (upperPixel - lowerPixel).PerpendicularRight; //Notice we are left-handed in this setup.
+            Vector2d pLabel = (upperPixel - lowerPixel).RightPerpendicular(); //Notice we are left-handed in this setup.
             Vector2d displacement = subjCenter - labelCenter;
             double test = VectorExtensions.Dot(pLabel, displacement);
             if (test > 0) //If this is true, then we need to flip our perpendicular direction to go outwards.

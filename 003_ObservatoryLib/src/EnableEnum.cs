@@ -3,5 +3,5 @@ namespace ObservatoryLib
     /// <summary>
     /// Capabilities toggled through IGLCore.Enable and Disable.
     /// </summary>
-    public enum EnableEnum { DepthTest, MultiSample, PointSmooth, Blend, Texture2d, ProgramPointSize, PointSprite }
+    public enum EnableEnum { NONE, DepthTest, MultiSample, PointSmooth, Blend, Texture2d, ProgramPointSize, PointSprite }
 }

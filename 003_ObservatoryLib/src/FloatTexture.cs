@@ -1,4 +1,3 @@
-using ByteParsing;
 using ObservatoryLib.Extensions;
 
 namespace ObservatoryLib

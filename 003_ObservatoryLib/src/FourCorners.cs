@@ -93,7 +93,7 @@ namespace ObservatoryLib
             if (P1 == other.P0 && P0 != other.P1) return P1;
 
             var dir = Direction;
-            var normal = dir.PerpendicularRight;
+            var normal = dir.RightPerpendicular();
             var dir2 = other.Direction;
             // dist is other.P0's signed offset from this line, and divisor is how fast dir2 moves
             // along the normal; zero means parallel, and that returns null even when the segments
@@ -121,7 +121,7 @@ namespace ObservatoryLib
             if (P0 == ray.Origin) return P0;
             if (P1 == ray.Origin) return P1;
             var dir = Direction;
-            var normal = dir.PerpendicularRight;
+            var normal = dir.RightPerpendicular();
             var dist = (ray.Origin - P0).Dot(normal);
             var divisor = (ray.Direction).Dot(normal);
             if (divisor == 0) return null;

@@ -125,7 +125,7 @@ namespace ObservatoryLib
 				funcPoints[i] = val;
 			}
 
-			var mm = funcPoints.MinMax();
+			var mm = funcPoints.MinMax<Point2<TX, TY>, V2<TX, TY>>();
 			var ml = mm == null ? null : mm.PhysicalBounds;
 
 			// The stored bounds only grow, combining every range drawn so far.

@@ -1,10 +1,4 @@
-using ObservatoryLib.CoordinateChannels;
 using ObservatoryLib.Drawing;
-using ObservatoryLib.GLGUI;
-using ObservatoryLib.Logging;
-using ObservatoryLib.Math;
-using ObservatoryLib.Plotting;
-using ObservatoryLib.VolumeRendering;
 
 namespace ObservatoryLib
 {
@@ -117,7 +111,7 @@ namespace ObservatoryLib
         /// Allocates a fresh eight-slot scratch array; pass one to the other overload to avoid
         /// allocating per point.
         /// </summary>
-        public static Vector2d Project(Vector3d obj, double[] modelview, double[] projection, double[] viewport, RectangularArea screenArea, bool perspective)
+        public static Vector2d Project(this Vector3d obj, double[] modelview, double[] projection, double[] viewport, RectangularArea screenArea, bool perspective)
         {
             var fTempo = new double[8];
             return Project(obj, modelview, projection, viewport, screenArea, perspective, ref fTempo);
@@ -128,7 +122,7 @@ namespace ObservatoryLib
         /// fTempo needs at least eight slots: 0-3 hold eye coordinates, 4-6 clip coordinates, 7 the
         /// reciprocal depth.
         /// </summary>
-        public static Vector2d Project(Vector3d obj, double[] modelview, double[] projection, double[] viewport, RectangularArea screenArea, bool perspective, ref double[] fTempo)
+        public static Vector2d Project(this Vector3d obj, double[] modelview, double[] projection, double[] viewport, RectangularArea screenArea, bool perspective, ref double[] fTempo)
         {
             double objx = obj.X;
             double objy = obj.Y;

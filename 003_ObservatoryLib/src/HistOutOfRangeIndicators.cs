@@ -135,7 +135,7 @@ namespace ObservatoryLib
 
 				if (Mode == OutOfRangeIndicationMode.TotalOnly)
 				{
-					var lbl = new ScreenLabel($"{totalExceeding}", 16, textColor: col);
+					var lbl = new ScreenLabel($"{totalExceeding}", 16, foreColor: col);
 					_LabelsLastTime.Add(lbl);
 					_OutOfRangePlatform.PlaceChildLiteral(lbl, pos + offSet, AlignmentType.Low, AlignmentType.High);
 				}
@@ -147,7 +147,7 @@ namespace ObservatoryLib
 					{
 						// Uses the same index order as _Sources, so each count appears in its
 						// source's color.
-						stck.AddToStack(new ScreenLabel($"{binsExceeding[i]}", 16, textColor: _Sources[i].Color));
+						stck.AddToStack(new ScreenLabel($"{binsExceeding[i]}", 16, foreColor: _Sources[i].Color));
 					}
 					_OutOfRangePlatform.PlaceChildLiteral(stck, pos + offSet, AlignmentType.Low, AlignmentType.High);
 					_LabelsLastTime.Add(stck);
@@ -193,7 +193,7 @@ namespace ObservatoryLib
 				_BelowStage.IsVisible = true;
 				if (Mode == OutOfRangeIndicationMode.TotalOnly)
 				{
-					var lbl = new ScreenLabel($"{totalBelow}", 16, textColor: col);
+					var lbl = new ScreenLabel($"{totalBelow}", 16, foreColor: col);
 					_LabelsLastTime.Add(lbl);
 					_OutOfRangePlatform.PlaceChildLiteral(lbl, pos + offSet, lbAlign, AlignmentType.High);
 				}
@@ -203,7 +203,7 @@ namespace ObservatoryLib
 					stck.IsHorizontal = true;
 					for (int i = 0; i < uniqueIndices; i++)
 					{
-						stck.AddToStack(new ScreenLabel($"{binsBelow[i]}", 16, textColor: _Sources[i].Color));
+						stck.AddToStack(new ScreenLabel($"{binsBelow[i]}", 16, foreColor: _Sources[i].Color));
 					}
 					_OutOfRangePlatform.PlaceChildLiteral(stck, pos + offSet, lbAlign, AlignmentType.High);
 					_LabelsLastTime.Add(stck);
@@ -241,7 +241,7 @@ namespace ObservatoryLib
 
 				if (Mode == OutOfRangeIndicationMode.TotalOnly)
 				{
-					var lbl = new ScreenLabel($"{totalAbove}", 16, textColor: col);
+					var lbl = new ScreenLabel($"{totalAbove}", 16, foreColor: col);
 					_LabelsLastTime.Add(lbl);
 					_OutOfRangePlatform.PlaceChildLiteral(lbl, pos + offSet, lbAlign, AlignmentType.High);
 				}
@@ -251,7 +251,7 @@ namespace ObservatoryLib
 					stck.IsHorizontal = true;
 					for (int i = 0; i < uniqueIndices; i++)
 					{
-						stck.AddToStack(new ScreenLabel($"{binsAbove[i]}", 16, textColor: _Sources[i].Color));
+						stck.AddToStack(new ScreenLabel($"{binsAbove[i]}", 16, foreColor: _Sources[i].Color));
 					}
 					_OutOfRangePlatform.PlaceChildLiteral(stck, pos + offSet, lbAlign, AlignmentType.High);
 					_LabelsLastTime.Add(stck);

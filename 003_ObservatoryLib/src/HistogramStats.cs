@@ -51,7 +51,7 @@ namespace ObservatoryLib
             return new HistogramStats(color, 
                 subset.Count, 
                 subset.Average(),
-                ObsMath.Median(subset),
+                Measurement.Median(subset),
                 subset.Min(), 
                 subset.Max(),
                 ObsMath.StandardDeviation(subset));

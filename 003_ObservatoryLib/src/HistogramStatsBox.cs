@@ -93,7 +93,7 @@ namespace ObservatoryLib
             {
                 y = 0;
                 ScreenColumn col = new ScreenColumn(stageWidth, AlignmentType.High);
-                Action< string> place = (d) => col.PlaceChildInColumn(new ScreenLabel(d, _FontSize, color:stats.Color), y++ * deltaY);
+                Action< string> place = (d) => col.PlaceChildInColumn(new ScreenLabel(d, _FontSize, foreColor: stats.Color), y++ * deltaY);
                 place(stats.Count.ToString());
                 place(localFormat(stats.Mean));
                 place(localFormat(stats.Med));

@@ -3,29 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using ObservatoryLib;
-using ObservatoryLib.Plotting;
-using Observatory.Datasets;
-using Observatory.Datasets.Statistics;
-using Observatory.Utility;
-using Observatory;
-using Observatory.Utility.SyncModel;
 using ObservatoryLib.Drawing;
-using Observatory.Utility.Rendering;
-using Observatory.Utility.Rendering.Memory;
 using ObservatoryLib.Forms;
-using ObservatoryLib.Controls;
-using ObservatoryLib.Controls.Actions;
-using Observatory.Controls;
-using Observatory.Platform;
-using ObservatoryLib.Syncables.Syncable2D;
-using Observatory.Platform.Draw;
-using Observatory.Utility.Drawing;
-using Observatory.Algorithm;
-using Observatory.ThreeDee;
-using Observatory.Utility.SyncModel.FiniteSync;
-using Observatory.Platform.DataControls;
-using Observatory.Platform.Interaction;
-using Observatory.Actions;
 using System.Diagnostics.SymbolStore;
 
 namespace ObservatoryLib
@@ -398,7 +377,7 @@ namespace ObservatoryLib
                     pixel_base,
                     pixel_l_top,
                     1,
-                    ObservatoryLib.Drawing.Colors.Gray
+                    Colors.Gray
                 );
                 _AnnotationPlatform.PlaceChildLiteral(
                     line,
@@ -411,7 +390,7 @@ namespace ObservatoryLib
                     pixel_b_top,
                     pixel_r_top,
                     1,
-                    ObservatoryLib.Drawing.Colors.Gray
+                    Colors.Gray
                 );
                 _AnnotationPlatform.PlaceChildLiteral(
                     line2,

@@ -315,9 +315,9 @@ namespace ObservatoryLib
         #endregion
 
 
-        public static T[] Triplicate<T>(T[] c, int n)
+        public static T[] Triplicate<T>(this T[] c, int n)
             => Nplicate(c, n, 3);
-        public static T[] Quadplicate<T>(T[] c, int n)
+        public static T[] Quadplicate<T>(this T[] c, int n)
             => Nplicate(c, n, 4);
         /// <summary>
         /// Expands per-shape values into per-vertex values by repeating each element d times, but

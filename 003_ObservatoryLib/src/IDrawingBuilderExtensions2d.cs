@@ -2,8 +2,6 @@ using System;
 using ObservatoryLib.Drawing;
 using System.Linq;
 using ObservatoryLib.Extensions;
-using ObservatoryLib.Math.Continuous;
-using ObservatoryLib.Math.Continuous.Drawing;
 
 namespace ObservatoryLib
 {

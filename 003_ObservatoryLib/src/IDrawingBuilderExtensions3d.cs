@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ObservatoryLib.Drawing;
-using BytePack.IEEE754;
-using ObservatoryLib.Xml;
 
 namespace ObservatoryLib
 {

@@ -13,7 +13,7 @@ namespace ObservatoryLib
         NamedLock Baton { get; }
 
         void SynchronizeAndSerialize();
-        void Render(IRenderer r, bool isClickPick);
+        void Render(IRenderer r, bool isClickPick = false);
         void ReadClickPick();
 
         IViewer View { get; }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ObservatoryLib.Drawing;
 using ObservatoryLib.Extensions;
-using ObservatoryLib.Threading;
-using ObservatoryLib.Timing;
 
 namespace ObservatoryLib
 {

@@ -77,7 +77,7 @@ namespace ObservatoryLib
             }
             quarterCircle = quarterCircle.Select(i => Scale(i)).ToList();
             var color = Colors.Black;
-            ser.AddLineLoop(quarterCircle.ToArray(), color, isOverlay: true);
+            ser.AddLineLoop(quarterCircle.ToArray(), color);
 
             // Line across the body at y = 0.2 splits off the buttons, with a vertical line from
             // there to the top dividing left from right.
@@ -86,8 +86,8 @@ namespace ObservatoryLib
             var w1 = new Point2(Scale(new Vector2d(1, w)), color);
             var h0 = new Point2(Scale(new Vector2d(0, w)), color);
             var h1 = new Point2(Scale(new Vector2d(0, s + 1)), color);
-            ser.AddLine(w0, w1, isOverlay: true);
-            ser.AddLine(h0, h1, isOverlay: true);
+            ser.AddLine(w0, w1);
+            ser.AddLine(h0, h1);
         }
 
         void ClearLeftMouseDown()

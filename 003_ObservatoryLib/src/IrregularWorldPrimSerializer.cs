@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-using ObservatoryLib.MathX.Vectors;
 using ObservatoryLib.Drawing;
-using BytePack;
 
 namespace ObservatoryLib
 {

@@ -1,6 +1,6 @@
 namespace ObservatoryLib
 {
-	public class MouseDragDataD2 : MouseDragData
+	public class MouseDragData2 : MouseDragData
 	{
 		//in x and y (or Image) coordinates
 		public D2? Target; // the value at drag start, if unknown null
@@ -22,7 +22,7 @@ namespace ObservatoryLib
 		{ Target = target; }
 	}
 
-	public class MouseDragDataD3 : MouseDragData
+	public class MouseDragData3 : MouseDragData
 	{
 		public D3? Target; // the value at drag start, if unknown null
 

@@ -452,9 +452,4 @@ namespace ObservatoryLib {
         } 
     }
 
-    public interface IObsResourceLoader {
-        byte[]      GetResourceByName(string name);
-        Bitmap      LoadResource(ObsResourceType type);
-        string[]    GetAvailableResourceNames();
-    }
 }

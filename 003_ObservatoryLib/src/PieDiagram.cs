@@ -490,14 +490,14 @@ namespace ObservatoryLib
                 _Drawing.AddTris(tverts.ToArray(), tcolors.ToArray(), id, false);
 
                 _Drawing.SetActiveLayer(2);
-                _Drawing.AddLinesConnected(lverts.ToArray(), lcolors.ToArray(), id: id, syncable: false);
+                _Drawing.AddLinesConnected(lverts.ToArray(), lcolors.ToArray(), name: id, commit: false);
 
                 // When some slices are hidden the disc is smaller than the full pie, so a gray
                 // outline at radius 1 marks the full extent.
                 if (rad < 1)
                 {
                     Vector2d[] extraCircle = thetas.Select(t => GetXY(t, 1)).ToArray();
-                    _Drawing.AddLinesConnected(extraCircle, Colors.Gray, id: id, syncable: false);
+                    _Drawing.AddLinesConnected(extraCircle, Colors.Gray, name: id, commit: false);
                 }
                 _Drawing.Commit();
             }

@@ -1,5 +1,4 @@
 using ObservatoryLib.Extensions;
-using ObservatoryLib.Plotting;
 using System;
 using System.Collections.Generic;
 using System.Linq;

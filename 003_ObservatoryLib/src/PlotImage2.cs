@@ -1,4 +1,3 @@
-using ObservatoryLib.Collections;
 using ObservatoryLib.Drawing;
 using ObservatoryLib.Extensions;
 using System;

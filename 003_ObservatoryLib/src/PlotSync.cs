@@ -1,8 +1,5 @@
-using ObservatoryLib.Shaders;
-using ObservatoryLib.Timing;
 using System;
 using ObservatoryLib.Drawing;
-using ObservatoryLib.Threading;
 using BytePackage;
 
 namespace ObservatoryLib

@@ -1,11 +1,6 @@
 using Observatory.Setup;
 using ObservatoryLib;
 using ObservatoryLib.Drawing;
-using ObservatoryLib.PlatformAbstraction;
-using ObservatoryLib.PlatformAbstraction.ImageBuffers;
-using ObservatoryLib.Setup;
-using ObservatoryLib.Types;
-using ObservatoryLib.UIHelpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -216,7 +211,7 @@ namespace ObservatoryLib
             }
             var interactive = item as IInteractive;
             _Content.RegisterInteractive(interactive);
-            _PickIdMap.RegisterSequenceToItem(interactive, interactive.Actions.PickNames);
+            _PickIdMap.RegisterSequenceToItem(item, interactive.Actions.PickNames);
             item.BecameOutOfSync += ForceRedraw;
         }
         public virtual void UnregisterSyncable(ISyncable item)

@@ -198,7 +198,7 @@ namespace ObservatoryLib
                 MaybeUpdateColorConversion();
                 var img = new WorldImageSerializer(_SourceId, _Source.Texture,
                     gl, ClickId, Stencil, TexCorners,
-                    _Source.RespondsToColorScale ? DefaultVAOs.Physical2dtImageColorMapped : DefaultVAOs.Physical2dtImage,
+                    _Source.RespondsToColorScale ? VaoType.WorldValueImage : VaoType.WorldImage,
                     _Alpha,
                     IsVisible);
 

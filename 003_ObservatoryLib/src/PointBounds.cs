@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 namespace ObservatoryLib;
 
 public class PointBounds<TPoint, TVector>

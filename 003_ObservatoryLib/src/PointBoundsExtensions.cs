@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 namespace ObservatoryLib;
 
 public class ColorBounds : Bounds<IColor>
@@ -63,8 +65,8 @@ public static partial class PointBoundsExtensions
 			max = bounds.MaxValue;
 		}
 		return new Bounds<IColor>(
-			min.Sanitize(isMinCandidate: false, otherBorder: max),
-			max.Sanitize(isMinCandidate: true, otherBorder: min));
+			min.Sanitize(upDown: false, other: max),
+			max.Sanitize(upDown: true, other: min));
 	}
 
 	public static PointBounds<TP, TV> Sanitize<TP, TV>(this PointBounds<TP, TV> bounds) where TP : IPoint<TP, TV> where TV : IV<TV>

@@ -99,7 +99,7 @@ namespace ObservatoryLib
             lock(_Baton)
             {
                 // This bounds call is MinMax3, where the line and triangle builders call MinMax.
-                return AllPoints().MinMax3();
+                return AllPoints().MinMax3<TPoint, TVector>();
             }
         }
         /// <summary>

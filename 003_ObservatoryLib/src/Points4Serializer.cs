@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using ObservatoryLib.MathX.Vectors;
 
 namespace ObservatoryLib
 {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ObservatoryLib.MathX;
-using ObservatoryLib.MathX.Vectors;
 using ObservatoryLib.Drawing;
 
 namespace ObservatoryLib

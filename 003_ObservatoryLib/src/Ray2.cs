@@ -36,7 +36,7 @@ namespace ObservatoryLib
         {
             // Removes the component of v along the right-hand normal, which projects v onto the
             // ray's line.
-            var normal = Direction.PerpendicularRight;
+            var normal = Direction.RightPerpendicular();
             var dot = (v - Origin).Dot(normal);
             return v - (normal * dot);
         }

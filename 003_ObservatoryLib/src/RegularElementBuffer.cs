@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Serialization;
 using System.Data.SqlTypes;
-using BytePack;
 using System.Xml.Serialization;
 
 namespace ObservatoryLib

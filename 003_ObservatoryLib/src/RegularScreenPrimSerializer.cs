@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using ObservatoryLib.MathX;
-using ObservatoryLib.MathX.Vectors;
 using ObservatoryLib.Drawing;
 
 namespace ObservatoryLib

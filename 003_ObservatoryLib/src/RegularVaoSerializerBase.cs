@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Runtime.CompilerServices;
-using ObservatoryLib.MathX.Vectors;
 using ObservatoryLib.Drawing;
 
 namespace ObservatoryLib

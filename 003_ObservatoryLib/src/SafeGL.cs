@@ -1,3 +1,4 @@
+using System;
 using ObservatoryLib.Drawing;
 
 namespace ObservatoryLib;

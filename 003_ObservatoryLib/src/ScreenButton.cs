@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tested;
 using Vector = System.Numerics.Vector2;
 
 namespace ObservatoryLib
@@ -19,7 +18,7 @@ namespace ObservatoryLib
     {
         public ScreenButton(Drawing.Bitmap image, Vector2d? size=null) : this(new BitmapImage(image), size) { }
         public ScreenButton(ImageSource content, Vector2d? size=null) : this(
-            new ScreenImage(content, altDescription: "an image", imageSize: size),
+            new ScreenImage(content, humanName: "an image", fixedSize: size),
             DefaultBorder())
         { }
         public static ScreenBorder DefaultBorder()

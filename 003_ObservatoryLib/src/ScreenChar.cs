@@ -119,7 +119,7 @@ namespace ObservatoryLib
         {
             //What we actually want is the bounding box. This isn't exactly correct because we're assuming the 'human' size
             //which looks best. The character itself might be smaller.
-            var up = _Up.PerpendicularRight * _SpecSize.X;
+            var up = _Up.RightPerpendicular() * _SpecSize.X;
             var pRight = _Up * _SpecSize.Y;
             return new Vector2d(Math.Abs(pRight.X) + Math.Abs(up.X), Math.Abs(pRight.Y) + Math.Abs(up.Y));
         }

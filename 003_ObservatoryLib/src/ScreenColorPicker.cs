@@ -33,7 +33,7 @@ namespace ObservatoryLib
         private ScreenCanvas _BottomRow;
 
         public bool CustomColorUpdated = false;
-        public ScreenColorPicker(Color selected) : base(default(Screen.ScreenSubpixelContext), default(ScreenBase.ScreenSizePlus), "colorpicker")
+        public ScreenColorPicker(Color selected) : base(null, null, "colorpicker")
         {
             _SelectedColor = selected;
             MakeAllControls();

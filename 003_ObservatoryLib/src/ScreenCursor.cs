@@ -47,7 +47,7 @@ namespace ObservatoryLib
 
         private void CreateTimer()
         {
-            _BlinkTimer = new Tested.ObsTimer();
+            _BlinkTimer = new ObsTimer();
             _BlinkTimer.SetInterval(200);
             // The timer only repeats after SetActive(true), so it blinks only while active.
             _BlinkTimer.AutoReset = false;

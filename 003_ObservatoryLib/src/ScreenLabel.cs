@@ -1,8 +1,6 @@
 using System;
 using ObservatoryLib.Forms;
 using ObservatoryLib.Drawing;
-using ObservatoryLib.Fonts;
-using ObservatoryLib.Sound;
 
 namespace ObservatoryLib
 {

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using ObservatoryLib.Gl;
 using ObservatoryLib.Drawing;
-using ObservatoryLib.PlaceableItem;
-using ObservatoryLib.Util;
-using ObservatoryLib.Actions;
 
 namespace ObservatoryLib
 {
@@ -134,7 +130,7 @@ namespace ObservatoryLib
 
             Vector2d midLine = p2 - p1;
             // Half the thickness goes to each side of the centre line.
-            Vector2d normalDir = (Thickness / 2) * midLine.PerpendicularLeft.Unitize();
+            Vector2d normalDir = (Thickness / 2) * midLine.LeftPerpendicular().Unitize();
 
             var lowLeft = p1  + normalDir;
             var lowRight = p1 - normalDir;
@@ -152,7 +148,7 @@ namespace ObservatoryLib
                     new Vertex2(lowRight, col1),
                     new Vertex2(upRight, col2),
                     new Vertex2(upLeft, col2),
-                    PickNames.Auto(0),
+                    Actions.PickNames.Auto(0),
                     Stencil, IsVisible);
         }
     }

@@ -98,7 +98,7 @@ namespace ObservatoryLib
                 for (int i = 1; i < verts.Count - 2; i += 2)
                 {
                     quads.Add(new Screen1Quad(verts[0], verts[i], verts[i + 1], verts[i + 2], 
-                        Colors.Black, name: "quad1"));
+                        Colors.Black, humanName: "quad1"));
                 }
                 return quads;
             }

@@ -269,11 +269,11 @@ namespace ObservatoryLib
                     var c = b.WithAlpha(.01);
 
                     _ShadowStage.ClearChildren();
-                    _ShadowStage.PlaceChildLiteral(new Screen1Quad(ScrollExtensions.ScrollMethods.Tr(new Vector2d(containerTotalWidth - 10, 4), _Horiz), b, c, c, b, name: "quad1"),
+                    _ShadowStage.PlaceChildLiteral(new Screen1Quad(ScrollExtensions.ScrollMethods.Tr(new Vector2d(containerTotalWidth - 10, 4), _Horiz), b, c, c, b, humanName: "quad1"),
                         ScrollExtensions.ScrollMethods.Tr(new Vector2d(10, displayLen), _Horiz), AlignmentType.Low, AlignmentType.Low);
-                    _ShadowStage.PlaceChildLiteral(new Screen1Quad(ScrollExtensions.ScrollMethods.Tr(new Vector2d(4, displayLen - 2), _Horiz), b, b, c, c, name: "quad1"),
+                    _ShadowStage.PlaceChildLiteral(new Screen1Quad(ScrollExtensions.ScrollMethods.Tr(new Vector2d(4, displayLen - 2), _Horiz), b, b, c, c, humanName: "quad1"),
                         ScrollExtensions.ScrollMethods.Tr(new Vector2d(containerTotalWidth, 2), _Horiz), AlignmentType.Low, AlignmentType.Low);
-                    _ShadowStage.PlaceChildLiteral(new Screen1Quad(ScrollExtensions.ScrollMethods.Tr(new Vector2d(4, 4), _Horiz), b, c, c, c, name: "quad1"),
+                    _ShadowStage.PlaceChildLiteral(new Screen1Quad(ScrollExtensions.ScrollMethods.Tr(new Vector2d(4, 4), _Horiz), b, c, c, c, humanName: "quad1"),
                         ScrollExtensions.ScrollMethods.Tr(new Vector2d(containerTotalWidth, displayLen), _Horiz), AlignmentType.Low, AlignmentType.Low);
 
                 }

@@ -1,5 +1,3 @@
-using ObservatoryLib.PlatformAbstraction;
-using ObservatoryLib.UIHelpers;
 using System;
 using System.Collections.Generic;
 using System.IO;

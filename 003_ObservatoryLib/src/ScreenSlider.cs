@@ -32,7 +32,7 @@ namespace ObservatoryLib
             // Knob radius is 5/8 of the font size, and the travel is 1.2 times that radius.
             Button = new ToggleButton(height, height*1.2, on);
 
-            Lbl = new ScreenLabel(name, bold: false, fontSize: fontSize);
+            Lbl = new ScreenLabel(name, fontSize: fontSize);
             Lbl.SetMinWidth(lblWidth);
             IsHorizontal = true;
             AddToStack(Lbl,Button);

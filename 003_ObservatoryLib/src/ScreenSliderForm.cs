@@ -56,7 +56,7 @@ namespace ObservatoryLib
                 value: null,
                 radPix: height,
                 slidePix: slidePix);
-            Lbl = new ScreenLabel(name, bold: false, fontSize:fontSize);
+            Lbl = new ScreenLabel(name, fontSize: fontSize);
             Lbl.SetMinWidth(lblWidth);
             SetLabel = new ScreenTextBox("", fontSize:fontSize);
             IsHorizontal = true;

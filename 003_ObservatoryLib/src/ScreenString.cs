@@ -1,5 +1,4 @@
 using ObservatoryLib.Drawing;
-using ObservatoryLib.Fonts;
 using System;
 using System.Collections.Generic;
 using System.Linq;

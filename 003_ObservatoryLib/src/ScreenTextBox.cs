@@ -1,6 +1,5 @@
 using System;
 using ObservatoryLib.Drawing;
-using ObservatoryLib.Fonts;
 using ObservatoryLib.Forms;
 namespace ObservatoryLib
 {

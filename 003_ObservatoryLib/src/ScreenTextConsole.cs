@@ -126,11 +126,11 @@ namespace ObservatoryLib
                     {
                         _Last.Add(i, yPos);
 
-                        this.PlaceChildLiteral(i, new Vector2d(0, yPos), Actions.AlignmentType.Low, Actions.AlignmentType.Low, 0, false);
+                        this.PlaceChildLiteral(i, new Vector2d(0, yPos), AlignmentType.Low, AlignmentType.Low, 0, false);
                     }
                     else
                     {
-                        this.UpdatePlacement(i, Placement.Literal(new Vector2d(0, yPos), Actions.AlignmentType.Low, Actions.AlignmentType.Low));
+                        this.UpdatePlacement(i, Placement.Literal(new Vector2d(0, yPos), AlignmentType.Low, AlignmentType.Low));
                     }
                     
                     yBase -= height;

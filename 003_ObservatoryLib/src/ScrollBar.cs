@@ -258,7 +258,7 @@ namespace ObservatoryLib
         /// </summary>
         private void RedrawGrabbers()
         {
-            DoAtSync(_SetGrabberToken, () =>
+            DoAtSync(() =>
             {
                 _Drawing.Clear();
                 _Drawing.Clear(_BarName);
@@ -321,7 +321,7 @@ namespace ObservatoryLib
                 _Drawing.AddLines(lines.ToArray(), bars.ToArray(), null, _BarName);
 
                 _Drawing.Commit();
-            });
+            }, _SetGrabberToken);
         }
 
         public override Vector2d CalculateContentSize()

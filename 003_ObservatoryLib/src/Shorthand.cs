@@ -22,12 +22,12 @@ public static class Shorthand
     
     public static void Start(string item)
     {
-      if(!DisableTimers) { Timers.Start(item, timeIndividualSample: true); }
+      if(!DisableTimers) { Timers.Start(item); }
     }
     
     public static void Stop(string item)
     {
-      if(!DisableTimers) { Timers.Stop(item, timeIndividualSample: true); }
+      if(!DisableTimers) { Timers.Stop(item); }
     }
     
     public static void ResetAll()

@@ -1,6 +1,5 @@
 using System;
 using ObservatoryLib.Drawing;
-using ObservatoryLib.Gl;
 
 namespace ObservatoryLib
 {
@@ -146,7 +145,7 @@ namespace ObservatoryLib
         {
             DoAtSync(() =>
             {
-                _Dynamic.AddLines(p1: p1, p2: p2, width: width, name: name, commit: commit);
+                _Dynamic.AddLines(p1: p1, p2: p2, lineWidth: width, name: name, commit: commit);
             });
         }
         public void UpdateLineColors(Name name, IColor[] c1, IColor[] c2, bool commit = true)

@@ -27,7 +27,7 @@ namespace ObservatoryLib
 		bool _BlendFunctionsSent = false;
 
 		CameraState _Camera = null;
-		ConversionParameters _Conversion = null;
+		ConversionParameters _Conversion;
 		CharBitmapSource CharSource = new CharBitmapSource();
 
 		public Dictionary<Vao, int> VaoElementLengths = new Dictionary<Vao, int>();

@@ -41,7 +41,7 @@ namespace ObservatoryLib
             _ExpandedCanvas = new ScreenCanvas(_ExpandedStage, ScreenBorder.DefaultDarkBorder("background default"), "canvas");
 
             _Header = new ScreenLabel("Stats", fontSize);
-            _ExpandBtn = new ScreenLabel("+", fontSize * 2, isbold: true);
+            _ExpandBtn = new ScreenLabel("+", fontSize * 2);
 
             _IconRow = new ScreenStackPanel("screenstackpanel", AlignmentType.Low, AlignmentType.Center);
             _IconRow.IsHorizontal = true;

@@ -1,4 +1,3 @@
-using ObservatoryLib.PlatformAbstraction;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using ObservatoryLib.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -45,7 +45,7 @@ namespace ObservatoryLib
         {
             lock(_Baton)
             {
-                return AllPoints().MinMax();
+                return AllPoints().MinMax<TPoint, TVector>();
             }
         }
         /// <summary>

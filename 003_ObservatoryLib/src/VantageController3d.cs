@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ObservatoryLib.Drawing;
 using ObservatoryLib.Forms;
-using ObservatoryLib.UserActions;
 using Size = ObservatoryLib.Drawing.Size;
 
 namespace ObservatoryLib

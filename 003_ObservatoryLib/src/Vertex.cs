@@ -6,8 +6,8 @@ namespace ObservatoryLib {
     /// stores both references as given.
     /// </summary>
     public class Vertex2 {
-        public Vector2d Location = null;
-        public GLColor Color = null;
+        public Vector2d Location;
+        public GLColor Color;
 
         public Vertex2(double x, double y, double cGl) : this(new Vector2d(x, y), cGl) { }
         public Vertex2(Vector2d xy, double cGl) : this(xy, new GLColor(cGl)) { }
@@ -23,8 +23,8 @@ namespace ObservatoryLib {
     /// A 3D position with a colour, built the same way as Vertex2.
     /// </summary>
     public class Vertex3 {
-        public Vector3 Location = null;
-        public GLColor Color = null;
+        public Vector3 Location;
+        public GLColor Color;
 
         public Vertex3(float x, float y, float z, double cGl) : this(new Vector3(x, y, z), cGl) { }
         public Vertex3(Vector3 xyz, double cGl) : this(xyz, new GLColor(cGl)) { }

@@ -224,13 +224,13 @@ namespace ObservatoryLib
       }
       else
       {
-        d.UpdateLinePositions(_LineName, _LV1, _LV2, ImInContext: true);
-        d.UpdateLineWidths(_LineName, _LW, ImInContext: true);
-        d.UpdateTriPositions(_TriName, _TV1, _TV2, _TV3, ImInContext: true);
+        d.UpdateLinePositions(_LineName, _LV1, _LV2);
+        d.UpdateLineWidths(_LineName, _LW);
+        d.UpdateTriPositions(_TriName, _TV1, _TV2, _TV3);
         if (colorsToo)
         {
-          d.UpdateLineColors(_LineName, _LC1, _LC2, ImInContext: true);
-          d.UpdateTriColors(_TriName, _TC1, _TC2, _TC3, ImInContext: true);
+          d.UpdateLineColors(_LineName, _LC1, _LC2);
+          d.UpdateTriColors(_TriName, _TC1, _TC2, _TC3);
         }
       }
       _Upsized = false;

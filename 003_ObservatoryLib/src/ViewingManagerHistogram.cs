@@ -335,19 +335,19 @@ namespace ObservatoryLib
             actions.Add(new UserActionMouseDrag(
                 new ActivationPrecondition(true, HoldingState.LeftClickAndKeys()),
                 "Pan the data",
-                mouse => Pan(false, new MouseDragDataD2(mouse)), menuitemInfo: MenuItemInfo.Pan()));
+                mouse => Pan(false, new MouseDragDataD2(mouse)), menuInfo: MenuItemInfo.Pan()));
             actions.Add(new UserActionMouseDrag(
                 new ActivationPrecondition(true, HoldingState.LeftClickAndKeys(Keys.LControlKey)),
                 "Pan the data with fine precision",
-                mouse => Pan(true, new MouseDragDataD2(mouse)), menuitemInfo: MenuItemInfo.PanFine()));
+                mouse => Pan(true, new MouseDragDataD2(mouse)), menuInfo: MenuItemInfo.PanFine()));
             actions.Add(new UserActionMouseDrag(
                 new ActivationPrecondition(true, HoldingState.LeftClickAndKeys(Keys.Z)),
                 "Zoom in or out",
-                mouse => Zoom(mouse.Data(), false), menuitemInfo: MenuItemInfo.ZoomBig()));
+                mouse => Zoom(mouse.Data(), false), menuInfo: MenuItemInfo.ZoomBig()));
             actions.Add(new UserActionMouseDrag(
                 new ActivationPrecondition(true, HoldingState.LeftClickAndKeys(Keys.Control, Keys.Z)),
                 "Zoom in or out with fine precision",
-                mouse => Zoom(mouse.Data(), true), menuitemInfo: MenuItemInfo.ZoomFine()));
+                mouse => Zoom(mouse.Data(), true), menuInfo: MenuItemInfo.ZoomFine()));
             // A positive wheel Delta zooms inward.
             actions.Add(new UserActionMouse(
                 new ActivationPrecondition(true, HoldingState.KeysMatterMouseDoesnt()),

@@ -394,7 +394,7 @@ public abstract class Viz: IDisplayable
       }
       // With no thickness given, thickness = fontSize × golden ratio; for example 16 gives about
       // 25.9.
-      double thick = thickness == null ? fontSize * ObsMath.GoldenRatio : (double)thickness;
+      double thick = thickness == null ? fontSize * SpiralColorSequence.GoldenRatio : (double)thickness;
       
       // Initialize and add the item.
       var sb = new ContinuousColorBar(length, thick, fontSize, label, horizontal);
@@ -418,7 +418,7 @@ public abstract class Viz: IDisplayable
       }
       
       // Item size is (fontSize × golden ratio, fontSize).
-      var legend = new ScreenLegend(new Vector2d(fontSize * ObsMath.GoldenRatio, fontSize), fontSize, items);
+      var legend = new ScreenLegend(new Vector2d(fontSize * SpiralColorSequence.GoldenRatio, fontSize), fontSize, items);
       legend.SetLayoutHorizontal(horizontal);
       Stage.PlaceChild(legend, placement, 0);
       return legend;

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using ObservatoryLib;
+using Xunit;
+
+namespace ObservatoryLib.Tests
+{
+    /// <summary>
+    /// D3: mean, median, spread and standard error from samples, and the cases with too few
+    /// samples or zero weights.
+    /// </summary>
+    public class StatisticsTests
+    {
+        [Fact]
+        public void FromSamplesGivesMeanMedianSpreadAndError()
+        {
+            var m = Measurement.FromSamples(new List<double> { 1, 2, 3, 4 });
+
+            Assert.Equal(2.5, m.value.Value, 10);
+            Assert.Equal(2.5, m.median.Value, 10);
+            Assert.Equal(Math.Sqrt(5.0 / 3.0), m.standardDeviation.Value, 10);
+            Assert.Equal(Math.Sqrt(5.0 / 3.0) / Math.Sqrt(3), m.standardError.Value, 10);
+            Assert.Equal(4, m.numberOfSamples);
+        }
+
+        [Fact]
+        public void TooFewSamplesLeaveTheSpreadUnset()
+        {
+            var none = Measurement.FromSamples(new List<double>());
+            var one = Measurement.FromSamples(new List<double> { 7 });
+
+            Assert.Null(none.value);
+            Assert.Equal(0, none.numberOfSamples);
+            Assert.Equal(7, one.value);
+            Assert.Null(one.standardDeviation);
+        }
+
+        [Fact]
+        public void WeightsSummingToZeroThrow()
+        {
+            Assert.ThrowsAny<Exception>(() => Measurement.FromSamples(new List<double> { 1, 2 }, new List<double> { 1, -1 }));
+        }
+    }
+}
