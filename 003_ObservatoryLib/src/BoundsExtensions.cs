@@ -6,6 +6,20 @@ public static class BoundsExtensions
 {
 	public static double Range(this Bounds<Real> bounds) => bounds.MaxValue.Value - bounds.MinValue.Value;
 
+	/// <summary>
+	/// Repairs an empty range: when both ends are equal, each is moved one epsilon outward
+	/// through IVal.Sanitize, so the range has a width. Null bounds, or bounds with a missing end,
+	/// are returned as they are.
+	/// </summary>
+	public static Bounds<TV> Sanitize<TV>(this Bounds<TV> bounds) where TV : IVal<TV>
+	{
+		if (bounds == null || bounds.MinValue == null || bounds.MaxValue == null)
+			return bounds;
+		return new Bounds<TV>(
+			bounds.MinValue.Sanitize(upDown: false, other: bounds.MaxValue),
+			bounds.MaxValue.Sanitize(upDown: true, other: bounds.MinValue));
+	}
+
 	public static Bounds<TVector> Union<TVector>(this IEnumerable<Bounds<TVector>> bounds, params Bounds<TVector>[] others) where TVector : IVal<TVector> =>
 		bounds.Concat(others).Union();
 

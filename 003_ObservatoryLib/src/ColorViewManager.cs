@@ -11,7 +11,8 @@ namespace ObservatoryLib
     public class ColorViewManager : SyncableBase,
                                     IColorViewManager,
                                     IColorConverter,
-                                    IRenderAll
+                                    IRenderAll,
+                                    IBoundsProvider<Real>
     {
         private TwoStepLinearConverter _Converter;
         private object _SyncBaton;

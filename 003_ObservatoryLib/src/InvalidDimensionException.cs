@@ -3,10 +3,14 @@ using System;
 namespace ObservatoryLib;
 
 /// <summary>
-/// Dimension is a public field that is not set on construction, so it holds default(T) unless
-/// assigned.
+/// Dimension is a public field; the constructor that takes the dimension sets it.
 /// </summary>
 public class InvalidDimensionException<T> : Exception
 {
     public T Dimension;
+
+    public InvalidDimensionException(T dimension) : base("Invalid dimension: " + dimension)
+    {
+        Dimension = dimension;
+    }
 }

@@ -1,6 +1,6 @@
 namespace ObservatoryLib
 {
-	public class MouseDragData2 : MouseDragData
+	public class MouseDragDataD2 : MouseDragData
 	{
 		//in x and y (or Image) coordinates
 		public D2? Target; // the value at drag start, if unknown null
@@ -9,24 +9,24 @@ namespace ObservatoryLib
 		/// Position comes from the event's X and Y, not its DragCurrent, though the constructor in
 		/// this file sets both from the same values.
 		/// </summary>
-		public MouseDragDataD2(MouseDragEventArgs m, D2? target) : this(m.DragStart, new Vector2d(m.X, m.Y), m.IsResetting, target) { }
+		public MouseDragDataD2(MouseDragEventArgs m, D2? target = null) : this(m.DragStart, new Vector2d(m.X, m.Y), m.IsResetting, target) { }
 
 		/// <summary>
 		/// Copies start, current and reset flag from an existing drag; target is attached
 		/// separately and may be null.
 		/// </summary>
-		public MouseDragDataD2(MouseDragData mouse, D2? target) : base(mouse.Start, mouse.Current, mouse.IsResetting)
+		public MouseDragDataD2(MouseDragData mouse, D2? target = null) : base(mouse.Start, mouse.Current, mouse.IsResetting)
 		{ Target = target; }
 
 		public MouseDragDataD2(Vector2d start, Vector2d current, bool isResetting, D2? target) : base(start, current, isResetting)
 		{ Target = target; }
 	}
 
-	public class MouseDragData3 : MouseDragData
+	public class MouseDragDataD3 : MouseDragData
 	{
 		public D3? Target; // the value at drag start, if unknown null
 
-		public MouseDragDataD3(MouseDragData mouse, D3? target) : base(mouse.Start, mouse.Current, mouse.IsResetting)
+		public MouseDragDataD3(MouseDragData mouse, D3? target = null) : base(mouse.Start, mouse.Current, mouse.IsResetting)
 		{ Target = target; }
 
         public MouseDragDataD3(Vector2d start, Vector2d current, bool isResetting, D3? target) : base(start, current, isResetting)

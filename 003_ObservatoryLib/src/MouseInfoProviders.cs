@@ -19,7 +19,7 @@ namespace ObservatoryLib
 		/// <summary>
 		/// readDepthAtPixel.arg(x,y) -> depth value | x,y in pixels from apex
 		/// </summary>
-		public MouseInfoProvider3d(VantageController3d view, Func<int> getWindowHeight, Func<int, int, float> readDepthAtPixel)
+		public MouseInfoProvider3d(VantageController3d view, Func<int> getWindowHeight, Func<int, int, float> readDepthAtPixel = null)
 		{
 			_View = view;
 			_GetWindowHeight = getWindowHeight;

@@ -40,6 +40,14 @@ namespace ObservatoryLib
                     new Vector3d(Max.X, Max.Y, Min.Z), new Vector3d(Max.X, Max.Y, Max.Z) };
         }
 
+        /// <summary>
+        /// True when other has the same centre and side lengths; false for null.
+        /// </summary>
+        public bool IsEqual(RectangularSolid other)
+        {
+            return other != null && Center == other.Center && SideLengths == other.SideLengths;
+        }
+
         public static RectangularSolid UnitCube()
         {
             return FromMinMax(new Vector3d(0, 0, 0), new Vector3d(1, 1, 1));

@@ -103,6 +103,19 @@ namespace ObservatoryLib
             DoneSerializing(baseLayer, location, size);
         }
 
+        /// <summary>
+        /// Moves the drawn glyph so its upper left sits at the given window pixel, outside the
+        /// layout pass; CharPool parks recycled glyphs off-screen this way.
+        /// </summary>
+        public void SetUpperLeftAbsolute(Vector2d upperLeft)
+        {
+            DoAtSync(() =>
+            {
+                Location = upperLeft;
+                _Serializer?.PlaceAt(upperLeft + _ShiftForRotation, _SpecSize);
+            });
+        }
+
         public override void WasAddedToSync(IPlotSyncBase sync)
         {
             lock (_Baton)

@@ -122,6 +122,24 @@ namespace ObservatoryLib
 
         }
 
+        Vector2d _DragStartOffset;
+
+        /// <summary>
+        /// Dragging the legend moves it with the pointer: at the start of a drag its offset inside
+        /// the parent stage is kept, and each move places it at that offset plus the drag delta.
+        /// </summary>
+        void Drag(MouseDragEventArgs m)
+        {
+            DoAtSync(() =>
+            {
+                var stage = Parent as ScreenStage;
+                if (stage == null) return;
+                if (m.IsResetting)
+                    _DragStartOffset = Location - stage.Location;
+                stage.UpdatePlacement(this, Placement.Literal(_DragStartOffset + m.DragDelta));
+            });
+        }
+
         void DisplayContextMenu(MouseEventIdArgs mouse)
         {
             // Shows the menu at the click's pixel position, relative to this canvas.

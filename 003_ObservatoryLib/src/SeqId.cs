@@ -566,7 +566,7 @@ namespace ObservatoryLib
             }
         }
 
-        public PickId Auto(int index)
+        public PickId Auto(int index = 0)
         {
             lock (_Baton)
             {

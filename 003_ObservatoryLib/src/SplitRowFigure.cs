@@ -25,6 +25,36 @@ namespace ObservatoryLib
             _Syncs.Add(Screen.Sync);
         }
 
+        /// <summary>
+        /// The plots start side by side in equal widths; after a resize each keeps its share of the
+        /// width. The screen layer with the edge button covers the whole figure and is the
+        /// screenshot source.
+        /// </summary>
+        protected override SyncRectangles GetSyncRectangles(Size size)
+        {
+            var plots = _Syncs.Where(i => i != Screen.Sync).ToArray();
+            if (_Rectangles == null || _Rectangles.Count != plots.Length)
+            {
+                _Rectangles = new OrderedDictionary<IPlotSyncBase, Rectangle>();
+                for (int i = 0; i < plots.Length; i++)
+                    _Rectangles.Add(plots[i], new Rectangle(size.Width * i / plots.Length, 0, size.Width / plots.Length, size.Height));
+            }
+            else if (_LastSize.Width > 0 && (size.Width != _LastSize.Width || size.Height != _LastSize.Height))
+            {
+                double f = (double)size.Width / _LastSize.Width;
+                foreach (var p in plots)
+                {
+                    var r = _Rectangles[p];
+                    _Rectangles[p] = new Rectangle((int)(r.X * f), 0, (int)(r.Width * f), size.Height);
+                }
+            }
+            _LastSize = size;
+
+            var rects = _Rectangles.AnyOrder();
+            rects[Screen.Sync] = new Rectangle(new Point(0, 0), size);
+            return new SyncRectangles(rects, plots, Screen.Sync);
+        }
+
         void DraggingButton(MouseDragEventArgs m)
         {
             // On a drag start the pointer and all rectangles are saved; every move then applies

@@ -195,10 +195,20 @@ namespace ObservatoryLib
       return res;
     }
     /// <summary>
+    /// One vertex struct per position, each with the colour at the same index.
+    /// </summary>
+    private TP[] MakePoints(TV[] v, IColor[] c)
+    {
+      var res = new TP[v.Length];
+      for (int i = 0; i < v.Length; i++)
+        res[i] = v[i].MakePoint(c[i]);
+      return res;
+    }
+    /// <summary>
     /// A cache is bound to the first drawing it commits to; committing to any other drawing throws.
     /// Clear must run first so the unused tail holds blank values before the arrays are sent.
     /// </summary>
-    public void Commit(Drawing<TP, TV> d, bool colorsToo)
+    public void Commit(Drawing<TP, TV> d, bool colorsToo = true)
     {
       if (_Drawing != null && _Drawing != d)
         throw new Exception("Cannot add to a different drawing...");

@@ -58,7 +58,7 @@ public abstract class Viz: IDisplayable
     public Viz(IVizSource source)
     : this(source.Sync, source.ColorRange, source.Saver){}
     
-    public void SetClearColor(Color? color)
+    public void SetClearColor(Color? color = null)
     {
       // SetClearColor does nothing while no sync is set.
       if(_Sync != null)
