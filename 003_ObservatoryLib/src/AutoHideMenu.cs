@@ -83,7 +83,7 @@ namespace ObservatoryLib
         {
             DoAtSync(() =>
             {
-                if (Actions.MouseTargetState.MouseState == MouseState.None &&
+                if (Actions.MouseTargetState.MouseState == MouseTarget.None &&
                 _Chaser.Target != 0)
                 {
                     _Chaser.SetTarget(0, UpdateHidingState, () => { });

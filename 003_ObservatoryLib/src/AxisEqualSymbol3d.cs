@@ -76,7 +76,7 @@ namespace ObservatoryLib
                 }
                 // Any mouse interaction with the cube restarts the fade timer and shows the ratio
                 // of the axis scales, e.g. "Axis Scales: 1.000 : 2.000 : 1.000".
-                if (Actions.MouseTargetState.MouseState != MouseState.None)
+                if (Actions.MouseTargetState.MouseState != MouseTarget.None)
                 {
                     _EqTimer.Restart();
 

@@ -239,7 +239,7 @@ namespace ObservatoryLib
             // Drag color wins over hover color. Otherwise the mouse strip is transparent, yet it
             // is still drawn so it can be picked.
             if (_Builder.Actions.HasMouseCapture) { cForDrag = Settings.MouseDragColor; }
-            else if (_Builder.Actions.MouseTargetState.MouseState == MouseState.Direct)
+            else if (_Builder.Actions.MouseTargetState.MouseState == MouseTarget.Direct)
                 { cForDrag = Settings.MouseOverColor; }
             else { cForDrag = Colors.Transparent; }
 

@@ -30,7 +30,7 @@ namespace ObservatoryLib
             {
                 // Hides only if the mouse is inactive, so a still-active pointer keeps the button
                 // shown.
-                if (Actions.MouseTargetState.MouseState == MouseState.None)
+                if (Actions.MouseTargetState.MouseState == MouseTarget.None)
                 {
                     if (_Chaser.Target != 0)
                     {

@@ -50,7 +50,7 @@ namespace ObservatoryLib
             {
                 // While the mouse is on the line, it is drawn fully opaque whatever the fade
                 // factor.
-                if (Actions.MouseTargetState.MouseState != MouseState.None)
+                if (Actions.MouseTargetState.MouseState != MouseTarget.None)
                     factor = 1;
 
                 P1 = Screen1Quad.WithAlpha(P1, factor);
