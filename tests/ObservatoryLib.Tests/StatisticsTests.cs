@@ -40,5 +40,20 @@ namespace ObservatoryLib.Tests
         {
             Assert.ThrowsAny<Exception>(() => Measurement.FromSamples(new List<double> { 1, 2 }, new List<double> { 1, -1 }));
         }
+
+        [Fact]
+        public void BinningIsHalfOpenAndCountsOutOfRangeValues()
+        {
+            // Bins of width 1 aligned to 0 over [0.5, 3.5): edges 0..4, four bins.
+            var spec = new BinSpec(0, 1, 0.5, 3.5);
+            var binned = BinnedValues.Calculate(new[] { 0.2, 0.5, 1.0, 1.9, 3.49, 3.5, 9 }, spec);
+
+            Assert.Equal(new double[] { 0, 1, 2, 3, 4 }, spec.EndPoints());
+            Assert.Equal(new double[] { 1, 2, 0, 1 }, binned.Counts);
+            Assert.Equal(1, binned.NumBelow);
+            Assert.Equal(2, binned.NumAbove);
+            Assert.Equal(8, BinSpec.DefaultNumberOfBins(50));
+            Assert.Equal(100, BinSpec.DefaultNumberOfBins(1000000));
+        }
     }
 }

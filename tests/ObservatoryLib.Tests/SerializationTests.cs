@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using ObservatoryLib;
+using Xunit;
+
+namespace ObservatoryLib.Tests
+{
+    /// <summary>
+    /// D7's .obsim image files and the polygon format, both written through BytePack.
+    /// </summary>
+    public class SerializationTests
+    {
+        [Fact]
+        public void ObsImFileGivesBackTheSameImages()
+        {
+            var a = new DataImage(new double[] { 1, 2, 3, 4, 5, 6 }, 3, 2);
+            var b = new DataImage(new double[] { -0.5, double.MaxValue }, 1, 2);
+
+            var back = DataImage.LoadFromObsImFile(DataImage.Package(new[] { a, b }));
+
+            Assert.Equal(2, back.Length);
+            Assert.Equal(new[] { 3, 2 }, new[] { back[0].Width, back[0].Height });
+            Assert.Equal(a.Values, back[0].Values);
+            Assert.Equal(new[] { 1, 2 }, new[] { back[1].Width, back[1].Height });
+            Assert.Equal(b.Values, back[1].Values);
+        }
+
+        [Fact]
+        public void CutOrCorruptObsImFilesAreRefused()
+        {
+            var bytes = DataImage.Package(new[] { new DataImage(new double[] { 1, 2, 3, 4 }, 2, 2) });
+
+            Assert.Throws<ArgumentException>(() => DataImage.LoadFromObsImFile(bytes.Take(bytes.Length - 5).ToArray()));
+            Assert.Throws<ArgumentException>(() => DataImage.LoadFromObsImFile(new byte[] { 1, 2 }));
+        }
+
+        [Fact]
+        public void PolygonsSharingVerticesRoundTrip()
+        {
+            var square = new Polygon(new Vector2d(0, 0), new Vector2d(1, 0), new Vector2d(1, 1), new Vector2d(0, 1));
+            var triangle = new Polygon(new Vector2d(1, 0), new Vector2d(2, 0), new Vector2d(1, 1));
+
+            var bytes = new[] { square, triangle }.Serialize();
+            var back = PolygonExtensions.Deserialize(BytePackage.BytePack.Read(bytes));
+
+            Assert.Equal(2, back.Length);
+            Assert.Equal(square.vertices, back[0].vertices);
+            Assert.Equal(triangle.vertices, back[1].vertices);
+        }
+    }
+}
