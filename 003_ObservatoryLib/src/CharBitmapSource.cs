@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using ObservatoryLib.Drawing;
 using ObservatoryLib.Extensions;
@@ -88,8 +89,8 @@ namespace ObservatoryLib
 				var character = (char)int.Parse(pcs[0]);
 				var pixelIndexX = int.Parse(pcs[1]);
 				var pixelIndexY = int.Parse(pcs[2]);
-				var pixelWidth = float.Parse(pcs[3]);
-				var pixelHeight = float.Parse(pcs[4]);
+				var pixelWidth = float.Parse(pcs[3], CultureInfo.InvariantCulture);
+				var pixelHeight = float.Parse(pcs[4], CultureInfo.InvariantCulture);
 
 				var index = (int)character;
 

@@ -41,8 +41,8 @@ namespace ObservatoryLib {
 
         /// <summary>
         /// Each row has five comma-separated fields, and the first field runs from 0 to 255 in
-        /// order. Decimals use '.', and one value is in exponent form (E-05), which a
-        /// culture-dependent or fixed-point parse would not read.
+        /// order. Decimals use '.', and one value is in exponent form (E-05), so
+        /// CharBitmapSource parses the sizes with the invariant culture.
         /// </summary>
         public static string[] LoadCharIndices( ) {
             const string text = 
