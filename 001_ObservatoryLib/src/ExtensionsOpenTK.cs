@@ -8,28 +8,28 @@ namespace ObservatoryLib
     /// </summary>
     public static class ExtensionsOpenTK
     {
-        public static OpenTK.Mathematics.Vector2 OpenTK(this Vector2 v)
+        public static global::OpenTK.Vector2 OpenTK(this Vector2 v)
         {
-            return new OpenTK.Mathematics.Vector2(v.X, v.Y);
+            return new global::OpenTK.Vector2(v.X, v.Y);
         }
 
-        public static OpenTK.Mathematics.Vector3 OpenTK(this Vector3 v)
+        public static global::OpenTK.Vector3 OpenTK(this Vector3 v)
         {
-            return new OpenTK.Mathematics.Vector3(v.X, v.Y, v.Z);
+            return new global::OpenTK.Vector3(v.X, v.Y, v.Z);
         }
 
-        public static OpenTK.Mathematics.Vector4 OpenTK(this Vector4 v)
+        public static global::OpenTK.Vector4 OpenTK(this Vector4 v)
         {
-            return new OpenTK.Mathematics.Vector4(v.X, v.Y, v.Z, v.W);
+            return new global::OpenTK.Vector4(v.X, v.Y, v.Z, v.W);
         }
 
         /// <summary>
         /// Rows map in order to OpenTK's row-major constructor, so Row0 becomes the first four
         /// arguments and the layout is kept unchanged.
         /// </summary>
-        public static OpenTK.Mathematics.Matrix4 OpenTK(this Matrix4 m)
+        public static global::OpenTK.Matrix4 OpenTK(this Matrix4 m)
         {
-            return new OpenTK.Mathematics.Matrix4(
+            return new global::OpenTK.Matrix4(
                 m.Row0.X, m.Row0.Y, m.Row0.Z, m.Row0.W,
                 m.Row1.X, m.Row1.Y, m.Row1.Z, m.Row1.W,
                 m.Row2.X, m.Row2.Y, m.Row2.Z, m.Row2.W,

@@ -290,12 +290,12 @@ namespace ObservatoryLib
                     return OpenTK.Graphics.OpenGL.PrimitiveType.Points;
                 case PrimType.Lines:
                     return OpenTK.Graphics.OpenGL.PrimitiveType.Lines;
-                case PrimType.Triangles:
+                case PrimType.Tris:
                     return OpenTK.Graphics.OpenGL.PrimitiveType.Triangles;
-                case PrimType.TriangleFan:
+                case PrimType.TriFan:
                     return OpenTK.Graphics.OpenGL.PrimitiveType.TriangleFan;
             }
-            // PrimType values that have no case above, including Quads, throw here.
+            // PrimType values that have no case above throw here.
             throw new NotSupportedException();
         }
         static void W(string message, string tag = "ogl")
@@ -410,9 +410,9 @@ namespace ObservatoryLib
         }
         public void BufferImageDataFloats(int width, int height, float[] pixels)
         {
-            // The float data is stored as half floats (Rgba16f), so values lose precision on
-            // upload.
-            OpenTK.Graphics.OpenGL.GL.TexImage2D<float>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba16f, width, height, 0, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, PixelType.Float, pixels);
+            // The float data is stored at full precision (Rgba32f), since value images encode
+            // numbers in float textures.
+            OpenTK.Graphics.OpenGL.GL.TexImage2D<float>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba32f, width, height, 0, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, PixelType.Float, pixels);
             OpenTK.Graphics.OpenGL.GL.GenerateMipmap(GenerateMipmapTarget.Texture2D);
         }
         public void UseProgram(ObsGLProgramId progId)

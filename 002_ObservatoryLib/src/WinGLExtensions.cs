@@ -48,14 +48,13 @@ namespace ObservatoryLib
         {
             switch (flag)
             {
-                case ClearBufferEnum.ColorBuffer: return OpenTK.Graphics.OpenGL.ClearBufferMask.ColorBufferBit;
-                case ClearBufferEnum.DepthBuffer: return OpenTK.Graphics.OpenGL.ClearBufferMask.DepthBufferBit;
+                case ClearBufferEnum.Color: return OpenTK.Graphics.OpenGL.ClearBufferMask.ColorBufferBit;
+                case ClearBufferEnum.Depth: return OpenTK.Graphics.OpenGL.ClearBufferMask.DepthBufferBit;
             }
             throw new Exception("unknown " + flag);
         }
         /// <summary>
-        /// Used by immediate-mode Begin. TriangleFan has no case here, so
-        /// Begin(PrimType.TriangleFan) throws even though ForGLPrim accepts that value.
+        /// Used by immediate-mode Begin.
         /// </summary>
         public static OpenTK.Graphics.OpenGL.BeginMode ForGl(this PrimType prim)
         {
@@ -63,7 +62,8 @@ namespace ObservatoryLib
             {
                 case PrimType.Points: return OpenTK.Graphics.OpenGL.BeginMode.Points;
                 case PrimType.Lines: return OpenTK.Graphics.OpenGL.BeginMode.Lines;
-                case PrimType.Triangles: return OpenTK.Graphics.OpenGL.BeginMode.Triangles;
+                case PrimType.Tris: return OpenTK.Graphics.OpenGL.BeginMode.Triangles;
+                case PrimType.TriFan: return OpenTK.Graphics.OpenGL.BeginMode.TriangleFan;
                 default: throw new Exception("impossible prim type: " + prim);
             }
         }
@@ -75,8 +75,8 @@ namespace ObservatoryLib
         {
             switch (s)
             {
-                case StringEnum.Version: return OpenTK.Graphics.OpenGL.StringName.Version;
-                case StringEnum.ShadingLanguageVersion: return OpenTK.Graphics.OpenGL.StringName.ShadingLanguageVersion;
+                case StringEnum.GLVersion: return OpenTK.Graphics.OpenGL.StringName.Version;
+                case StringEnum.SLVersion: return OpenTK.Graphics.OpenGL.StringName.ShadingLanguageVersion;
                 default: throw new Exception("impossible " + s);
             }
         }
@@ -87,7 +87,7 @@ namespace ObservatoryLib
         {
             switch (p)
             {
-                case ParamNameEnum.MaxRenderbufferSize: return OpenTK.Graphics.OpenGL.GetPName.MaxRenderbufferSize;
+                case ParamNameEnum.MaxRenderBufferSize: return OpenTK.Graphics.OpenGL.GetPName.MaxRenderbufferSize;
                 case ParamNameEnum.MaxViewportDims: return OpenTK.Graphics.OpenGL.GetPName.MaxViewportDims;
                 case ParamNameEnum.MaxVertexAttribs: return OpenTK.Graphics.OpenGL.GetPName.MaxVertexAttribs;
                 case ParamNameEnum.MaxTextureSize: return OpenTK.Graphics.OpenGL.GetPName.MaxTextureSize;
