@@ -11,6 +11,7 @@ namespace ObservatoryLib
     public class NetObsWindow : Form, IObsWindow
     {
         private event Action _LocationChanged;
+        private event Action _Disposing;
 
         /// <summary>
         /// location is the window's outer bounds, frame included. The id becomes the form's Name.
@@ -35,9 +36,14 @@ namespace ObservatoryLib
 
         /// <summary>
         /// Raised on the window's thread when the window is being disposed (after the user or
-        /// TryClose closed it), while its controls still exist.
+        /// TryClose closed it), while its controls still exist. Reached through IObsWindow, as
+        /// Control already has a Disposing property.
         /// </summary>
-        public new event Action Disposing;
+        event Action IObsWindow.Disposing
+        {
+            add { _Disposing += value; }
+            remove { _Disposing -= value; }
+        }
 
         protected override void OnLocationChanged(EventArgs e)
         {
@@ -49,7 +55,7 @@ namespace ObservatoryLib
         {
             // Dispose may be called again after the window is disposed; the event is raised once.
             if (disposing && !IsDisposed)
-                Disposing?.Invoke();
+                _Disposing?.Invoke();
             base.Dispose(disposing);
         }
 
