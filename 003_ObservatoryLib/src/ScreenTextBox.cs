@@ -93,7 +93,7 @@ namespace ObservatoryLib
         {
             if (!Actions.HasFocus) { return; }
 
-            var shiftHeld = Inputs.IsDown(Keys.ShiftKey);
+            var shiftHeld = Inputs.IsKeyDown(Keys.ShiftKey);
 
             // Caret movement keys act on key up, while editing keys act on key down.
             if (obj.KeyCode == Keys.Left)
@@ -210,12 +210,12 @@ namespace ObservatoryLib
         /// </summary>
         private void OnSpecialKeyPressed(char c)
         {
-            bool shiftHeld = Inputs.IsDown(Keys.None);
-            bool ctrlHeld = Inputs.IsDown(Keys.C);
-            bool xHeld = Inputs.IsDown(Keys.X);
-            bool pHeld = Inputs.IsDown(Keys.V);
-            bool yHeld = Inputs.IsDown(Keys.Y);
-            bool zHeld = Inputs.IsDown(Keys.Z);
+            bool shiftHeld = Inputs.IsKeyDown(Keys.None);
+            bool ctrlHeld = Inputs.IsKeyDown(Keys.C);
+            bool xHeld = Inputs.IsKeyDown(Keys.X);
+            bool pHeld = Inputs.IsKeyDown(Keys.V);
+            bool yHeld = Inputs.IsKeyDown(Keys.Y);
+            bool zHeld = Inputs.IsKeyDown(Keys.Z);
             if (ctrlHeld && (!xHeld && !pHeld && !yHeld && !zHeld && !shiftHeld))
             {
                 CopySelectionToClipboard();

@@ -601,7 +601,7 @@ namespace ObservatoryLib
 
         public void PanExplorer(Vector2d mouse)
         {
-            PanExplorer(Inputs.IsDown(Keys.LControlKey), mouse);
+            PanExplorer(Inputs.IsKeyDown(Keys.LControlKey), mouse);
         }
 
         public void PanExplorer(bool isFine, Vector2d mouse)
