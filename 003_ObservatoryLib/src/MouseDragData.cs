@@ -1,5 +1,24 @@
 namespace ObservatoryLib
 {
+	/// <summary>
+	/// Pixel positions of a left-button drag: where it started, where the pointer is now, and
+	/// whether this is the drag's first event (IsResetting), on which handlers take their start
+	/// state.
+	/// </summary>
+	public class MouseDragData
+	{
+		public Vector2d Start { get; private set; }
+		public Vector2d Current { get; private set; }
+		public bool IsResetting { get; private set; }
+
+		public MouseDragData(Vector2d start, Vector2d current, bool isResetting)
+		{
+			Start = start;
+			Current = current;
+			IsResetting = isResetting;
+		}
+	}
+
 	public class MouseDragDataD2 : MouseDragData
 	{
 		//in x and y (or Image) coordinates
