@@ -50,7 +50,7 @@ namespace ObservatoryLib
                 pairs.Add(new KeyValuePair<double, Vector3d>(0, new Vector3d(0, 0, 0)));
                 pairs.Add(new KeyValuePair<double, Vector3d>(1, new Vector3d(1, 1, 1)));
             }
-            else if (map == ColorMapType.Turbo)
+            else if (map == ColorMapType.Rainbow)
             {
                 pairs.Add(new KeyValuePair<double, Vector3d>(0, new Vector3d(0, 0, 0.8f)));
                 pairs.Add(new KeyValuePair<double, Vector3d>(0.05f, new Vector3d(0f, 0f, 1)));
@@ -110,6 +110,10 @@ namespace ObservatoryLib
             else if (map == ColorMapType.Cividis)
             {
                 pairs = ViridisColorMaps.CividisPoints();
+            }
+            else if (map == ColorMapType.Turbo)
+            {
+                pairs = ViridisColorMaps.TurboPoints();
             }
             else
             {

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace ObservatoryLib
 {
     /// <summary>
-    /// Anchor tables of the perceptually uniform colour maps Magma, Inferno, Plasma, Viridis and
-    /// Cividis, as published with matplotlib (256 colours each). Every fifth colour is kept
+    /// Anchor tables of the colour maps Magma, Inferno, Plasma, Viridis, Cividis and Turbo, as
+    /// published with matplotlib (256 colours each). Every fifth colour is kept
     /// (entries 0, 5, ..., 255), so each map has 52 evenly spaced anchors and anchor k sits at
     /// fraction k / 51. Colours are RGB in 0..1.
     /// </summary>
@@ -19,6 +19,8 @@ namespace ObservatoryLib
         public static List<KeyValuePair<double, Vector3d>> ViridisPoints() => ToPoints(_Viridis);
 
         public static List<KeyValuePair<double, Vector3d>> CividisPoints() => ToPoints(_Cividis);
+
+        public static List<KeyValuePair<double, Vector3d>> TurboPoints() => ToPoints(_Turbo);
 
         /// <summary>
         /// Builds a new list on every call, so a caller that keeps or changes its list does not
@@ -313,6 +315,62 @@ namespace ObservatoryLib
             { 0.963872, 0.866089, 0.247445 },
             { 0.987293, 0.884718, 0.213336 },
             { 0.995737, 0.909344, 0.217772 },
+        };
+
+        private static readonly double[,] _Turbo =
+        {
+            { 0.18995, 0.07176, 0.23217 },
+            { 0.21291, 0.12947, 0.37314 },
+            { 0.23236, 0.18603, 0.50004 },
+            { 0.2483, 0.24143, 0.61286 },
+            { 0.26074, 0.29568, 0.71162 },
+            { 0.26967, 0.34878, 0.79631 },
+            { 0.27509, 0.40072, 0.86692 },
+            { 0.27701, 0.45152, 0.92347 },
+            { 0.27543, 0.50115, 0.96594 },
+            { 0.26878, 0.54995, 0.99303 },
+            { 0.24946, 0.59943, 0.99835 },
+            { 0.22039, 0.64901, 0.98436 },
+            { 0.18625, 0.69775, 0.95498 },
+            { 0.15173, 0.74472, 0.91416 },
+            { 0.12151, 0.78896, 0.86581 },
+            { 0.10026, 0.82955, 0.81389 },
+            { 0.09267, 0.86554, 0.7623 },
+            { 0.10342, 0.896, 0.715 },
+            { 0.13526, 0.92197, 0.66556 },
+            { 0.18491, 0.94484, 0.60713 },
+            { 0.24797, 0.96423, 0.54303 },
+            { 0.32006, 0.97974, 0.47654 },
+            { 0.39678, 0.99098, 0.41098 },
+            { 0.47375, 0.99755, 0.34963 },
+            { 0.54658, 0.99907, 0.29581 },
+            { 0.61088, 0.99514, 0.2528 },
+            { 0.66428, 0.98524, 0.2237 },
+            { 0.71577, 0.96875, 0.20815 },
+            { 0.76608, 0.94627, 0.20311 },
+            { 0.8141, 0.91861, 0.20552 },
+            { 0.85868, 0.88655, 0.2123 },
+            { 0.8987, 0.85087, 0.22038 },
+            { 0.93301, 0.81236, 0.22667 },
+            { 0.96049, 0.77181, 0.22811 },
+            { 0.98, 0.73, 0.22161 },
+            { 0.99163, 0.68408, 0.20706 },
+            { 0.99654, 0.63193, 0.18738 },
+            { 0.99517, 0.57549, 0.16412 },
+            { 0.98799, 0.51667, 0.13883 },
+            { 0.97545, 0.4574, 0.11305 },
+            { 0.95801, 0.39958, 0.08831 },
+            { 0.93612, 0.34513, 0.06616 },
+            { 0.91024, 0.29599, 0.04814 },
+            { 0.88066, 0.25334, 0.03521 },
+            { 0.84662, 0.21407, 0.02487 },
+            { 0.80799, 0.17753, 0.0166 },
+            { 0.76476, 0.14374, 0.01041 },
+            { 0.71692, 0.11268, 0.00629 },
+            { 0.66449, 0.08436, 0.00424 },
+            { 0.60746, 0.05878, 0.00427 },
+            { 0.54583, 0.03593, 0.00638 },
+            { 0.4796, 0.01583, 0.01055 },
         };
     }
 }
