@@ -8,12 +8,14 @@ public static class BoundsExtensions
 
 	/// <summary>
 	/// Repairs an empty range: when both ends are equal, each is moved one epsilon outward
-	/// through IVal.Sanitize, so the range has a width. Null bounds, or bounds with a missing end,
-	/// are returned as they are.
+	/// through IVal.Sanitize, so the range has a width. Null bounds (Union of nothing) become the
+	/// range around default(TV); bounds with a missing end are returned as they are.
 	/// </summary>
 	public static Bounds<TV> Sanitize<TV>(this Bounds<TV> bounds) where TV : IVal<TV>
 	{
-		if (bounds == null || bounds.MinValue == null || bounds.MaxValue == null)
+		if (bounds == null)
+			bounds = new Bounds<TV>(default(TV), default(TV));
+		if (bounds.MinValue == null || bounds.MaxValue == null)
 			return bounds;
 		return new Bounds<TV>(
 			bounds.MinValue.Sanitize(upDown: false, other: bounds.MaxValue),

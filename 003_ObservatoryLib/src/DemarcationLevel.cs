@@ -1,4 +1,4 @@
 namespace ObservatoryLib
 {
-    public enum DemarcationLevel { Minor, Major, Basic }
+    public enum DemarcationLevel { Minor, Major }
 }

@@ -106,9 +106,9 @@ namespace ObservatoryLib
         /// <summary>Multiplies the standard stand off from the axis for positioning intervals-based labels.</summary>
         private static double IntervalStandOffFactor(DemarcationLevel lvl)
         {
-            // Major-level interval labels sit one standoff row farther out than basic ones. Any
+            // Major-level interval labels sit one standoff row farther out than minor ones. Any
             // other level throws.
-            if(lvl == DemarcationLevel.Basic)
+            if(lvl == DemarcationLevel.Minor)
             {
                 return 0;
             } else if (lvl == DemarcationLevel.Major)
