@@ -342,8 +342,8 @@ namespace ObservatoryLib
             {
                 if (_StandardLocs == null)
                     _StandardLocs = new StandardUniformLocations(
-                    conversionFactors: UniformLocations["cono"],
-                    conversionOffsets: UniformLocations["conf"],
+                    conversionFactors: UniformLocations["conf"],
+                    conversionOffsets: UniformLocations["cono"],
                     clickPick: UniformLocations["cp"],
                     tooLo: UniformLocations["toolo"],
                     tooHi: UniformLocations["toohi"],
@@ -389,8 +389,8 @@ namespace ObservatoryLib
             {
                 if (_StandardLocs == null)
                     _StandardLocs = new StandardUniformLocations(
-                        conversionFactors: UniformLocations["cono"],
-                        conversionOffsets: UniformLocations["conf"],
+                        conversionFactors: UniformLocations["conf"],
+                        conversionOffsets: UniformLocations["cono"],
                         clickPick: UniformLocations["cp"],
                         tooLo: null,
                         tooHi: null,
@@ -445,8 +445,8 @@ namespace ObservatoryLib
             {
                 if (_StandardLocs == null)
                     _StandardLocs = new StandardUniformLocations(
-                        conversionFactors: UniformLocations["cono"],
-                        conversionOffsets: UniformLocations["conf"],
+                        conversionFactors: UniformLocations["conf"],
+                        conversionOffsets: UniformLocations["cono"],
                         clickPick: UniformLocations["cp"],
                         tooLo: UniformLocations["toolo"],
                         tooHi: UniformLocations["toohi"],
