@@ -127,9 +127,10 @@ namespace ObservatoryLib {
                     }
                     var rect = rects.Rects[sync];
                     sync.View.Camera.ViewPortLeft = rect.Left;
-                    sync.View.Camera.ViewPortTop = rect.Top;
-                    // Full window height is passed so each camera can turn its top-left viewport
-                    // into GL bottom-up coordinates.
+                    // The layout rectangles are in window pixels, top down; the camera keeps the
+                    // viewport's offset from the bottom, as GL counts it, and the full window
+                    // height so it can turn that back into a top-down offset.
+                    sync.View.Camera.ViewPortTop = Control.ClientSize.Height - rect.Bottom;
                     sync.View.Camera.WindowHeight = Control.ClientSize.Height;
                     sync.Resize(new Size(rect.Width, rect.Height));
                 }
