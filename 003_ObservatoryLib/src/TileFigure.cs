@@ -78,9 +78,10 @@ namespace ObservatoryLib {
                 rects.Add(sync, PixelRectangle(GetFrameForTile(_Tiles[sync]), size));
                 order.Add(sync);
             }
-            // Added after the loop so the screen sync always covers the full size and is named as
-            // the screenshot target; it is not in the draw order list.
+            // Added after the loop so the screen sync always covers the full size, is drawn last
+            // over the tiles, and is named as the screenshot target.
             rects.Add(Screen.Sync, new Rectangle(new Point(0,0), size));
+            order.Add(Screen.Sync);
             return new Figure.SyncRectangles(rects, order.ToArray(),Screen.Sync);
         }
 
