@@ -66,6 +66,9 @@ namespace ObservatoryLib
                     _ScreenShotRequested = true;
                     _Callback = callback;
                 });
+                // A figure at rest draws no frames, so the two frames the request needs (one to
+                // arm it, one to capture) are asked for here and when it is armed.
+                _Renderer?.Control?.Invalidate();
                 _ScreenShotReset = new ResetWaiter();
                 // When not waiting, the waiter is set before Wait below, so this call returns at
                 // once.
@@ -131,6 +134,8 @@ namespace ObservatoryLib
                 }
                 while (_FrameComplete.Count > 0)
                     _FrameComplete.Dequeue()();
+                if (_ScreenShotRequested)
+                    _Renderer.Control?.Invalidate();
             }
         }
     }
