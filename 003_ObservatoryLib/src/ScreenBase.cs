@@ -368,15 +368,16 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// Fades this element as the mouse nears or leaves another element: the factor comes from
-        /// aliveFactor, or, when it is null, from the mouse's distance to the proxy's box. With both
-        /// null the fading stops and the element is shown fully.
+        /// Makes this element's fading follow another element: the factor comes from aliveFactor,
+        /// or, when it is null, is the proxy's own factor (so a proxy that does not fade keeps
+        /// this element fully shown). With both null the fading stops and the element is shown
+        /// fully.
         /// </summary>
         public void SetIsMouseAliveProxy(ScreenBase proxy, Func<MouseEventArgs, double> aliveFactor)
         {
             if (aliveFactor == null && proxy != null)
             {
-                aliveFactor = m => proxy.OnMouseAliveFunc(m, XYDistType.Both, DefaultFullyAliveDistance, DefaultDeadDistance);
+                aliveFactor = m => proxy._AliveFactor;
             }
             lock (_Baton)
             {
@@ -389,9 +390,6 @@ namespace ObservatoryLib
             }
             if (aliveFactor == null) SetAliveFactor(1);
         }
-
-        private const double DefaultFullyAliveDistance = 50;
-        private const double DefaultDeadDistance = 200;
 
         private void OnMouseMovedForAlive(MouseEventActivatedArgs m)
         {
