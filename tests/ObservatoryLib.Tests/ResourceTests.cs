@@ -22,7 +22,7 @@ namespace ObservatoryLib.Tests
         [Fact]
         public void EveryPrintableAsciiCharacterHasAnInkedCellInTheAtlas()
         {
-            Platform.Init();
+            TestPlatform.EnsureInit();
 
             var culture = Thread.CurrentThread.CurrentCulture;
             CharBitmapSource source;

@@ -11,6 +11,11 @@ namespace ObservatoryLib.Tests
     /// </summary>
     public class ScreenLayoutTests
     {
+        public ScreenLayoutTests()
+        {
+            TestPlatform.EnsureInit();
+        }
+
         static void Frame(ScreenOnlyViz viz) => viz.Sync.SynchronizeAndSerialize();
 
         static double Width(string text, double fontSize = 16) => ScreenString.MeasureString(text, fontSize);

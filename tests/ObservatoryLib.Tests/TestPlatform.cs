@@ -1,22 +1,44 @@
+using System.Threading;
+using Xunit;
+
+// The tests share one platform and one message loop, and windows must not be shown from two tests
+// at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// Initializes the desktop platform once per test process, for tests that build plots (a
-    /// plot's buffers load the glyph atlas through the platform's bitmap factory). The first
-    /// caller's thread becomes the message-loop thread; no test runs the loop.
+    /// Starts the desktop platform once per test process, the way a program's main thread does:
+    /// a thread of its own calls Platform.Init() and then runs the message loop, so figures shown
+    /// by the tests get their windows. Platform.Run() returns whenever the last window has closed,
+    /// and later tests may show more, so the thread keeps running it.
     /// </summary>
     public static class TestPlatform
     {
         private static readonly object _Baton = new object();
-        private static bool _Initialized;
+        private static Thread _Loop;
 
         public static void EnsureInit()
         {
             lock (_Baton)
             {
-                if (_Initialized) return;
-                ObservatoryLib.Platform.Init();
-                _Initialized = true;
+                if (_Loop != null) return;
+                var ready = new ManualResetEventSlim();
+                _Loop = new Thread(() =>
+                {
+                    ObservatoryLib.Platform.Init();
+                    ready.Set();
+                    while (true)
+                    {
+                        ObservatoryLib.Platform.Run();
+                        Thread.Sleep(20);
+                    }
+                });
+                _Loop.IsBackground = true;
+                _Loop.Name = "Test message loop";
+                _Loop.SetApartmentState(ApartmentState.STA);
+                _Loop.Start();
+                ready.Wait();
             }
         }
     }
