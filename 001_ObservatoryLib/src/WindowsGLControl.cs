@@ -87,11 +87,32 @@ namespace ObservatoryLib
         }
 
         /// <summary>
+        /// Created on the control's thread on first use; see Invalidate.
+        /// </summary>
+        private System.Windows.Forms.Timer _RepaintTimer;
+
+        /// <summary>
         /// Asks for a repaint; from another thread the request is queued on the control's thread.
+        /// The repaint is started by a timer tick, which comes only when no other message waits:
+        /// Mono serves a window that asks for its next frame while it paints ahead of every other
+        /// window, so a figure that animates would otherwise keep the others from ever painting.
         /// </summary>
         public void Invalidate()
         {
-            OnControlThread(() => _Control.Invalidate());
+            OnControlThread(() =>
+            {
+                if (_RepaintTimer == null)
+                {
+                    _RepaintTimer = new System.Windows.Forms.Timer { Interval = 1 };
+                    _RepaintTimer.Tick += (s, e) =>
+                    {
+                        _RepaintTimer.Stop();
+                        if (!_Control.IsDisposed)
+                            _Control.Invalidate();
+                    };
+                }
+                _RepaintTimer.Start();
+            });
         }
 
         /// <summary>
