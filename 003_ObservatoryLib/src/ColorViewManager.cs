@@ -67,12 +67,9 @@ namespace ObservatoryLib
         {
             lock (_SyncBaton)
             {
-                if (_MapOutOfSync)
-                {
-                    renderer.BufferColorMap(Map, new Interval(_Converter.MinB, _Converter.MaxB));
-                }
-
-                renderer.BufferColorMap(null, new Interval(_Converter.MinB, _Converter.MaxB));
+                // A window's plots share one renderer and so one colour-map texture, so each plot
+                // buffers its own map before it draws.
+                renderer.BufferColorMap(Map, new Interval(_Converter.MinB, _Converter.MaxB));
 
                 // Cleared only after buffering, under the same lock, so a map change during render
                 // cannot be lost.
