@@ -433,8 +433,9 @@ public abstract class Viz: IDisplayable
       
       if(placement == null)
       {
-        // With no placement, the visualizer is placed at fractional position (1, 0).
-        this.Stage.PlaceChildFractional(iv, new Vector2d(1, 0));
+        // With no placement, the visualizer's upper right corner is placed at fractional position
+        // (1, 0), the upper right of the window.
+        this.Stage.PlaceChildFractional(iv, new Vector2d(1, 0), null, AlignmentType.High, AlignmentType.Low);
       }
       else
       {
