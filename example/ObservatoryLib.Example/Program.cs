@@ -92,7 +92,8 @@ namespace ObservatoryLib.Example
                 Directory.CreateDirectory("out");
                 p.SaveScreenShot("out/plot2d.png");
                 tile.SaveScreenShot("out/tiles.png");
-                p.Camera.Zoom(2);
+                // Zoom scales the visible range, so 0.5 shows half of it, magnified twice.
+                p.Camera.Zoom(0.5);
                 p.SaveScreenShot("out/plot2d_zoom.png");
                 for (int i = 0; i < 5; i++)
                     con.AddLine($"line {i}: {DateTime.Now:T}");
