@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ObservatoryLib;
+using ObservatoryLib.Drawing;
 using Xunit;
 
 namespace ObservatoryLib.Tests
@@ -55,5 +56,23 @@ namespace ObservatoryLib.Tests
             Assert.Equal(8, BinSpec.DefaultNumberOfBins(50));
             Assert.Equal(100, BinSpec.DefaultNumberOfBins(1000000));
         }
-    }
+    
+        [Fact]
+        public void StatsBoxFiguresComeFromTheValuesInsideTheFilter()
+        {
+            var values = new double[] { 1, 2, 3, 4, 10 };
+
+            var all = HistogramStats.FromValues(Colors.Blue, values);
+            var filtered = HistogramStats.FromValues(Colors.Blue, values, 2, 4);
+            var none = HistogramStats.FromValues(Colors.Blue, values, 20, 30);
+
+            Assert.Equal(new double[] { 5, 4, 3, 1, 10 }, new[] { all.Count, all.Mean, all.Med, all.Min, all.Max });
+            Assert.Equal(Math.Sqrt(12.5), all.Std, 10);
+            Assert.Equal(9, all.Range);
+            // The filter keeps its lower bound and drops its upper one.
+            Assert.Equal(new double[] { 2, 2.5, 2.5, 2, 3 }, new[] { filtered.Count, filtered.Mean, filtered.Med, filtered.Min, filtered.Max });
+            Assert.Equal(0, none.Count);
+            Assert.True(double.IsNaN(none.Mean));
+        }
+}
 }
