@@ -10,7 +10,7 @@ namespace Observatory.Setup
 {
     /// <summary>
     /// Sends events one at a time on the thread pool. Items that arrive while a send is in flight
-    /// wait in _ToSave.
+    /// wait in _ToSave. Each goes to _Url, or to the address under DiagnosticsUrl in ObsConfig.txt.
     /// </summary>
     public class WebDiagnosticCache : IDiagnosticCache 
     {
@@ -74,7 +74,7 @@ namespace Observatory.Setup
                      // value.
                      slug = slug.Replace("-", "");
 
-                     var url = _Url + "?msg=" + slug;
+                     var url = Config.Get().ValueOf("DiagnosticsUrl", _Url) + "?msg=" + slug;
                      var request = (HttpWebRequest)WebRequest.Create(url);
 
                      _Logger.Debug("request is " + data.Length + " bytes.");
