@@ -80,7 +80,9 @@ namespace Observatory.Setup
                      _Logger.Debug("request is " + data.Length + " bytes.");
                      _Logger.Debug("url is: " + url.Length + " chars...");
 
-                     string result = new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd();
+                     string result;
+                     using (var response = request.GetResponse())
+                         result = new StreamReader(response.GetResponseStream()).ReadToEnd();
 
                      HandleResponse(item, result);
 
