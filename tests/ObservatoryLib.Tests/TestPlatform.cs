@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using Xunit;
 
@@ -18,11 +19,20 @@ namespace ObservatoryLib.Tests
         private static readonly object _Baton = new object();
         private static Thread _Loop;
 
+        /// <summary>
+        /// The stand-in diagnostics server at the loopback address that the tests' ObsConfig.txt
+        /// gives as DiagnosticsUrl. It starts before the platform, so it is up before any plot or
+        /// window exists, whichever test comes first, and it asks each sender for its version
+        /// report ("OK|6").
+        /// </summary>
+        public static DiagnosticsServer Diagnostics { get; private set; }
+
         public static void EnsureInit()
         {
             lock (_Baton)
             {
                 if (_Loop != null) return;
+                Diagnostics = new DiagnosticsServer(new Uri(Config.Get().ValueOf("DiagnosticsUrl")).Port, "OK|6");
                 var ready = new ManualResetEventSlim();
                 _Loop = new Thread(() =>
                 {
