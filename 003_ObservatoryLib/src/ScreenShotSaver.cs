@@ -123,14 +123,22 @@ namespace ObservatoryLib
                     // The capture runs under _Baton, so callbacks must not call back into this
                     // saver or they will deadlock.
                     var bmp = _Renderer.ReadPixels();
-                    if (_Callback != null)
+                    try
                     {
-                        _Callback(bmp);
-                        _Callback = null;
+                        if (_Callback != null)
+                        {
+                            _Callback(bmp);
+                            _Callback = null;
+                        }
                     }
-                    if (_ScreenShotReset != null)
-                        _ScreenShotReset.Set();
-                    _ScreenShotReset = null;
+                    finally
+                    {
+                        // Released also when the callback throws (saving into a directory that
+                        // does not exist), so the caller waiting for the shot goes on.
+                        if (_ScreenShotReset != null)
+                            _ScreenShotReset.Set();
+                        _ScreenShotReset = null;
+                    }
                 }
                 while (_FrameComplete.Count > 0)
                     _FrameComplete.Dequeue()();
