@@ -569,8 +569,10 @@ namespace ObservatoryLib {
                 _MultiSamplers.Add(name, new MultiSampler(_GL));
             }
             _ActiveMulti = _MultiSamplers[name];
+            // Set also for a subplot that does not clear (a figure's full-window layer), which
+            // would otherwise be clipped to the area of the subplot drawn before it.
+            _GL.Scissor(_ActiveMulti.ViewX, _ActiveMulti.ViewY, _ActiveMulti.ViewW, _ActiveMulti.ViewH);
             if (clear != null) {
-                _GL.Scissor(_ActiveMulti.ViewX, _ActiveMulti.ViewY, _ActiveMulti.ViewW, _ActiveMulti.ViewH);
                 // The clear uses zero alpha, limited to the subplot area by the scissor.
                 _GL.ClearColor(clear.Value.WithAlpha(0));
                 _GL.Clear(ClearBufferEnum.Color, ClearBufferEnum.Depth );                
