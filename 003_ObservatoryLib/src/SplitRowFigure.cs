@@ -22,18 +22,21 @@ namespace ObservatoryLib
             Screen.Stage.PlaceChildFractional(b, new Vector2d(0.5, 0.5), null, AlignmentType.Center, AlignmentType.Low, 10);
             b.Click += _ => OConsole.WriteLine("BUTTON CLICKED!");
             b.Actions.Drag += DraggingButton;
+            // The layer is drawn over the plots, so it must not clear them.
+            Screen.SetClearColor(null);
             _Syncs.Add(Screen.Sync);
         }
 
         /// <summary>
-        /// The plots start side by side in equal widths; after a resize each keeps its share of the
-        /// width. The screen layer with the edge button covers the whole figure and is the
-        /// screenshot source.
+        /// The plots start side by side in equal widths, laid out anew while the last size could not
+        /// give each a pixel (a control starts at 1 x 1); after a resize each keeps its share of
+        /// the width. The screen layer with the edge button covers the whole figure, is drawn last
+        /// and is the screenshot source.
         /// </summary>
         protected override SyncRectangles GetSyncRectangles(Size size)
         {
             var plots = _Syncs.Where(i => i != Screen.Sync).ToArray();
-            if (_Rectangles == null || _Rectangles.Count != plots.Length)
+            if (_Rectangles == null || _Rectangles.Count != plots.Length || _LastSize.Width < plots.Length)
             {
                 _Rectangles = new OrderedDictionary<IPlotSyncBase, Rectangle>();
                 for (int i = 0; i < plots.Length; i++)
@@ -52,7 +55,7 @@ namespace ObservatoryLib
 
             var rects = _Rectangles.AnyOrder();
             rects[Screen.Sync] = new Rectangle(new Point(0, 0), size);
-            return new SyncRectangles(rects, plots, Screen.Sync);
+            return new SyncRectangles(rects, plots.Concat(new[] { Screen.Sync }).ToArray(), Screen.Sync);
         }
 
         void DraggingButton(MouseDragEventArgs m)
