@@ -23,7 +23,8 @@ namespace ObservatoryLib.Tests
         /// The stand-in diagnostics server at the loopback address that the tests' ObsConfig.txt
         /// gives as DiagnosticsUrl. It starts before the platform, so it is up before any plot or
         /// window exists, whichever test comes first, and it asks each sender for its version
-        /// report ("OK|6").
+        /// report ("OK|6"). Tests that run in a fresh AppDomain with an ObsConfig.txt of their own
+        /// have no DiagnosticsUrl and no stand-in.
         /// </summary>
         public static DiagnosticsServer Diagnostics { get; private set; }
 
@@ -32,7 +33,9 @@ namespace ObservatoryLib.Tests
             lock (_Baton)
             {
                 if (_Loop != null) return;
-                Diagnostics = new DiagnosticsServer(new Uri(Config.Get().ValueOf("DiagnosticsUrl")).Port, "OK|6");
+                var url = Config.Get().ValueOf("DiagnosticsUrl");
+                if (url != null)
+                    Diagnostics = new DiagnosticsServer(new Uri(url).Port, "OK|6");
                 var ready = new ManualResetEventSlim();
                 _Loop = new Thread(() =>
                 {
