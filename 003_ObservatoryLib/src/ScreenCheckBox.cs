@@ -18,7 +18,7 @@ namespace ObservatoryLib
             : this(new ScreenLabel(text, fontSize: 16), isChecked, box) { }
 
         public double Size = 16;
-        public ScreenCheckBox(ScreenCanvas content, bool isChecked = false, ScreenBase box=null)
+        public ScreenCheckBox(ScreenCanvas content, bool isChecked = true, ScreenBase box=null)
             : base(null, null, "check box: " + content.SyncableName)
         {
             _IsChecked = isChecked;
