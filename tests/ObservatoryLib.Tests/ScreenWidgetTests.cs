@@ -1,0 +1,95 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using ObservatoryLib;
+using ObservatoryLib.Drawing;
+using Xunit;
+using static ObservatoryLib.Tests.PlotKindTests;
+
+namespace ObservatoryLib.Tests
+{
+    /// <summary>
+    /// B13, B18, B19, B20: a screen-only window with a text console, the input visualiser, a
+    /// button, a slider and a text box, driven through its control and read back from frames.
+    /// </summary>
+    public class ScreenWidgetTests
+    {
+        public ScreenWidgetTests()
+        {
+            TestPlatform.EnsureInit();
+        }
+
+        [Fact]
+        public void ScreenOnlyWindowRunsConsoleVisualiserAndWidgets()
+        {
+            var console = new ScreenTextConsole(16, 300, 100);
+            var viz = new ScreenOnlyViz(console);
+            viz.AddInputVisualizer();
+            var button = new ScreenButton("Go");
+            viz.Screen.PlaceLiteral(button, new Vector2d(20, 150));
+            var slider = new ScreenSlider(0, 10, 5, 10, 100);
+            // Not draggable itself, so a drag of the knob leaves the slider in place.
+            viz.Screen.PlaceLiteral(slider, new Vector2d(20, 220), enableDragging: false);
+            var box = new ScreenTextBox("", 16);
+            viz.Screen.PlaceLiteral(box, new Vector2d(200, 150));
+            int clicks = 0;
+            button.Click += _ => clicks++;
+            double? slid = null;
+            slider.ValueUpdated += e => { if (!e.IsStillDragging) slid = e.Value; };
+            string committed = null;
+            box.TextCommitted += t => committed = t;
+            var w = Show(viz, 500, 300);
+
+            // B13: the screen-only view's item at the origin, a widget at its literal place.
+            Assert.Equal(Vector2d.Zero, console.Location);
+            Assert.Equal(new Vector2d(20, 150), button.Location);
+
+            // B18: lines stack upward from the bottom of the console.
+            console.AddLine("first line");
+            console.AddLine("second line");
+            Thread.Sleep(500);
+            var f = new Frame(viz);
+            var lines = Descendants(console).OfType<MultilineScreenString>().ToList();
+            var first = lines.Single(l => l.Text == "first line");
+            var second = lines.Single(l => l.Text == "second line");
+            Assert.True(second.Location.Y > first.Location.Y, "B18 newest at the bottom");
+            Assert.Equal(console.Location.Y + console.DisplayHeight, second.Location.Y + second.TotalHeight, 1);
+            Assert.True(f.Ink(first.Location, new Vector2d(60, 16)) > 20 && f.Ink(second.Location, new Vector2d(60, 16)) > 20, "B18 text");
+            Assert.True(f.Ink(button.Location, button.ContentSize()) > 20, "B13 button");
+
+            // B20 and B19: a click on the button and a wheel step, shown by the visualiser.
+            Click(w, button.Location + button.ContentSize() / 2);
+            Raise(w, "MouseWheel", new MouseEventArgs(MouseButtons.None, 0, 100, 100, 120));
+            f = new Frame(viz);
+            var visualiser = Descendants(viz.Stage).OfType<InputVisualizer>().Single();
+            var leftClick = Descendants(visualiser).OfType<ScreenFadingLabel>().Single(l => l.Text == "Left-click");
+            Assert.Equal(1, clicks);
+            Assert.True(f.Ink(leftClick.Location, leftClick.ContentSize()) > 20, "B19 left-click label");
+            Assert.True(f.Shows(visualiser.Location + new Vector2d(35, 47), Colors.Green), "B19 wheel " + f.At(visualiser.Location + new Vector2d(35, 47)));
+
+            // B20: the knob dragged by 30 of its 100 pixels, then "hi" and Enter typed into the
+            // text box. The knob is grabbed above the track: where they overlap, the track, drawn
+            // first, is what the pick pass finds.
+            var knob = slider.Location + new Vector2d(60, 4);
+            Raise(w, "MouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)knob.X, (int)knob.Y, 0));
+            Raise(w, "MouseDown", new MouseEventArgs(MouseButtons.Left, 1, (int)knob.X, (int)knob.Y, 0));
+            Raise(w, "MouseMove", new MouseEventArgs(MouseButtons.Left, 0, (int)knob.X + 30, (int)knob.Y, 0));
+            Raise(w, "MouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)knob.X + 30, (int)knob.Y, 0));
+            Click(w, box.Location + box.ContentSize() / 2);
+            foreach (var c in "hi")
+                Raise(w, "KeyPress", new KeyPressEventArgs(c));
+            Raise(w, "KeyDown", new KeyEventArgs(ObservatoryLib.Forms.Keys.Enter));
+            Raise(w, "KeyUp", new KeyEventArgs(ObservatoryLib.Forms.Keys.Enter));
+            f = new Frame(viz);
+            var clock = Stopwatch.StartNew();
+            while (slid == null && clock.ElapsedMilliseconds < 2000) Thread.Sleep(20);
+            Assert.Equal(8, slid.Value, 6);
+            // The knob's dark disc shows where it now is, not where it was.
+            Assert.True(f.Shows(knob + new Vector2d(30, 0), Colors.Black, 1, 40) && !f.Shows(knob, Colors.Black, 1, 40), "B20 knob");
+            Assert.Equal("hi", committed);
+            Assert.True(f.Ink(box.Location, box.ContentSize()) > 20, "B20 typed text");
+            w.CloseWindow();
+        }
+    }
+}
