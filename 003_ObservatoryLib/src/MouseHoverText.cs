@@ -17,6 +17,8 @@ namespace ObservatoryLib
 		{
 			_Mouse = mouse;
 			Actions.MouseDownOccurred += (_) => HideMouseInfo();
+			Actions.MouseMoveOccurred += Actions_MouseMoveAnywhere;
+			Actions.MouseMoveReceived += Actions_MouseMoveAnywhere;
 			// Alt alone, or any key pressed while Alt is held, keeps the readout visible; every
 			// other key hides it.
 			Actions.KeyDownOccurred += (key) =>
