@@ -5,7 +5,7 @@ namespace ObservatoryLib
 	/// <summary>
 	/// A screenstage that shows mouse information
 	/// </summary>
-	public class MouseHoverText : ScreenStage, IBackgroundInputRecipient
+	public class MouseHoverText : ScreenPlatform, IBackgroundInputRecipient
 	{
 		private IMouseInfoProvider _Mouse;
 
