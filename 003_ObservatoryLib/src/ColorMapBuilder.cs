@@ -54,9 +54,8 @@ namespace ObservatoryLib
             if (_Anchors.Count < 2)
                 throw new Exception("Cannot create color map with fewer than 2 anchor points.");
 
-            // Dictionary order is not guaranteed sorted, while ColorMap interpolation needs
-            // ascending keys; anchors added out of order may give wrong colors.
-            var list = _Anchors.Select(i => new KeyValuePair<double, Vector3d>(i.Key, i.Value.ToVector3d())).ToList();
+            // ColorMap interpolation needs ascending keys, so the anchors are sorted.
+            var list = _Anchors.OrderBy(i => i.Key).Select(i => new KeyValuePair<double, Vector3d>(i.Key, i.Value.ToVector3d())).ToList();
             return new ColorMap(ColorMapType.Custom, list, TooLowColor, TooHighColor, NegInfColor, PosInfColor, NaNColor);
         }
     }
