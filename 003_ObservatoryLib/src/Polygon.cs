@@ -242,7 +242,7 @@ namespace ObservatoryLib
         //https://en.wikipedia.org/wiki/Convex_polygon
         public bool IsConvex()
         {
-            // Every edge is tested against the normal of the first edge only.
+            // Every edge is tested against the normal of the edge before it.
             var v = vertices[1] - vertices[0];
             for (int i = 1; i < vertices.Count; i++)
             {
@@ -251,6 +251,7 @@ namespace ObservatoryLib
                 // Collinear edges give a dot product of 0 and are still accepted as convex.
                 if (u.Dot(norm) < 0)
                     return false;
+                v = u;
             }
             return true;
         }
