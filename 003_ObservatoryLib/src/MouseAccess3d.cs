@@ -62,7 +62,7 @@ namespace ObservatoryLib
         {
             lock (_Baton)
             {
-                var screenCoords = new Vector2d(obj.X, obj.Y);
+                var screenCoords = _Sync.View.Camera.WindowPixelToScreenPixel(new Vector2d(obj.X, obj.Y));
                 var screen = _Sync.View.Camera.UnprojectRay(screenCoords);
                 var w1 = screen.Origin;
                 // A second point one direction-length along the ray, so the direction can be

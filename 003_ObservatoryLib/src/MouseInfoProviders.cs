@@ -66,7 +66,7 @@ namespace ObservatoryLib
 			if (depth == 1f)
 			{ return new Vector3d(double.NaN, double.NaN, double.NaN); }
 
-			Ray3 ray = _View.Camera.UnprojectRay(new Vector2d(x, y));
+			Ray3 ray = _View.Camera.UnprojectRay(_View.Camera.WindowPixelToScreenPixel(new Vector2d(x, y)));
 			
 			double nPlane = CameraState.NearClipPlaneFraction * _View.Camera.SubjectDistance;
 			double fPlane = CameraState.FarClipPlane;
@@ -114,7 +114,7 @@ namespace ObservatoryLib
 
 		public Vector2d GetMousePos(int x, int y)
 		{
-			return _View2d.PixelToDataCoords(new Vector2d(x, y));
+			return _View2d.PixelToDataCoords(_View2d.Camera.WindowPixelToScreenPixel(new Vector2d(x, y)));
 		}
 	}
 }

@@ -67,7 +67,7 @@ namespace ObservatoryLib
         /// </summary>
         private void Actions_Click(MouseEventIdArgs obj)
         {
-            var ray = _Sync.View.Camera.UnprojectRay(new Vector2d(obj.X, obj.Y));
+            var ray = _Sync.View.Camera.UnprojectRay(_Sync.View.Camera.WindowPixelToScreenPixel(new Vector2d(obj.X, obj.Y)));
             var lowerLeft = ToGlCoords(_Frame.lowerLeft);
             var upperLeft = ToGlCoords(_Frame.upperLeft);
             var lowerRight = ToGlCoords(_Frame.lowerRight);
