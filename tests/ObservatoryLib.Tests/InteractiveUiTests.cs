@@ -442,17 +442,21 @@ namespace ObservatoryLib.Tests
             }
 
             var values = Enumerable.Range(0, 64 * 64).Select(i => (double)(i % 64 + 100 * (i / 64))).ToArray();
+            // The viewer is the right pane of a split figure, so a click's window pixel has to be
+            // taken into the pane's own viewport.
             var viewer = new ImageViewer(new RealImage(values, 64, 64), ColorMapType.Magma);
-            using (var user = new User(viewer, new Size(700, 600), "image viewer"))
+            using (var user = new User(new SplitFigure(true, new Plot2d(), viewer), viewer, new Size(900, 600), "image viewer"))
             {
-                var pixel = viewer.Camera.GetPixel(new Vector2d(10.5, 20.5));
+                var camera = viewer.Sync.View.Camera;
+                var pixel = viewer.Camera.GetPixel(new Vector2d(10.5, 20.5)) + new Vector2d(camera.ViewPortLeft, camera.ViewportTopFlipped);
+                Assert.True(camera.ViewPortLeft > 0);
                 user.Click((int)pixel.X, (int)pixel.Y);
                 Assert.StartsWith("Pixel: 10.", viewer.CoordLabel.Text);
                 Assert.EndsWith(" | Value: 2010", viewer.CoordLabel.Text);
 
-                user.Click((int)viewer.EnableCheck.Location.X + 8, (int)viewer.EnableCheck.Location.Y + 8);
+                user.Click((int)(viewer.EnableCheck.Location.X + camera.ViewPortLeft) + 40, (int)(viewer.EnableCheck.Location.Y + camera.ViewportTopFlipped) + 8);
                 Assert.False(viewer.EnableCheck.IsChecked);
-                var other = viewer.Camera.GetPixel(new Vector2d(40.5, 30.5));
+                var other = viewer.Camera.GetPixel(new Vector2d(40.5, 30.5)) + new Vector2d(camera.ViewPortLeft, camera.ViewportTopFlipped);
                 user.Click((int)other.X, (int)other.Y);
                 Assert.EndsWith(" | Value: 2010", viewer.CoordLabel.Text);
             }
