@@ -41,7 +41,8 @@ namespace ObservatoryLib.Example
                 Tuple.Create("sin", (IColor)new RealColor(Colors.Blue)),
                 Tuple.Create("cos", (IColor)new RealColor(Colors.Red)) });
             p.Mouse.Clicked += e => Console.WriteLine(e);
-            var w1 = p.Display(new Size(900, 700), "Plot2d demo");
+            // The windows are laid out side by side on a 1920 x 1080 screen.
+            var w1 = p.Display(new Rectangle(0, 0, 900, 560), "Plot2d demo");
 
             // Histograms, a heat map, a trend and a time plot, tiled in one window.
             var h = new Hist();
@@ -62,7 +63,7 @@ namespace ObservatoryLib.Example
             tile.Add(hm, 1, 1);
             tile.Add(tr, 0, 0);
             tile.Add(tp, 1, 0);
-            var w2 = tile.Display(FigureResolution.Res_16to9_720p, title: "Tiles");
+            var w2 = tile.Display(new Rectangle(910, 0, 1000, 560), "Tiles");
 
             // A 3-D surface with points, a pie chart and an image, side by side.
             var p3 = Plot3d.PhysicalPlot(2);
@@ -76,13 +77,13 @@ namespace ObservatoryLib.Example
             var gauss = from j in Enumerable.Range(0, 128) from i in Enumerable.Range(0, 128)
                         select Math.Exp(-((i - 64) * (i - 64) + (j - 64) * (j - 64)) / 800.0);
             var iv = new ImageViewer(new RealImage(gauss.ToArray(), 128, 128), ColorMapType.Magma);
-            new SplitFigure(true, p3, pie, iv).Display(new Size(1500, 600), "Split");
+            new SplitFigure(true, p3, pie, iv).Display(new Rectangle(0, 570, 1400, 500), "Split");
 
             // A scrolling console with the input visualiser.
-            var con = new ScreenTextConsole(16, 500, 200);
+            var con = new ScreenTextConsole(16, 480, 200);
             var sv = new ScreenOnlyViz(con);
             sv.AddInputVisualizer();
-            sv.Display(new Size(700, 400), "Console");
+            sv.Display(new Rectangle(1410, 570, 500, 500), "Console");
 
             // Screenshots and camera calls block until a frame is drawn, so they run on a worker.
             Task.Run(async () =>
