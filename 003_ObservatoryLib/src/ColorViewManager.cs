@@ -30,7 +30,6 @@ namespace ObservatoryLib
         /// visible.
         /// </summary>
         private List<IResetWaiter> _Waiters = new List<IResetWaiter>();
-        private bool _MapOutOfSync = true;
 
         public ColorViewManager(object syncBaton, Bounds<IColor> bounds, ColorMap map, IObsLogger logger = null)
             :base("colorviewmanager")
@@ -70,10 +69,6 @@ namespace ObservatoryLib
                 // A window's plots share one renderer and so one colour-map texture, so each plot
                 // buffers its own map before it draws.
                 renderer.BufferColorMap(Map, new Interval(_Converter.MinB, _Converter.MaxB));
-
-                // Cleared only after buffering, under the same lock, so a map change during render
-                // cannot be lost.
-                _MapOutOfSync = false;
 
                 // Every waiter is released by the first render after it was registered, then the
                 // list is emptied.
@@ -317,8 +312,6 @@ namespace ObservatoryLib
         }
         private void OnColorMapUpdated()
         {
-            _MapOutOfSync = true;
-
             if (ColorMapUpdated != null)
             {
                 ColorMapUpdated();
