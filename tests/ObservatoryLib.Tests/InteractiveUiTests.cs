@@ -239,7 +239,15 @@ namespace ObservatoryLib.Tests
                 var bars = hist.Sync.ContentOfType<HistogramSyncable<Real>>().Single();
                 HistogramSyncable<Real>.BinInfo bin = default;
                 bars.BinSelected += b => bin = b;
-                user.Click(400, 400);
+                // The selection comes at a later sync; under load that can be after two frames.
+                void ClickBar()
+                {
+                    bin = default;
+                    user.Click(400, 400);
+                    for (var clock = Stopwatch.StartNew(); bin.CountsByHist == null && clock.ElapsedMilliseconds < 5000;)
+                        Thread.Sleep(10);
+                }
+                ClickBar();
                 double width = bin.Max.Value - bin.Min.Value;
                 int count = values.Count(v => v >= bin.Min.Value && v < bin.Max.Value);
                 Assert.Equal(count, bin.CountsByHist[0]);
@@ -251,7 +259,7 @@ namespace ObservatoryLib.Tests
 
                 // Above the bars, where the pointer is over the plot's background.
                 user.Hold(WF.Keys.ShiftKey, () => user.Wheel(400, 120, 1));
-                user.Click(400, 400);
+                ClickBar();
                 Assert.Equal(width / 1.1, bin.Max.Value - bin.Min.Value, 6);
 
                 var view = (IViewer2d)hist.Sync.View;
