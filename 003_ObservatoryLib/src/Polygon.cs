@@ -242,11 +242,12 @@ namespace ObservatoryLib
         //https://en.wikipedia.org/wiki/Convex_polygon
         public bool IsConvex()
         {
-            // Every edge is tested against the normal of the edge before it.
+            // Every edge is tested against the normal of the edge before it, the first edge
+            // (at i == Count) against the last.
             var v = vertices[1] - vertices[0];
-            for (int i = 1; i < vertices.Count; i++)
+            for (int i = 1; i <= vertices.Count; i++)
             {
-                var u = vertices[(i + 1) % vertices.Count] - vertices[i];
+                var u = vertices[(i + 1) % vertices.Count] - vertices[i % vertices.Count];
                 var norm = new Vector2d(-v.Y, v.X);
                 // Collinear edges give a dot product of 0 and are still accepted as convex.
                 if (u.Dot(norm) < 0)
