@@ -323,18 +323,17 @@ namespace ObservatoryLib {
 		}
 
 		/// <summary>
-		/// Shifts by (x, y) with wraparound, and x and y must not be negative because negative
-		/// indices clamp to 0 instead of wrapping.
+		/// Shifts by (x, y) with wraparound.
 		/// </summary>
 		public static double[] CircularRotate(double[] im, int width, int height, int x, int y) {
 			var newim = new double[width * height];
 
 			Func<int, int, int> getInd = (ti, tj) => {
 				if (ti < 0) {
-					ti = 0;
+					ti = ti % width + width;
 				}
 				if (tj < 0){
-					tj = 0;
+					tj = tj % height + height;
 				}
 				if (ti >= width){
 					ti %= width;

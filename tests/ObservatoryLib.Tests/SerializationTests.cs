@@ -6,7 +6,8 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// D7's .obsim image files and the polygon format, both written through BytePack.
+    /// D7's .obsim image files and phase correlation, and the polygon format written through
+    /// BytePack.
     /// </summary>
     public class SerializationTests
     {
@@ -32,6 +33,23 @@ namespace ObservatoryLib.Tests
 
             Assert.Throws<ArgumentException>(() => DataImage.LoadFromObsImFile(bytes.Take(bytes.Length - 5).ToArray()));
             Assert.Throws<ArgumentException>(() => DataImage.LoadFromObsImFile(new byte[] { 1, 2 }));
+        }
+
+        /// <summary>
+        /// A shift to the left wraps round like the same shift given as a right one, and phase
+        /// correlation finds it exactly.
+        /// </summary>
+        [Fact]
+        public void PhaseCorrelationFindsACircularShift()
+        {
+            var values = Enumerable.Range(0, 32 * 32).Select(i => Math.Exp(-(Math.Pow(i % 32 - 10, 2) + Math.Pow(i / 32 - 12, 2) / 4) / 8)).ToArray();
+            var image = ComplexImage.FromReals(new DataImage(values, 32, 32));
+
+            var left = ComplexImage.CircularRotate(image, -5, 1);
+            Assert.Equal(ComplexImage.CircularRotate(image, 27, 1).Real.Values, left.Real.Values);
+            var offset = ComplexImage.FindOffset(image, left);
+            Assert.Equal(-5, offset.X, 6);
+            Assert.Equal(1, offset.Y, 6);
         }
 
         [Fact]
