@@ -73,8 +73,8 @@ public static class LoggerExtensions
     logger.Notify += (l, t, m)=>
     {
       // Output goes through OConsole, so it stays silent until ActionWriteLine is set. The level
-      // is padded to 8 characters; leve is not applied as a filter.
-      OConsole.WriteLine(l.ToString().PadLeft(8)+"|"+t+"|"+m);
+      // is padded to 8 characters.
+      if(l >= leve) { OConsole.WriteLine(l.ToString().PadLeft(8)+"|"+t+"|"+m); }
     };
   }
   

@@ -74,6 +74,12 @@ namespace ObservatoryLib.Tests
                 own.SubscribeConsole();
                 own.Warn("hello", "here");
                 Assert.Contains("    Warn|here|hello", console);
+                var errorsOnly = new ObsLogger();
+                errorsOnly.SubscribeConsole(LogLevel.Error);
+                errorsOnly.Info("hush", "there");
+                errorsOnly.Error("bang", "there");
+                Assert.DoesNotContain("    Info|there|hush", console);
+                Assert.Contains("   Error|there|bang", console);
 
                 var dumps = Directory.GetFiles(".", "ObsExceptions*.txt");
                 plot.Logger.Fatal("crashed", true);
