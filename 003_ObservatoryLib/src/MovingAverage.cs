@@ -74,18 +74,20 @@ namespace ObservatoryLib
 			var valuesInBins = Enumerable.Range(0, leftOfBins.Count)
 				.Select(i => new KeyValuePair<int, List<double>>(i, new List<double>()))
 				.ToDictionary();
+			var weightsInBins = valuesInBins.Keys.ToDictionary(i => i, i => new List<double>());
 
 			foreach (var pt in raw)
 			{
 				// Only raw points inside [minValue, maxValue] are counted.
 				if (pt.X < minValue || pt.X > maxValue) { continue; }
 				int iLow = int.MinValue;
-				// iLow is the last bin whose left edge is strictly below x, and iHigh is the first
-				// bin whose right edge is at or above x. The point goes into every bin from iHigh
-				// to iLow, which is more than one bin when bins overlap.
+				// iLow is the last bin whose left edge is strictly below x (or the first bin, for x on
+				// its left edge), and iHigh is the first bin whose right edge is at or above x. The
+				// point goes into every bin from iHigh to iLow, which is more than one bin when bins
+				// overlap.
 				for (int i = leftOfBins.Count - 1; i >= 0; i--)
 				{
-					if (leftOfBins[i] < pt.X)
+					if (leftOfBins[i] < pt.X || i == 0 && leftOfBins[i] == pt.X)
 					{
 						iLow = i;
 						break;
@@ -104,11 +106,12 @@ namespace ObservatoryLib
 				for (int i = iHigh; i <= iLow; i++)
 				{
 					valuesInBins[i].Add(pt.Y);
+					// Weighted by the window, from the distance to the bin's centre over half its width.
+					weightsInBins[i].Add(WindowWeighting(Math.Abs(pt.X - leftOfBins[i] - binWidth / 2.0) / (binWidth / 2.0), window));
 				}
 			}
 
-			// Every sample gets weight 1, so the stored window type is not applied here.
-			return valuesInBins.Select(i => new KeyValuePair<double, Measurement>(SampleAt[i.Key], Measurement.FromSamples(i.Value, ObsMath.Ones(i.Value.Count).ToList())))
+			return valuesInBins.Select(i => new KeyValuePair<double, Measurement>(SampleAt[i.Key], Measurement.FromSamples(i.Value, weightsInBins[i.Key])))
 				.ToDictionary();
 		}
 

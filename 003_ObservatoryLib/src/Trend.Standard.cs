@@ -629,13 +629,12 @@ namespace ObservatoryLib
                 // edge bin.
                 if (pt.X < min || pt.X > max)
                     continue;
-                // Finds the last bin whose Min is strictly below x. A point exactly on the lowest
-                // Min never satisfies this, so start stays int.MinValue and the point joins no
-                // bin.
+                // Finds the last bin whose Min is strictly below x; a point exactly on the lowest
+                // Min joins the first bin.
                 var start = int.MinValue;
                 for (var i = endPoints.Length - 1; i >= 0; i--)
                 {
-                    if (endPoints[i].Min < pt.X)
+                    if (endPoints[i].Min < pt.X || i == 0 && endPoints[i].Min == pt.X)
                     {
                         start = i;
                         break;

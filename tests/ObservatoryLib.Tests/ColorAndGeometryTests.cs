@@ -102,8 +102,13 @@ namespace ObservatoryLib.Tests
 
             var touching = new MovingAverage(TrendType.AverageWithStdDev, WindowType.BoxCar, raw, 2, 2, 0, 10).Calculate();
             Assert.Equal(new double[] { 1, 3, 5, 7, 9 }, touching.Keys.OrderBy(k => k));
+            Assert.Equal(3, touching[1].numberOfSamples);
             Assert.Equal(2, touching[3].numberOfSamples);
             Assert.Equal(7, touching[3].value.Value, 9);
+
+            // The Gauss window weights x = 3 (the centre) by 1 and x = 4 (the edge) by exp(-4.5).
+            var gauss = new MovingAverage(TrendType.AverageWithStdDev, WindowType.Gauss, raw, 2, 2, 0, 10).Calculate();
+            Assert.Equal((6 + 8 * Math.Exp(-4.5)) / (1 + Math.Exp(-4.5)), gauss[3].value.Value, 6);
 
             var overlapping = new MovingAverage(TrendType.AverageWithStdDev, WindowType.BoxCar, raw, 4, 2, 0, 10).Calculate();
             Assert.Equal(4, overlapping[4].numberOfSamples);
@@ -112,6 +117,7 @@ namespace ObservatoryLib.Tests
             var bins = new TrendBinSpec(0, 10, 2, 1).Measurements(raw);
             Assert.Equal(5, bins.Count);
             Assert.Equal(new EndPoints(0, 2).Min, bins.Keys.First().Min);
+            Assert.Equal(3, bins.Values.First().numberOfSamples);
         }
 
         /// <summary>
@@ -124,6 +130,7 @@ namespace ObservatoryLib.Tests
             var square = new Polygon(new Vector2d(0, 0), new Vector2d(2, 0), new Vector2d(2, 2), new Vector2d(0, 2));
             var hexagon = new Polygon(Enumerable.Range(0, 6).Select(i => new Vector2d(Math.Cos(i * Math.PI / 3), Math.Sin(i * Math.PI / 3))).ToList());
             var ell = new Polygon(new Vector2d(0, 0), new Vector2d(2, 0), new Vector2d(2, 1), new Vector2d(1, 1), new Vector2d(1, 2), new Vector2d(0, 2));
+            var notchedFromItsNotch = new Polygon(new Vector2d(2, 1), new Vector2d(4, 0), new Vector2d(4, 4), new Vector2d(0, 4), new Vector2d(0, 0));
 
             Assert.Equal(4, square.Area(), 12);
             Assert.Equal(new Vector2d(1, 1), square.Centroid());
@@ -131,6 +138,7 @@ namespace ObservatoryLib.Tests
             Assert.True(square.IsConvex());
             Assert.True(hexagon.IsConvex());
             Assert.False(ell.IsConvex());
+            Assert.False(notchedFromItsNotch.IsConvex());
             Assert.Equal(3, ell.Area(), 12);
             Assert.Equal(3, ell.Tesselate().Sum(t => t.Area()), 9);
             Assert.True(ell.Contains(new Vector2d(0.5, 1.5)));
