@@ -111,10 +111,6 @@ namespace ObservatoryLib
             {
                 pairs = ViridisColorMaps.CividisPoints();
             }
-            else if (map == ColorMapType.Turbo)
-            {
-                pairs = ViridisColorMaps.TurboPoints();
-            }
             else
             {
                 // Custom and any other type have no built-in points; custom maps must supply their

@@ -15,7 +15,6 @@ namespace ObservatoryLib
         Inferno,
         Plasma,
         Viridis,
-        Cividis,
-        Turbo
+        Cividis
     }
 }
