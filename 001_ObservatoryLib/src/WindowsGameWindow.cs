@@ -1,37 +1,21 @@
 using System;
 using System.Collections.Concurrent;
-using System.Threading;
 using ObservatoryLib.Extensions;
 using WinForms = System.Windows.Forms;
 
 namespace ObservatoryLib
 {
     /// <summary>
-    /// A figure window that is its own GL surface: an OpenTK GameWindow seen as both the window
-    /// and the GL control. Make it on the message loop thread; a Windows Forms timer there
-    /// processes the window's events, runs queued actions and raises Paint after Invalidate, so no
-    /// GameWindow.Run loop is needed. Its events are converted through the Windows Forms types, as
-    /// for WindowsGLControl. Calls from other threads are queued to that thread.
+    /// An OpenTK GameWindow seen as a control: its own events are raised as the control's, through
+    /// the Windows Forms types as for WindowsGLControl. Whoever runs the window's loop
+    /// (GameWindow.Run) drives it: each update frame runs the actions queued by BeginInvoke, and a
+    /// render frame raises Paint when Invalidate asked for it.
     /// </summary>
-    public class WindowsGameWindow : IObsWindow, IGLControl
+    public class WindowsGameWindow : IObsControl
     {
-        /// <summary>
-        /// Milliseconds between two runs of the pump.
-        /// </summary>
-        private const int _PumpInterval = 10;
-
         private readonly OpenTK.GameWindow _Window;
-        private readonly WinForms.Timer _Pump;
-        private readonly int _Thread;
         private readonly ConcurrentQueue<Action> _Queue = new ConcurrentQueue<Action>();
-        private volatile bool _Invalidated;
-        private volatile bool _Disposed;
-        private GLVersion? _Version;
-
-        /// <summary>
-        /// Client size at the last resize catch-up (see Pump).
-        /// </summary>
-        private System.Drawing.Size _LastSize;
+        private volatile bool _Invalidated = true;
 
         /// <summary>
         /// The last mouse press, to recognise a double click.
@@ -47,17 +31,26 @@ namespace ObservatoryLib
         public WindowsGameWindow(OpenTK.GameWindow window, Drawing.Rectangle location)
         {
             _Window = window;
-            _Thread = Environment.CurrentManagedThreadId;
             _Window.Location = new System.Drawing.Point(location.X, location.Y);
-            _LastSize = _Window.ClientSize;
-            GLChannel = new SafeGL(new OGL(), OGL.GetStack);
 
             _Window.Resize += (s, e) =>
             {
                 Resize?.Invoke();
                 Invalidate();
             };
-            _Window.Move += (s, e) => LocationChanged?.Invoke();
+            _Window.UpdateFrame += (s, e) =>
+            {
+                Action action;
+                while (_Queue.TryDequeue(out action))
+                    action();
+            };
+            _Window.RenderFrame += (s, e) =>
+            {
+                if (!_Invalidated)
+                    return;
+                _Invalidated = false;
+                Paint?.Invoke();
+            };
             _Window.MouseDown += (s, e) => OnMouseDown(e);
             _Window.MouseUp += (s, e) => MouseUp?.Invoke(ToObs(ToSystem(e.Button), 1, e.X, e.Y, 0));
             _Window.MouseMove += (s, e) => MouseMove?.Invoke(ToObs(HeldButtons(e.Mouse), 0, e.X, e.Y, 0));
@@ -67,20 +60,7 @@ namespace ObservatoryLib
             _Window.KeyDown += (s, e) => KeyDown?.Invoke(new KeyEventArgs(ToSystem(e.Key).ToObs()));
             _Window.KeyUp += (s, e) => KeyUp?.Invoke(new KeyEventArgs(ToSystem(e.Key).ToObs()));
             _Window.KeyPress += (s, e) => KeyPress?.Invoke(new KeyPressEventArgs(e.KeyChar));
-            // The user closed the window.
-            _Window.Closed += (s, e) => Dispose();
-
-            _Pump = new WinForms.Timer { Interval = _PumpInterval };
-            _Pump.Tick += (s, e) => Pump();
         }
-
-        public event Action LocationChanged;
-
-        /// <summary>
-        /// Raised on the window's thread when the window is being disposed, while its context still
-        /// exists.
-        /// </summary>
-        public event Action Disposing;
 
         public event Action Paint;
         public event Action Resize;
@@ -88,40 +68,6 @@ namespace ObservatoryLib
         public event Action MouseLeave;
         public event Action<KeyEventArgs> KeyDown, KeyUp;
         public event Action<KeyPressEventArgs> KeyPress;
-
-        /// <summary>
-        /// Read from the context the first time it is asked for (making the context current).
-        /// </summary>
-        public GLVersion Version
-        {
-            get
-            {
-                if (_Version == null)
-                {
-                    MakeCurrent();
-                    _Version = GLChannel.CheckWarnVersionsStatic();
-                }
-                return _Version.Value;
-            }
-        }
-
-        public IGL GLChannel { get; }
-
-        public void MakeCurrent()
-        {
-            _Window.MakeCurrent();
-        }
-
-        public bool IsCurrent => _Window.Context.IsCurrent;
-
-        public void SwapBuffers()
-        {
-            _Window.SwapBuffers();
-        }
-
-        public int Width => _Window.ClientSize.Width;
-
-        public int Height => _Window.ClientSize.Height;
 
         public Drawing.Size ClientSize
         {
@@ -133,7 +79,7 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// Asks for a repaint, which the pump raises as Paint.
+        /// Asks for a repaint, which the next render frame raises as Paint.
         /// </summary>
         public void Invalidate()
         {
@@ -141,7 +87,7 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// Queues the action on the window's thread; the pump runs it.
+        /// Queues the action for the window's next update frame.
         /// </summary>
         public void BeginInvoke(Action action)
         {
@@ -153,176 +99,16 @@ namespace ObservatoryLib
         /// </summary>
         public void SetLocationAndSize(Drawing.Point point, Drawing.Size size)
         {
-            OnWindowThread(() =>
+            BeginInvoke(() =>
             {
                 _Window.Location = new System.Drawing.Point(point.X, point.Y);
                 _Window.ClientSize = new System.Drawing.Size(size.Width, size.Height);
-            }, false);
+            });
         }
 
-        public void Maximize()
-        {
-            OnWindowThread(() => _Window.WindowState = OpenTK.WindowState.Maximized, false);
-        }
-
-        public void Minimize()
-        {
-            OnWindowThread(() => _Window.WindowState = OpenTK.WindowState.Minimized, false);
-        }
-
-        public void Restore()
-        {
-            OnWindowThread(() => _Window.WindowState = OpenTK.WindowState.Normal, false);
-        }
-
-        public void SetLocation(int left, int top, bool wait = false)
-        {
-            OnWindowThread(() => _Window.Location = new System.Drawing.Point(left, top), wait);
-        }
-
-        /// <summary>
-        /// rectangle is the window's outer bounds, frame included.
-        /// </summary>
-        public void SetLocationAndSize(Drawing.Rectangle rectangle, bool wait = false)
-        {
-            OnWindowThread(() => _Window.Bounds = new System.Drawing.Rectangle(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height), wait);
-        }
-
-        public void SetSize(int width, int height, bool wait = false)
-        {
-            OnWindowThread(() => _Window.Size = new System.Drawing.Size(width, height), wait);
-        }
-
-        public void SetWindowTitle(string title)
-        {
-            OnWindowThread(() => _Window.Title = title, false);
-        }
-
-        /// <summary>
-        /// Shows the window and starts the pump.
-        /// </summary>
-        public void Show2()
-        {
-            OnWindowThread(() =>
-            {
-                _Window.Visible = true;
-                _Pump.Start();
-                Invalidate();
-            }, true);
-        }
-
-        /// <summary>
-        /// Closes the window, which disposes it; does nothing if it is already disposed.
-        /// </summary>
-        public void TryClose()
-        {
-            OnWindowThread(() => _Window.Close(), false);
-        }
-
-        /// <summary>
-        /// The window's outer bounds, frame included.
-        /// </summary>
-        public Drawing.Rectangle LocationAndSize()
-        {
-            var b = _Window.Bounds;
-            return new Drawing.Rectangle(b.X, b.Y, b.Width, b.Height);
-        }
-
-        /// <summary>
-        /// The window is its own GL control, so the only control it can host is itself, which
-        /// needs nothing more.
-        /// </summary>
-        public void AddSyncHost(IGLControl control)
-        {
-            if (control != this)
-                throw new ArgumentException("A " + nameof(WindowsGameWindow) + " can only host itself.", nameof(control));
-        }
-
-        /// <summary>
-        /// Stops the pump, raises Disposing and disposes the window, on the window's thread.
-        /// </summary>
         public void Dispose()
         {
-            OnWindowThread(() =>
-            {
-                if (_Disposed)
-                    return;
-                _Disposed = true;
-                _Pump.Stop();
-                _Pump.Dispose();
-                Disposing?.Invoke();
-                _Window.Dispose();
-            }, true);
-        }
-
-        /// <summary>
-        /// Runs the action at once on the window's thread; from another thread it is queued for
-        /// the pump, and waited for when wait is set. Nothing is done once the window is disposed.
-        /// </summary>
-        private void OnWindowThread(Action action, bool wait)
-        {
-            if (_Disposed)
-                return;
-            if (Environment.CurrentManagedThreadId == _Thread)
-            {
-                action();
-                return;
-            }
-            if (!wait)
-            {
-                _Queue.Enqueue(action);
-                return;
-            }
-            using (var done = new ManualResetEventSlim())
-            {
-                _Queue.Enqueue(() =>
-                {
-                    try
-                    {
-                        action();
-                    }
-                    finally
-                    {
-                        done.Set();
-                    }
-                });
-                // A window disposed meanwhile no longer runs its queue.
-                while (!done.Wait(_PumpInterval) && !_Disposed)
-                {
-                }
-            }
-        }
-
-        /// <summary>
-        /// Runs on the window's thread: queued actions, the window's own events, then Paint if a
-        /// repaint was asked for.
-        /// </summary>
-        private void Pump()
-        {
-            Action action;
-            while (!_Disposed && _Queue.TryDequeue(out action))
-                action();
-            if (_Disposed)
-                return;
-
-            _Window.ProcessEvents();
-            if (_Disposed || !_Window.Exists)
-                return;
-
-            if (_Invalidated)
-            {
-                _Invalidated = false;
-                MakeCurrent();
-                // Mesa's software GLX keeps the drawable at its old size until the next swap, so
-                // one swap after a size change brings it up to date before drawing.
-                if (_Window.ClientSize != _LastSize)
-                {
-                    _LastSize = _Window.ClientSize;
-                    if (!OpenTK.Configuration.RunningOnWindows)
-                        _Window.SwapBuffers();
-                }
-                Paint?.Invoke();
-            }
+            _Window.Dispose();
         }
 
         /// <summary>
