@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using ObservatoryLib.Drawing;
 
 namespace ObservatoryLib
@@ -23,20 +21,7 @@ namespace ObservatoryLib
         public static Bitmap LoadImage(ObsResourceType type)
         {
             var name = type == ObsResourceType.All ? _CharAtlasName : _BlankName;
-            return Bitmap.FromBytes(ReadResource(name));
-        }
-
-        private static byte[] ReadResource(string name)
-        {
-            using (var stream = typeof(ObsResourcesData).Assembly.GetManifestResourceStream(name))
-            {
-                if (stream == null)
-                    throw new InvalidOperationException("The embedded resource " + name + " is missing from the build.");
-
-                var bytes = new MemoryStream();
-                stream.CopyTo(bytes);
-                return bytes.ToArray();
-            }
+            return Bitmap.FromBytes(new ObsResourceLoader().GetResourceByName(name));
         }
     }
 }

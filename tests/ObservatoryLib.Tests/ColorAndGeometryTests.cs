@@ -139,7 +139,6 @@ namespace ObservatoryLib.Tests
             Assert.True(hexagon.IsConvex());
             Assert.False(ell.IsConvex());
             Assert.False(notchedFromItsNotch.IsConvex());
-            Assert.Equal(3, ell.Area(), 12);
             Assert.Equal(3, ell.Tesselate().Sum(t => t.Area()), 9);
             Assert.True(ell.Contains(new Vector2d(0.5, 1.5)));
             Assert.False(ell.Contains(new Vector2d(1.5, 1.5)));

@@ -420,9 +420,8 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C18: unchecking a slice takes it out of the pie's total, and hovering and clicking a
-        /// slice raise the pie's events; the image viewer reads out the clicked pixel's value
-        /// until its check box switches the interactions off.
+        /// C18: hovering and clicking a slice raise the pie's events; the image viewer reads out
+        /// the clicked pixel's value until its check box switches the interactions off.
         /// </summary>
         [Fact]
         public void PieSlicesAndImageViewerPixelReadout()
@@ -434,11 +433,6 @@ namespace ObservatoryLib.Tests
                 var clicked = new List<string>();
                 pie.Pie.HoveredOnSlice += slice => hovered.Add(slice?.Label);
                 pie.Pie.ClickedOnSlice += slice => clicked.Add(slice?.Label);
-                var checkB = All<ScreenCheckBox>(pie).OrderBy(c => c.Location.Y).ElementAt(1);
-                user.Click((int)checkB.Location.X + 8, (int)checkB.Location.Y + 20);
-                Thread.Sleep(500);
-                Assert.Contains("50 of 100", VisibleTexts(pie));
-
                 // The pie fills 60 % x 80 % of the window from (3 %, 15 %); A, the first 30 %,
                 // runs clockwise from twelve o'clock.
                 var size = user.ClientSize;

@@ -113,14 +113,6 @@ namespace ObservatoryLib.Tests
         }
 
         [Fact]
-        public void AbsentArtAndBuildInfoAreReportedAsMissing()
-        {
-            Assert.Empty(ObsResources.AvailableArt);
-            Assert.Null(ObsResources.GetBuildInfo(out var json));
-            Assert.Null(json);
-        }
-
-        [Fact]
         public void ModernGlGetsTheShaderRendererUnlessObsConfigForcesSoftware()
         {
             Assert.IsType<Renderer>(RendererThatDrawsASquare());

@@ -1,7 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using ObservatoryLib;
 using Xunit;
 
@@ -47,7 +45,7 @@ namespace ObservatoryLib.Tests
             var plot = new Plot2d();
             plot.Text.AddToPlot("peak", 0.3, 0.6);
             Frame(plot);
-            var label = Descendants(plot.Sync.ContentOfType<ScreenInData2<Real, Real>>().Single()).OfType<ScreenString>().Single();
+            var label = PlotKindTests.Descendants(plot.Sync.ContentOfType<ScreenInData2<Real, Real>>().Single()).OfType<ScreenString>().Single();
             var before = label.Location;
             Assert.Equal(plot.Camera.GetPixel(new Vector2d(0.3, 0.6)), before);
 
@@ -67,31 +65,13 @@ namespace ObservatoryLib.Tests
             var viz = new ScreenOnlyViz(body);
             Frame(viz);
 
-            var buttons = Descendants(body).OfType<ActionIconButton<UserAction>>().Select(b => (UserActionBase)b.Action)
-                .Concat(Descendants(body).OfType<ActionIconButton<UserActionBase>>().Select(b => b.Action)).ToList();
+            var buttons = PlotKindTests.Descendants(body).OfType<ActionIconButton<UserAction>>().Select(b => (UserActionBase)b.Action)
+                .Concat(PlotKindTests.Descendants(body).OfType<ActionIconButton<UserActionBase>>().Select(b => b.Action)).ToList();
             Assert.NotEmpty(actions);
             Assert.Equal(actions.Count, buttons.Count);
             Assert.Equal(actions.ToHashSet(), buttons.ToHashSet());
         }
 
-        static List<string> Texts(ScreenBase element) => Descendants(element).OfType<ScreenString>().Select(s => s.Text).ToList();
-
-        /// <summary>
-        /// Every element below the given one in the tree of syncables.
-        /// </summary>
-        static IEnumerable<object> Descendants(object element)
-        {
-            for (var type = element.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField("_Children", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                if (field == null) continue;
-                foreach (var child in ((IEnumerable)field.GetValue(element)).Cast<object>().ToList())
-                {
-                    yield return child;
-                    foreach (var below in Descendants(child)) yield return below;
-                }
-                yield break;
-            }
-        }
+        static List<string> Texts(ScreenBase element) => PlotKindTests.Descendants(element).OfType<ScreenString>().Select(s => s.Text).ToList();
     }
 }
