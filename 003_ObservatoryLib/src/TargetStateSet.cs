@@ -8,7 +8,7 @@ namespace ObservatoryLib
     public class TargetStateSet<T>
     {
         public T Idle { get; }
-        internal T Indirect { get; }
+        public T Indirect { get; }
         public T Direct { get; }
         public T MouseDown { get; }
 
@@ -30,7 +30,7 @@ namespace ObservatoryLib
         /// <summary>
         /// The value for a mouse-target state; mouse down wins over the target.
         /// </summary>
-        internal T For(MouseTarget target, bool mouseDown)
+        public T For(MouseTarget target, bool mouseDown)
         {
             if (mouseDown) return MouseDown;
             switch (target)
