@@ -1,3 +1,6 @@
+// Part of the stand-in for the usage-diagnostics server (see DiagnosticsServer.cs), which cannot be
+// had here: the program that runs it from the command line.
+
 using System;
 using System.Threading;
 
