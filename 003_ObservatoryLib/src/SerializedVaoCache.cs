@@ -22,6 +22,7 @@ namespace ObservatoryLib
         private IRenderer _LastRenderer;
         private Vao _Vao;
         private GlConditions _Conditions;
+        public bool DepthTest = true;
         private VaoRenderInstructions _Instructions;
         /// <summary>
         /// Starts true so the first RenderAll always uploads; UpdateSource sets it again so the
@@ -161,11 +162,11 @@ namespace ObservatoryLib
                 if (_Conditions == null)
                 {
                     GlConditions conditions = _Source.GetConditions(renderer);
-                    // With no conditions from the source, falls back to depth test and blending
-                    // on, with the renderer's color map texture in slot 0.
+                    // With no conditions from the source, falls back to the group's depth test and
+                    // blending on, with the renderer's color map texture in slot 0.
                     if (conditions == null)
                         conditions = new GlConditions(
-                            depthTest: true,
+                            depthTest: DepthTest,
                             transparency: true,
                             textures: renderer.ColorMapTextureId
                             );

@@ -7,7 +7,11 @@ namespace ObservatoryLib
     /// </summary>
     public class SerializedVaoCacheGroup<T> : IVaoCacheGroup<T> where T : IVaoSerializer
     {
-        public bool DepthTest;
+        /// <summary>
+        /// Given to each cache made here, for items whose serializer brings no conditions of its
+        /// own; a world layer other than 0 turns it off, so its items draw in layer order.
+        /// </summary>
+        public bool DepthTest = true;
         private object _Baton = new object();
         private System.Collections.Generic.Dictionary<Name, SerializedVaoCache<T>> _Items;
         /// <summary>
@@ -47,7 +51,7 @@ namespace ObservatoryLib
                 // The item's Id is the dictionary key, so a second item with the same Id updates
                 // the existing cache instead of adding.
                 if (!_Items.ContainsKey(item.Id))
-                    _Items.Add(item.Id, new SerializedVaoCache<T>(item));
+                    _Items.Add(item.Id, new SerializedVaoCache<T>(item) { DepthTest = DepthTest });
                 else
                     _Items[item.Id].UpdateSource(item);
                 // Ownership is recorded on both add and update, so an update under another owner

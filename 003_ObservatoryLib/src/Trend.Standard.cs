@@ -157,7 +157,11 @@ namespace ObservatoryLib
 
         public void SetColor(Color color)
         {
-            DoAtSync(() => Settings.Color = color);
+            DoAtSync(() =>
+            {
+                _SourceDrawingUpdated = true;
+                Settings.Color = color;
+            });
         }
 
         public void SetVisibility(TrendVisibility visibility)

@@ -176,7 +176,8 @@ namespace ObservatoryLib.Tests
             // B10: two values at each x, so the mean is 1 everywhere and the spread about 1.
             var x = Enumerable.Range(0, 200).Select(i => i / 20.0).ToArray();
             var trend = new Plot2d();
-            trend.Add(new Trend(x.Concat(x).ToArray(), x.Select(_ => 0.0).Concat(x.Select(_ => 2.0)).ToArray()));
+            var tr = new Trend(x.Concat(x).ToArray(), x.Select(_ => 0.0).Concat(x.Select(_ => 2.0)).ToArray());
+            trend.Add(tr);
             w = Show(trend);
             f = new Frame(trend);
             foreach (var at in new[] { 2.5, 5.5, 7.5 })
@@ -185,6 +186,16 @@ namespace ObservatoryLib.Tests
             var row = Pixel(trend, 0, 1.5);
             int ticks = f.Ink(row, new Vector2d(Pixel(trend, 10, 1.5).X - row.X, 1));
             Assert.True(ticks > 0 && ticks < 0.5 * (Pixel(trend, 10, 1.5).X - row.X), "B10 ticks " + ticks);
+
+            // The mean and the source points lie on layers above the band; a new colour reaches both.
+            tr.SetErrorBarStyle(TrendVarianceStyle.Band);
+            tr.SetVisibility(TrendVisibility.SourceAndTrend);
+            tr.SetSourceAlpha(1);
+            f = new Frame(trend);
+            tr.SetColor(Colors.Green);
+            f = new Frame(trend);
+            Assert.True(f.Shows(Pixel(trend, 5.5, 1), Colors.Green), "B10 mean over the band " + f.At(Pixel(trend, 5.5, 1)));
+            Assert.True(f.Shows(Pixel(trend, 5.5, 0), Colors.Green), "B10 source points " + f.At(Pixel(trend, 5.5, 0)));
             w.CloseWindow();
         }
 
