@@ -87,6 +87,8 @@ namespace ObservatoryLib
             }
 
             var z = new double[len];
+            // The colours, one per vertex, are reordered into grid order with z.
+            var c = colors == null ? null : new double[len];
             var zSet = new HashSet<int>();
             for (int i = 0; i < verts.Length; i++)
             {
@@ -104,8 +106,10 @@ namespace ObservatoryLib
                 }
                 zSet.Add(zInd);
                 z[zInd] = v.Z;
+                if (c != null)
+                    c[zInd] = colors[i];
             }
-            return new Surface(distX, distY, z, colors, showVertices, showGrid, showSurface);
+            return new Surface(distX, distY, z, c, showVertices, showGrid, showSurface);
         }
 
         /// <summary>

@@ -122,22 +122,30 @@ namespace ObservatoryLib.Tests
         {
             var plot = new Plot3d();
             plot.Drawing.AddPoint(new Vector3d(1, 1, 1), Colors.Red, 16);
-            var grid = from x in new[] { 0.0, 1, 2 } from y in new[] { 0.0, 1, 2 } select new Vector3d(x, y, 0);
-            var surface = Surface.FromVertices(grid.ToArray(), showVertices: false, showGrid: false, showSurface: true);
-            surface.SetSurfaceColor(Colors.Green);
+            // Vertices out of grid order, each with its x as its colour value.
+            var grid = (from x in new[] { 0.0, 1, 2 } from y in new[] { 0.0, 1, 2 } select new Vector3d(x, y, 0)).Reverse().ToArray();
+            var surface = Surface.FromVertices(grid, grid.Select(v => v.X).ToArray(), showVertices: false, showGrid: false, showSurface: true);
             plot.Add(surface);
+            plot.ColorRange.SetColorMinMax(0, 2);
             var w = Show(plot);
             var f = new Frame(plot);
             var before = plot.Sync.View.ToPixels(new Vector3d(1, 1, 1));
             Assert.True(f.Shows(before, Colors.Red), "B4 point " + f.At(before));
-            var cell = plot.Sync.View.ToPixels(new Vector3d(1.5, 0.5, 0));
-            Assert.True(f.Shows(cell, Colors.Green, 2, 40), "B5 surface " + f.At(cell));
+            var map = plot.ColorRange.GetColorMap();
+            foreach (var x in new[] { 0.25, 1.75 })
+            {
+                var cell = plot.Sync.View.ToPixels(new Vector3d(x, 0.5, 0));
+                Assert.True(f.Shows(cell, map.GetColor(x / 2), 2, 40), $"B5 surface at x {x}: {f.At(cell)}");
+            }
 
+            surface.SetSurfaceColor(Colors.Green);
             plot.Camera.RotateRelative(0.5, 0.2, goNow: true);
             f = new Frame(plot);
             var after = plot.Sync.View.ToPixels(new Vector3d(1, 1, 1));
             Assert.True((after - before).Length > 20, "B4 camera " + before + after);
             Assert.True(f.Shows(after, Colors.Red), "B4 point after rotation");
+            var green = plot.Sync.View.ToPixels(new Vector3d(1.5, 0.5, 0));
+            Assert.True(f.Shows(green, Colors.Green, 2, 40), "B5 surface colour " + f.At(green));
             w.CloseWindow();
         }
 
