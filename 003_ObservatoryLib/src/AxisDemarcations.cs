@@ -500,9 +500,9 @@ namespace ObservatoryLib {
         public static string FormatRange(double value, DataFormat format) {
             switch (format) {
                 case DataFormat.Numeric: return GoodString(value);
-                // Datetime ranges are read as a length in seconds and shown as a TimeSpan, whereas
-                // FormatValue reads a value as a point in time.
-                case DataFormat.Datetime: return TimeSpan.FromSeconds(value).ToString();
+                // Datetime ranges are read as a length in ticks, as dates are stored, and shown as a
+                // TimeSpan, whereas FormatValue reads a value as a point in time.
+                case DataFormat.Datetime: return TimeSpan.FromTicks((long)value).ToString();
                 default: return value.ToString();
             }
         }

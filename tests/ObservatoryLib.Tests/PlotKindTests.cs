@@ -167,6 +167,20 @@ namespace ObservatoryLib.Tests
         }
 
         [Fact]
+        public void DateHistogramStatsGiveSpreadsAsLengthsOfTime()
+        {
+            var hist = new Hist<RealTime>();
+            var start = new DateTime(2024, 1, 1);
+            hist.AddHistogram(new RealTime[] { start, start.AddDays(90), start.AddDays(180) }, Colors.Blue);
+            hist.ExpandStatsBox(true);
+            var w = Show(hist);
+            // B8: dates 90 days apart, so a spread of 90 days and a range of 180.
+            Assert.Contains("90.00:00:00", Texts(hist));
+            Assert.Contains("180.00:00:00", Texts(hist));
+            w.CloseWindow();
+        }
+
+        [Fact]
         public void HeatMapColoursBinsByCountAndTrendDrawsTheMeanWithTicks()
         {
             var rnd = new Random(3);
