@@ -714,17 +714,16 @@ namespace ObservatoryLib {
                     m.SetFrameBuffer(clickPick);
                 }
                 // Picking clears to the miss colour so empty pixels read back as no item;
-                // otherwise the background colour is used with zero alpha.
+                // otherwise the background colour is used with zero alpha. Both passes clear the
+                // whole window, so a cell that no plot covers shows no stale content.
                 var multiClearColor = clickPick ? PickId.Miss.Color : new Color(0, _BackgroundColor.R, _BackgroundColor.G, _BackgroundColor.B) ;
                 foreach (var m in _MultiSamplers.Values) {
                     m.SetClearColor(multiClearColor);
                 }
 
-                if (clickPick) {
-                    _GL.Scissor(0, 0, this._Control.Width, _Control.Height);
-                    _GL.ClearColor(multiClearColor);
-                    _GL.Clear(ClearBufferEnum.Color, ClearBufferEnum.Depth);
-                }
+                _GL.Scissor(0, 0, this._Control.Width, _Control.Height);
+                _GL.ClearColor(multiClearColor);
+                _GL.Clear(ClearBufferEnum.Color, ClearBufferEnum.Depth);
                 this._Shader.UniformClickPick(clickPick);
             });
         }
