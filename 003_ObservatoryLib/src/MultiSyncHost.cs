@@ -195,7 +195,12 @@ namespace ObservatoryLib {
                 }
             } catch (Exception panic) {
                 // Paint errors are logged and not rethrown, so one bad frame does not end the UI
-                // loop.
+                // loop; as after a good frame, requests made meanwhile ask for the next paint.
+                lock (_InvalidationLock) {
+                    _Invalidated = false;
+                    if (_OutstandingRequests)
+                        OnNeedsRefresh();
+                }
                 var config = Config.Get();
                 bool dump = config.DumpOnCrash();
                 _Logger.Fatal("---------------------------------", dump);

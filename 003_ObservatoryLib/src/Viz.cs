@@ -331,7 +331,7 @@ public abstract class Viz: IDisplayable
             lock(baton)
             {
                 // See if the handler thread has been stopped
-                if(stop || (maxFrames >= 0 && i > maxFrames || TimedOut(start, timeoutMs)))
+                if(stop || (maxFrames >= 0 && i >= maxFrames || TimedOut(start, timeoutMs)))
                 {
                     stop = true;
                     // The handler unsubscribes itself, so a stopped loop costs nothing on later
