@@ -77,6 +77,7 @@ namespace ObservatoryLib
         public void EnableDisableInteractions(bool enable)
         {
             EnableCheck.SetIsChecked(enable);
+            EnableInteractions = enable;
             if (enable)
             {
                 Image.EnableDisableInteractions(ImageName);

@@ -464,6 +464,7 @@ namespace ObservatoryLib.Tests
 
                 user.Click((int)(viewer.EnableCheck.Location.X + camera.ViewPortLeft) + 40, (int)(viewer.EnableCheck.Location.Y + camera.ViewportTopFlipped) + 8);
                 Assert.False(viewer.EnableCheck.IsChecked);
+                Assert.False(viewer.EnableInteractions);
                 var other = viewer.Camera.GetPixel(new Vector2d(40.5, 30.5)) + new Vector2d(camera.ViewPortLeft, camera.ViewportTopFlipped);
                 user.Click((int)other.X, (int)other.Y);
                 Assert.EndsWith(" | Value: 2010", viewer.CoordLabel.Text);
