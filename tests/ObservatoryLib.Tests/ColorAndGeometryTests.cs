@@ -31,7 +31,8 @@ namespace ObservatoryLib.Tests
                 plot.ColorRange.SetColorMinMax(0, 10);
                 var low = plot.Camera.GetPixel(new Vector2d(0, 0));
                 var high = plot.Camera.GetPixel(new Vector2d(2, 0));
-                AssertNear(ColorMap.DefaultTooLow, user.PixelAt((int)low.X, (int)low.Y));
+                // The y axis, drawn over the plot's layers, runs through the centre of the point at x = 0.
+                AssertNear(ColorMap.DefaultTooLow, user.PixelAt((int)low.X + 10, (int)low.Y));
                 AssertNear(ColorMap.DefaultTooHigh, user.PixelAt((int)high.X, (int)high.Y));
 
                 plot.ColorRange.SetColorMin(null);
