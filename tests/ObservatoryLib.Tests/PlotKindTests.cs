@@ -122,22 +122,30 @@ namespace ObservatoryLib.Tests
         {
             var plot = new Plot3d();
             plot.Drawing.AddPoint(new Vector3d(1, 1, 1), Colors.Red, 16);
-            var grid = from x in new[] { 0.0, 1, 2 } from y in new[] { 0.0, 1, 2 } select new Vector3d(x, y, 0);
-            var surface = Surface.FromVertices(grid.ToArray(), showVertices: false, showGrid: false, showSurface: true);
-            surface.SetSurfaceColor(Colors.Green);
+            // Vertices out of grid order, each with its x as its colour value.
+            var grid = (from x in new[] { 0.0, 1, 2 } from y in new[] { 0.0, 1, 2 } select new Vector3d(x, y, 0)).Reverse().ToArray();
+            var surface = Surface.FromVertices(grid, grid.Select(v => v.X).ToArray(), showVertices: false, showGrid: false, showSurface: true);
             plot.Add(surface);
+            plot.ColorRange.SetColorMinMax(0, 2);
             var w = Show(plot);
             var f = new Frame(plot);
             var before = plot.Sync.View.ToPixels(new Vector3d(1, 1, 1));
             Assert.True(f.Shows(before, Colors.Red), "B4 point " + f.At(before));
-            var cell = plot.Sync.View.ToPixels(new Vector3d(1.5, 0.5, 0));
-            Assert.True(f.Shows(cell, Colors.Green, 2, 40), "B5 surface " + f.At(cell));
+            var map = plot.ColorRange.GetColorMap();
+            foreach (var x in new[] { 0.25, 1.75 })
+            {
+                var cell = plot.Sync.View.ToPixels(new Vector3d(x, 0.5, 0));
+                Assert.True(f.Shows(cell, map.GetColor(x / 2), 2, 40), $"B5 surface at x {x}: {f.At(cell)}");
+            }
 
+            surface.SetSurfaceColor(Colors.Green);
             plot.Camera.RotateRelative(0.5, 0.2, goNow: true);
             f = new Frame(plot);
             var after = plot.Sync.View.ToPixels(new Vector3d(1, 1, 1));
             Assert.True((after - before).Length > 20, "B4 camera " + before + after);
             Assert.True(f.Shows(after, Colors.Red), "B4 point after rotation");
+            var green = plot.Sync.View.ToPixels(new Vector3d(1.5, 0.5, 0));
+            Assert.True(f.Shows(green, Colors.Green, 2, 40), "B5 surface colour " + f.At(green));
             w.CloseWindow();
         }
 
@@ -159,6 +167,20 @@ namespace ObservatoryLib.Tests
         }
 
         [Fact]
+        public void DateHistogramStatsGiveSpreadsAsLengthsOfTime()
+        {
+            var hist = new Hist<RealTime>();
+            var start = new DateTime(2024, 1, 1);
+            hist.AddHistogram(new RealTime[] { start, start.AddDays(90), start.AddDays(180) }, Colors.Blue);
+            hist.ExpandStatsBox(true);
+            var w = Show(hist);
+            // B8: dates 90 days apart, so a spread of 90 days and a range of 180.
+            Assert.Contains("90.00:00:00", Texts(hist));
+            Assert.Contains("180.00:00:00", Texts(hist));
+            w.CloseWindow();
+        }
+
+        [Fact]
         public void HeatMapColoursBinsByCountAndTrendDrawsTheMeanWithTicks()
         {
             var rnd = new Random(3);
@@ -176,7 +198,8 @@ namespace ObservatoryLib.Tests
             // B10: two values at each x, so the mean is 1 everywhere and the spread about 1.
             var x = Enumerable.Range(0, 200).Select(i => i / 20.0).ToArray();
             var trend = new Plot2d();
-            trend.Add(new Trend(x.Concat(x).ToArray(), x.Select(_ => 0.0).Concat(x.Select(_ => 2.0)).ToArray()));
+            var tr = new Trend(x.Concat(x).ToArray(), x.Select(_ => 0.0).Concat(x.Select(_ => 2.0)).ToArray());
+            trend.Add(tr);
             w = Show(trend);
             f = new Frame(trend);
             foreach (var at in new[] { 2.5, 5.5, 7.5 })
@@ -185,6 +208,16 @@ namespace ObservatoryLib.Tests
             var row = Pixel(trend, 0, 1.5);
             int ticks = f.Ink(row, new Vector2d(Pixel(trend, 10, 1.5).X - row.X, 1));
             Assert.True(ticks > 0 && ticks < 0.5 * (Pixel(trend, 10, 1.5).X - row.X), "B10 ticks " + ticks);
+
+            // The mean and the source points lie on layers above the band; a new colour reaches both.
+            tr.SetErrorBarStyle(TrendVarianceStyle.Band);
+            tr.SetVisibility(TrendVisibility.SourceAndTrend);
+            tr.SetSourceAlpha(1);
+            f = new Frame(trend);
+            tr.SetColor(Colors.Green);
+            f = new Frame(trend);
+            Assert.True(f.Shows(Pixel(trend, 5.5, 1), Colors.Green), "B10 mean over the band " + f.At(Pixel(trend, 5.5, 1)));
+            Assert.True(f.Shows(Pixel(trend, 5.5, 0), Colors.Green), "B10 source points " + f.At(Pixel(trend, 5.5, 0)));
             w.CloseWindow();
         }
 
