@@ -140,8 +140,10 @@ namespace ObservatoryLib
                 else
                 {
                     // Anything else added to the canvas (a pop-up menu, say) covers the whole
-                    // canvas.
-                    c.LayoutAndSerialize(baseLayer + c.LayerAboveParent, location, size);
+                    // plot, as its callers place it in the plot's pixels (the legend's menu at the
+                    // click, or off screen until then).
+                    var area = _Sync.GetWindowArea(WindowAreaType.VizOnly);
+                    c.LayoutAndSerialize(baseLayer + c.LayerAboveParent, area.Min, area.SideLengths);
                 }
             }
         }

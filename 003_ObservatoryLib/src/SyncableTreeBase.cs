@@ -104,11 +104,12 @@ namespace ObservatoryLib
                     _Children.Add(child);
                 }
 
-                if (_Sync != null) child.WasAddedToSync(_Sync);
                 if (child.Parent != null) { throw new Exception("Child: " + child?.ToString() + " already had a parent: " + child.Parent?.ToString()); }
-                // The child inherits the current visibility of the tree.
+                // The child inherits the current visibility of the tree before it joins the sync,
+                // so what it sets up on joining (a legend hiding its menu) is not undone.
                 child.Parent = this;
                 child.IsVisible = IsVisible;
+                if (_Sync != null) child.WasAddedToSync(_Sync);
 
             }
         }

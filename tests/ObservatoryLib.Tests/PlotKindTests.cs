@@ -91,6 +91,14 @@ namespace ObservatoryLib.Tests
             Assert.True(f.Ink(Pixel(plot, 0.6, 0.3), new Vector2d(40, 16)) > 20, "B14 label");
             Assert.True(f.Any(legend.Location, legend.ContentSize(), Colors.Orange), "B16 swatch");
             Assert.True(f.Ink(legend.Location, legend.ContentSize()) > 20, "B16 label");
+            // B16: the legend's menu shows only on a right-click, where the click was.
+            var menu = Descendants(legend).OfType<RightClickMenu>().Single();
+            Assert.False(menu.IsVisible, "B16 menu before a right-click");
+            var at = legend.Location + new Vector2d(10, 10);
+            foreach (var name in new[] { "MouseMove", "MouseDown", "MouseUp" })
+                Raise(w, name, new MouseEventArgs(MouseButtons.Right, 1, (int)at.X, (int)at.Y, 0));
+            var hide = Descendants(menu).OfType<ScreenString>().Single(s => s.Text == "Hide");
+            Assert.True((hide.Location - at).Length < 50 && new Frame(plot).Ink(hide.Location, hide.ContentSize()) > 20, "B16 menu at " + hide.Location);
             // B17: both ends of the colour map in the bar.
             var map = plot.ColorRange.GetColorMap();
             Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.02)), "B17 low end");
