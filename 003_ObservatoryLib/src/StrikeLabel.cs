@@ -34,7 +34,15 @@ namespace ObservatoryLib
         {
             Label = label;
             Label.Click += (_) => ToggleStrike();
+            // The label has its size only once its text has joined a sync, so a strike drawn
+            // before then is laid across it again when the size comes.
+            Label.ContentSizeUpdated += () => DoAtSync(() =>
+            {
+                Vector2d size = Label.ContentSize();
+                if (_ShowStrike) _Strike.UpdatePositions(new Vector2d(0, size.Y * .5), new Vector2d(size.X, size.Y * .5));
+            });
             PlaceChildLiteral(label, new Vector2d(0, 0));
+            if (showStrike) ShowStrike();
         }
 
         public void ShowStrike()

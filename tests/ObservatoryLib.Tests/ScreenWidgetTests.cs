@@ -91,5 +91,20 @@ namespace ObservatoryLib.Tests
             Assert.True(f.Ink(box.Location, box.ContentSize()) > 20, "B20 typed text");
             w.CloseWindow();
         }
+
+        /// <summary>
+        /// B20: a label made struck through from the start shows a line across its whole width.
+        /// </summary>
+        [Fact]
+        public void StrikeLabelShownStruckIsCrossedOut()
+        {
+            var label = new StrikeLabel("struck through", 16, showStrike: true);
+            var viz = new ScreenOnlyViz(label);
+            var w = Show(viz, 300, 100);
+            var size = label.ContentSize();
+            // The struck text is grey, so the dark ink on the middle rows is the line's.
+            Assert.True(new Frame(viz).Ink(label.Location + new Vector2d(0, size.Y / 2 - 1), new Vector2d(size.X, 3)) > size.X, "B20 strike");
+            w.CloseWindow();
+        }
     }
 }
