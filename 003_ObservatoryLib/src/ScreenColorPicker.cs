@@ -85,12 +85,12 @@ namespace ObservatoryLib
             customPanel.IsHorizontal = true;
             var StandardLabel = new ScreenLabel("RGB:");
             customPanel.AddToStack(StandardLabel);
-            // The RGB boxes start at 0, not at the selected colour, until a swatch is clicked.
-            R = new NumericTextBox(0);
+            // The RGB boxes start at the selected colour.
+            R = new NumericTextBox(_SelectedColor.R);
             R.SetMinWidth(32);
-            G = new NumericTextBox(0);
+            G = new NumericTextBox(_SelectedColor.G);
             G.SetMinWidth(32);
-            B = new NumericTextBox(0);
+            B = new NumericTextBox(_SelectedColor.B);
             B.SetMinWidth(32);
             var inputs = new List<NumericTextBox>() { R, G, B };
             foreach (var i in inputs)

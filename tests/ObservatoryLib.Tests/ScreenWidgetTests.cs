@@ -106,5 +106,18 @@ namespace ObservatoryLib.Tests
             Assert.True(new Frame(viz).Ink(label.Location + new Vector2d(0, size.Y / 2 - 1), new Vector2d(size.X, 3)) > size.X, "B20 strike");
             w.CloseWindow();
         }
+
+        /// <summary>
+        /// B20: a colour picker's R, G and B boxes show the colour it starts with.
+        /// </summary>
+        [Fact]
+        public void ColorPickerBoxesShowItsColour()
+        {
+            var picker = new ScreenColorPicker(Colors.Blue);
+            var w = Show(new ScreenOnlyViz(picker), 300, 300);
+            var shown = Descendants(picker).OfType<NumericTextBox>().Select(b => b.Text);
+            Assert.Equal(new[] { Colors.Blue.R, Colors.Blue.G, Colors.Blue.B }.Select(c => c.ToString()), shown);
+            w.CloseWindow();
+        }
     }
 }
