@@ -9,9 +9,9 @@ namespace ObservatoryLib
     public class ColorRangeMenuItem : ExpanderButton
     {
         private SingleAxisControl<Real, D1> _Control;
-        public ColorRangeMenuItem(ColorViewManager viewer) : base(ObsResourceType.ColorRange, "Color Range", true)
+        public ColorRangeMenuItem(ColorController colors) : base(ObsResourceType.ColorRange, "Color Range", true)
         {
-            _Control = new SingleAxisControl<Real, D1>(new TypeFactory<Real>().GetValue, viewer, D1.Only, "Color");
+            _Control = new SingleAxisControl<Real, D1>(new TypeFactory<Real>().GetValue, colors, D1.Only, "Color");
         }
         public override List<ExpanderButton> SubItems() => new List<ExpanderButton>();
         public override ScreenBase MakeControlBody() => _Control;
@@ -23,10 +23,10 @@ namespace ObservatoryLib
     public class ColorSettingsMenu : ExpanderButton
     {
         private List<ExpanderButton> _SubItems = new List<ExpanderButton>();
-        public ColorSettingsMenu(ColorViewManager presenter) : base(ObsResourceType.SeriesColors, "Color settings", false)
+        public ColorSettingsMenu(ColorController colors) : base(ObsResourceType.SeriesColors, "Color settings", false)
         {
             var colorBar = new ColorBarMenuItem();
-            var colorRange = new ColorRangeMenuItem(presenter);
+            var colorRange = new ColorRangeMenuItem(colors);
             _SubItems.Add(colorBar);
             _SubItems.Add(colorRange);
         }

@@ -9,7 +9,7 @@ namespace ObservatoryLib
     /// Chooses the colour range from user-set limits or, when unset, from the union of content
     /// ranges, and forwards it to the viewer.
     /// </summary>
-    public class ColorController
+    public class ColorController : IBoundsProvider<Real>
     {
         private Func<List<IColorSyncable>> _ColorContent;
         private ColorViewManager _Viewer;
@@ -108,6 +108,29 @@ namespace ObservatoryLib
         public void SetPosInfColor(Color color)
         {
             _Async.QueueAndWait((m) => _Viewer.SetPosInfColor(color, m));
+        }
+
+        /// <summary>
+        /// The colour range menu's limits: set as SetColorMinMax sets them, so they hold, but
+        /// without waiting for the frame that shows them, as the menu runs on the window's thread.
+        /// </summary>
+        public void SetBounds(Bounds<Real> value)
+        {
+            _UserMinValue = value.MinValue.Value;
+            _UserMaxValue = value.MaxValue.Value;
+
+            _Sync_PresentItemsUpdated();
+        }
+
+        public Bounds<Real> GetBounds()
+        {
+            return _Viewer.ShowingMinMax();
+        }
+
+        public event Action<Bounds<Real>> BoundsUpdated
+        {
+            add { _Viewer.BoundsUpdated += value; }
+            remove { _Viewer.BoundsUpdated -= value; }
         }
 
         private void _Sync_PresentItemsUpdated()

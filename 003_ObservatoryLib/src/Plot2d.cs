@@ -57,9 +57,12 @@ namespace ObservatoryLib
             // The Viewing menu lists only the actions already registered at this point. Actions
             // registered later do not appear in it.
             menu.AddTopLevelMenu(new ViewingMenu(bg.Actions.GetAllActions().Where((i) => { return i.MenuInfo.Category == MenuCategory.Viewing; }).ToList()));
-            menu.AddTopLevelMenu(new ColorSettingsMenu(c));
+            // The colour range menu sets the limits through the controller, so they hold as the
+            // controller's own do.
+            var colors = new ColorController(sync, c);
+            menu.AddTopLevelMenu(new ColorSettingsMenu(colors));
 
-            return new Plot2dSource<TX, TY>(sync, new ColorController(sync, c), view, axes, mouse, saver, menu, bg, selection);
+            return new Plot2dSource<TX, TY>(sync, colors, view, axes, mouse, saver, menu, bg, selection);
         }
 
         protected static void RequestZoom(MouseEventArgs mouse, IViewer2d view, MouseInfoProvider2d provider)

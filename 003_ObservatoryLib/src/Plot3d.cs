@@ -157,9 +157,12 @@ namespace ObservatoryLib
             sync.AddItem(menu as ISyncable);
             // Only actions registered above show up under the Viewing menu.
             menu.AddTopLevelMenu(new ViewingMenu(background.Actions.GetAllActions().Where((i) => { return i.MenuInfo.Category == MenuCategory.Viewing; }).ToList()));
-            menu.AddTopLevelMenu(new ColorSettingsMenu(c));
+            // The colour range menu sets the limits through the controller, so they hold as the
+            // controller's own do.
+            var colors = new ColorController(sync, c);
+            menu.AddTopLevelMenu(new ColorSettingsMenu(colors));
 
-            return new Plot3dSource<TX, TY, TZ>(sync, cameraAccessor, new ColorController(sync, c), view, axes, mouse, xaxis, yaxis, zaxis, saver, menu, background, selection);
+            return new Plot3dSource<TX, TY, TZ>(sync, cameraAccessor, colors, view, axes, mouse, xaxis, yaxis, zaxis, saver, menu, background, selection);
         }
 
         protected static void RequestZoom(MouseEventArgs mouse, IViewer3d view, MouseInfoProvider3d provider)

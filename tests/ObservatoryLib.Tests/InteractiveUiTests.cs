@@ -307,13 +307,15 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C7, C11, C15: the main menu leads to Color Range; Max's text copied into Min gives
-        /// min = max, which Update refuses; bounds typed and committed with Enter are applied.
+        /// min = max, which Update refuses; bounds typed and committed with Enter are applied, and
+        /// hold while the colour bar relabels itself for them.
         /// </summary>
         [Fact]
         public void MainMenuColourRangeTakesTypedAndPastedBounds()
         {
             var plot = new Plot2d();
             plot.Drawing.AddPoints(new[] { 0.0, 1, 2 }, new[] { 0.0, 1, 2 }, new[] { 0.0, 0.5, 1 });
+            plot.AddColorBar();
             using (var user = new User(plot, new Size(800, 600), "main menu"))
             {
                 user.Click(20, 20);
