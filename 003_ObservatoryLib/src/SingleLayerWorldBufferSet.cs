@@ -10,6 +10,12 @@ namespace ObservatoryLib
     public class SingleLayerWorldBufferSet : IVaoCacheGroup<WorldImageSerializer>, IVaoCacheGroup, IRenderAll
     {
         public SharedWorldImageSerializer Image = new SharedWorldImageSerializer();
+        /// <summary>
+        /// Value images (a RealImage's values through the colour map) draw with a program of their
+        /// own, and a shared serializer draws all its items with the type of its first: they are
+        /// kept apart from the bitmaps.
+        /// </summary>
+        private SharedWorldImageSerializer _ValueImages = new SharedWorldImageSerializer();
         public Dictionary<Name, SharedSingleWorldPointSerializer> SinglePoints = new Dictionary<Name, SharedSingleWorldPointSerializer>();
         private bool _DepthTest;
 
@@ -28,7 +34,7 @@ namespace ObservatoryLib
             // Images draw before dynamic serializers; single points draw after both.
             _Groups = new List<IVaoCacheGroup>()
             {
-                Image, _DynamicSerializers, 
+                Image, _ValueImages, _DynamicSerializers, 
             };
         }
 
@@ -117,7 +123,7 @@ namespace ObservatoryLib
         {
             lock (_Baton)
             {
-                Image.AddOrUpdateItem(ownerId, item);
+                (item.Vao == VaoType.WorldValueImage ? _ValueImages : Image).AddOrUpdateItem(ownerId, item);
             }
         }
 

@@ -70,6 +70,7 @@ namespace ObservatoryLib.Tests
             var picture = Quadrants();
             plot.Images2.Add2d(picture, new Vector2d(0.05, 0.05), new Vector2d(0.35, 0.05), new Vector2d(0.35, 0.35), new Vector2d(0.05, 0.35));
             plot.Screen.AddImageFractional(picture, new Vector2d(0.25, 0.3), new Vector2d(0.1, 0.1));
+            plot.Images2.Add2d(new RealImage(new[] { 0.0, 1 }, 2, 1), new Vector2d(0.5, 0.05), new Vector2d(0.8, 0.05), new Vector2d(0.8, 0.2), new Vector2d(0.5, 0.2));
             plot.Add(new FunctionGraph<Real, Real>(x => 0.5 + 0.25 * x.Value, x => (RealColor)Colors.Purple));
             var title = plot.Screen.AddTitle("Title");
             plot.Text.AddToPlot("label", 0.6, 0.3);
@@ -82,6 +83,9 @@ namespace ObservatoryLib.Tests
             // B6: the lower left of the picture at the lower left corner of its data rectangle.
             Assert.True(f.Shows(Pixel(plot, 0.125, 0.125), Colors.Blue), "B6 " + f.At(Pixel(plot, 0.125, 0.125)));
             Assert.True(f.Shows(Pixel(plot, 0.275, 0.275), Colors.Orange), "B6 " + f.At(Pixel(plot, 0.275, 0.275)));
+            // B6: a value image beside the picture, its values 0 and 1 through the whole colour map.
+            var map = plot.ColorRange.GetColorMap();
+            Assert.True(f.Shows(Pixel(plot, 0.575, 0.125), map.GetColor(0)) && f.Shows(Pixel(plot, 0.725, 0.125), map.GetColor(1)), "B6 values " + f.At(Pixel(plot, 0.725, 0.125)));
             // B15: in window fractions, Y down.
             Assert.True(f.Shows(new Vector2d(0.23 * f.Width, 0.28 * f.Height), Colors.Red), "B15 " + f.At(new Vector2d(0.23 * f.Width, 0.28 * f.Height)));
             Assert.True(f.Shows(new Vector2d(0.27 * f.Width, 0.32 * f.Height), Colors.Green), "B15 " + f.At(new Vector2d(0.27 * f.Width, 0.32 * f.Height)));
@@ -100,7 +104,6 @@ namespace ObservatoryLib.Tests
             var hide = Descendants(menu).OfType<ScreenString>().Single(s => s.Text == "Hide");
             Assert.True((hide.Location - at).Length < 50 && new Frame(plot).Ink(hide.Location, hide.ContentSize()) > 20, "B16 menu at " + hide.Location);
             // B17: both ends of the colour map in the bar.
-            var map = plot.ColorRange.GetColorMap();
             Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.02)), "B17 low end");
             Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.98)), "B17 high end");
 
