@@ -11,8 +11,7 @@ namespace ObservatoryLib
     public class ColorViewManager : SyncableBase,
                                     IColorViewManager,
                                     IColorConverter,
-                                    IRenderAll,
-                                    IBoundsProvider<Real>
+                                    IRenderAll
     {
         private TwoStepLinearConverter _Converter;
         private object _SyncBaton;
