@@ -63,11 +63,6 @@ namespace ObservatoryLib
                 yield return 2.0 * Math.PI * i / count;
         }
 
-        public static IEnumerable<double> Ones(int count)
-        {
-            return Enumerable.Repeat(1.0, count);
-        }
-
         /// <summary>
         /// The smallest power of two that is at least v (1 for v below 2), e.g. 300 gives 512.
         /// </summary>
