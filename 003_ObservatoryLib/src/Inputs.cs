@@ -19,12 +19,21 @@ namespace ObservatoryLib
         private static readonly List<Keys> _KeysDown = new List<Keys>();
         private static bool _LeftDown;
         private static bool _RightDown;
+        /// <summary>
+        /// While an input event is handled (HandleAsOf): the state when it arrived.
+        /// </summary>
+        [System.ThreadStatic]
+        private static HoldingState _AsOf;
 
         /// <summary>
-        /// A copy of the state now; later key and button events do not change it.
+        /// A copy of the state now; later key and button events do not change it. While an input
+        /// event is handled, the state when that event arrived.
         /// </summary>
         public static HoldingState CurrentHoldingState()
         {
+            var asOf = _AsOf;
+            if (asOf != null)
+                return new HoldingState(asOf.leftMouseButton, asOf.RightMouseButton, asOf.holdingKeys.ToList(), false);
             lock (_Baton)
             {
                 return new HoldingState(_LeftDown, _RightDown, _KeysDown.ToList(), false);
@@ -33,9 +42,30 @@ namespace ObservatoryLib
 
         public static bool IsKeyDown(Keys key)
         {
+            var asOf = _AsOf;
+            if (asOf != null)
+                return asOf.holdingKeys.Contains(HoldingState.Normalize(key));
             lock (_Baton)
             {
                 return _KeysDown.Contains(HoldingState.Normalize(key));
+            }
+        }
+
+        /// <summary>
+        /// Handles an input event, queued to the next sync, as of the state taken when it arrived
+        /// (CurrentHoldingState then): by the time it is handled a quick click or tap is over.
+        /// </summary>
+        internal static void HandleAsOf(HoldingState state, System.Action handle)
+        {
+            var outer = _AsOf;
+            _AsOf = state;
+            try
+            {
+                handle();
+            }
+            finally
+            {
+                _AsOf = outer;
             }
         }
 

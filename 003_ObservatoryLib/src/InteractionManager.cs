@@ -347,9 +347,8 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// Key actions are judged by the keys held now plus the event's own key: the key is
-        /// counted as held even if its release was already seen by Inputs, since events are
-        /// handled at the next sync and a quick tap is over by then.
+        /// Key actions are judged by the keys held when the event came plus the event's own key:
+        /// the key is counted as held even for its own release.
         /// </summary>
         private void RunKeyActions(InputEventType trigger, Keys? key, Action<UserActionBase> activateWithArgs)
         {

@@ -18,18 +18,12 @@ namespace ObservatoryLib
 		public event Action<MouseEventActivatedArgs> NamedItemClicked;
 		public event Action<Name> NamedItemMouseOver;
 
-		private SyncActionToken _MouseDownActionToken = new SyncActionToken("MouseDown");
+		// Only moves and leaves are merged: a newer one replaces the one still waiting. Presses,
+		// releases, double clicks and keys each go out, however quickly they follow each other.
 		private SyncActionToken _MouseMoveActionToken = new SyncActionToken("MouseMove");
-		private SyncActionToken _MouseUpActionToken = new SyncActionToken("MouseUp");
-		private SyncActionToken _MouseDblActionToken = new SyncActionToken("MouseDbl");
-		private SyncActionToken _KeyDownActionToken = new SyncActionToken("KeyDown");
 		private SyncActionToken _MouseLeaveActionToken = new SyncActionToken("MouseLeave");
 
 		private bool _LastMouseLeave = false;
-		private MouseEventArgs _LastMouseDown = null;
-		private MouseEventArgs _LastMouseMove = null;
-		private MouseEventArgs _LastMouseUp = null;
-		private MouseEventArgs _LastMouseDoubleClick = null;
 		private int _Deltas = 0;
 		private bool _MouseDownRight = false;
 
@@ -66,14 +60,11 @@ namespace ObservatoryLib
 
 			control.MouseWheel += InitialMouseWheel;
 
-			// Mouse up, key up and key press are queued through Run, which also takes the baton;
-			// mouse down and move are not.
-			control.MouseUp += mouse => Run(() => InitialMouseUp(mouse), "MUp");
+			control.MouseUp += InitialMouseUp;
 
-			control.KeyDown += QueueKeyDown;
-
-			control.KeyUp += key => Run(() => OnKeyUp(key), "KUp");
-			control.KeyPress += key => Run(() => OnKeyPress(key), "KPress", true);
+			control.KeyDown += key => QueueKey(() => OnKeyDown(key));
+			control.KeyUp += key => QueueKey(() => OnKeyUp(key));
+			control.KeyPress += key => QueueKey(() => OnKeyPress(key));
 
 			control.MouseDoubleClick += InitialMouseDblClick;
 			control.MouseLeave += InitialMouseLeave;
@@ -82,73 +73,39 @@ namespace ObservatoryLib
 		private void InitialMouseLeave()
 		{ DoAtSync(() => { foreach (IInteractive i in _GetInteractives()) { i.Actions.OnMouseLeaveOccurred(); } }, _MouseLeaveActionToken); }
 
-		private void InitialMouseDown(MouseEventArgs mouse)
-		{
-			// Stored before queuing so the pick callback knows this event kind is still waiting.
-			_LastMouseDown = mouse;
-			DoAtSync(() =>
-			{
-				// can seemingly double
-				GetGuidForMouse(mouse, ClickMouseCallback);
-			}, _MouseDownActionToken);
-		}
+		private void InitialMouseDown(MouseEventArgs mouse) => QueuePick(mouse, OnMouseDown);
 
-		private void InitialMouseMove(MouseEventArgs mouse)
-		{
-			_LastMouseMove = mouse;
-			DoAtSync(() =>
-			{
-				GetGuidForMouse(mouse, ClickMouseCallback);
-			}, _MouseMoveActionToken);
-		}
+		private void InitialMouseMove(MouseEventArgs mouse) => QueuePick(mouse, OnMouseMove, _MouseMoveActionToken);
 
-		private void InitialMouseUp(MouseEventArgs mouse)
-		{
-			_LastMouseUp = mouse;
-			DoAtSync(() =>
-			{
-				GetGuidForMouse(mouse, ClickMouseCallback);
-			}, _MouseUpActionToken);
-		}
+		private void InitialMouseUp(MouseEventArgs mouse) => QueuePick(mouse, OnMouseUp);
 
-		private void InitialMouseDblClick(MouseEventArgs mouse)
-		{
-			_LastMouseDoubleClick = mouse;
-			DoAtSync(() =>
-			{
-				GetGuidForMouse(mouse, ClickMouseCallback);
-			}, _MouseDblActionToken);
-		}
+		private void InitialMouseDblClick(MouseEventArgs mouse) => QueuePick(mouse, OnMouseDoubleClick);
 
 		private void InitialMouseWheel(MouseEventArgs mouse)
 		{
 			// Wheel deltas add up until the next pick callback, so several quick scrolls go out as
 			// one event.
 			_Deltas += mouse.Delta;
-
-			// A null token here leaves wheel events unmerged, while the other mouse kinds pass
-			// their own token.
-			DoAtSync(() =>
-			{
-				GetGuidForMouse(mouse, ClickMouseCallback);
-			}, null);
+			QueuePick(mouse, WheelCallback);
 		}
 
 		/// <summary>
-		/// One pick result serves every event kind still waiting, in fixed order: down, move, up,
-		/// double click, wheel. Each flag is cleared before dispatch so a re-entrant event is not
-		/// lost.
+		/// Asks the next click-pick pass for the name under the event's point and then handles the
+		/// event with it, with the keys and buttons held when the event arrived: a quick click or
+		/// tap is over by the next sync. Each event gets its own pick, in the order they came.
 		/// </summary>
-		private void ClickMouseCallback(MouseEventIdArgs m)
+		private void QueuePick(MouseEventArgs mouse, Action<MouseEventIdArgs> handle, SyncActionToken token = null)
 		{
-			if (_LastMouseDown != null)
-			{ _LastMouseDown = null; OnMouseDown(m); }
-			if (_LastMouseMove != null)
-			{ _LastMouseMove = null; OnMouseMove(m); }
-			if (_LastMouseUp != null)
-			{ _LastMouseUp = null; OnMouseUp(m); }
-			if (_LastMouseDoubleClick != null)
-			{ _LastMouseDoubleClick = null; OnMouseDoubleClick(m); }
+			var held = Inputs.CurrentHoldingState();
+			DoAtSync(() => GetGuidForMouse(mouse, m => Inputs.HandleAsOf(held, () => handle(m))), token);
+		}
+
+		/// <summary>
+		/// The first wheel pick after some scrolls sends their summed deltas; the later ones find
+		/// nothing left.
+		/// </summary>
+		private void WheelCallback(MouseEventIdArgs m)
+		{
 			if (_Deltas != 0)
 			{
 				MouseEventIdArgs me = m.WithDelta(_Deltas);
@@ -313,9 +270,13 @@ namespace ObservatoryLib
 
 		#region OtherEvents
 
-		private void QueueKeyDown(KeyEventArgs e)
+		/// <summary>
+		/// Every key event is handled at the next sync, with the keys held when it arrived.
+		/// </summary>
+		private void QueueKey(Action handle)
 		{
-			DoAtSync(() => { OnKeyDown(e); }, _KeyDownActionToken);
+			var held = Inputs.CurrentHoldingState();
+			Run(() => Inputs.HandleAsOf(held, handle));
 		}
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using ObservatoryLib.Drawing;
 
@@ -23,18 +24,18 @@ namespace ObservatoryLib
     public class ClickPickHost
     {
         Stopwatch w = new Stopwatch();
-        ClickPickFrameRequest _Request;
+        List<ClickPickFrameRequest> _Requests = new List<ClickPickFrameRequest>();
 
         /// <summary>
-        /// Only one request is kept. A second request before the read replaces the first.
+        /// Every request made before the read is kept; the read answers each, in the order made.
         /// </summary>
-        public bool ClickPickRequested => _Request != null;
+        public bool ClickPickRequested => _Requests.Count > 0;
 
         public void RequestClickPick(ClickPickFrameRequest request)
         {
             // SetRenderer must be called before any request is made.
             if (_ReadPixel == null) throw new Exception("Cannot read click pick beause no method has been provided to read a specified pixel's ID");
-            _Request = request;
+            _Requests.Add(request);
         }
 
         Func<int, int, PickId> _ReadPixel;
@@ -47,14 +48,16 @@ namespace ObservatoryLib
         public void ReadClickPick()
         {
             Shorthand.Start("ReadClickPickInHost");
-            if (_Request == null) throw new Exception("Cannot read click pick when no request has been made.");
-            Name name = _ReadPixel(_Request.Mouse.X, _Request.Mouse.Y).Name;
-            Shorthand.Start("ClickPickCallBack");
-            _Request.DoCallBack(name);
-            Shorthand.Stop("ClickPickCallBack");
-            // Cleared after the callback, so ClickPickRequested stays true while the callback
-            // runs.
-            _Request = null;
+            if (_Requests.Count == 0) throw new Exception("Cannot read click pick when no request has been made.");
+            var requests = _Requests;
+            _Requests = new List<ClickPickFrameRequest>();
+            foreach (var request in requests)
+            {
+                Name name = _ReadPixel(request.Mouse.X, request.Mouse.Y).Name;
+                Shorthand.Start("ClickPickCallBack");
+                request.DoCallBack(name);
+                Shorthand.Stop("ClickPickCallBack");
+            }
             Shorthand.Stop("ReadClickPickInHost");
         }
     }

@@ -550,11 +550,20 @@ namespace ObservatoryLib.Tests
                 Release(key);
             }
 
+            /// <summary>
+            /// A quick click: the press, the release and the move that Mono's Windows Forms raises
+            /// after a release come with no frame between them.
+            /// </summary>
             public void Click(int x, int y, WF.MouseButtons b = WF.MouseButtons.Left)
             {
                 Move(x, y);
-                Down(x, y, b);
-                Up(x, y, b);
+                _Control.Invoke(new Action(() =>
+                {
+                    Handle("OnMouseDown", new WF.MouseEventArgs(b, 1, x, y, 0));
+                    Handle("OnMouseUp", new WF.MouseEventArgs(b, 1, x, y, 0));
+                    Handle("OnMouseMove", new WF.MouseEventArgs(WF.MouseButtons.None, 0, x, y, 0));
+                }));
+                Steady();
             }
 
             /// <summary>
@@ -635,11 +644,16 @@ namespace ObservatoryLib.Tests
 
             void Raise(string handler, EventArgs e, bool steady = false)
             {
-                var method = typeof(WF.Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null);
-                _Control.Invoke(new Action(() => method.Invoke(_Control, new object[] { e })));
+                _Control.Invoke(new Action(() => Handle(handler, e)));
                 if (steady) Steady();
                 else Settle();
             }
+
+            /// <summary>
+            /// Raises the event on the control; called on the control's thread.
+            /// </summary>
+            void Handle(string handler, EventArgs e) =>
+                typeof(WF.Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(_Control, new object[] { e });
 
             /// <summary>
             /// Waits for two frames (a pick pass and a drawn frame), or a little while when
