@@ -89,7 +89,10 @@ namespace ObservatoryLib
                 }
 
                 this.State.Roi = new Drawing.RectangleF(left, top, right - left, bottom - top);
-                this.OnPhaseChanged(SelectionPhase.Selecting);
+                // The drag's last event, at the release, is handled here after the release has
+                // opened the menu; it must not take the selection back to Selecting.
+                if (State.Phase != SelectionPhase.SelectionPending)
+                    this.OnPhaseChanged(SelectionPhase.Selecting);
 
                 if (IsShowing())
                     _Quad.IsVisible = true;

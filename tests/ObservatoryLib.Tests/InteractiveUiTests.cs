@@ -108,7 +108,7 @@ namespace ObservatoryLib.Tests
         /// <summary>
         /// C6, C8: a right click opens "Save Screenshot" at the pointer and a left click closes
         /// it; S+drag shows the blue selection, its menu offers Zoom and Cancel, and Zoom shows
-        /// just the selected rectangle.
+        /// just the selected rectangle and ends the selection.
         /// </summary>
         [Fact]
         public void RightClickMenuAndRectangleSelectionZoom()
@@ -140,6 +140,7 @@ namespace ObservatoryLib.Tests
                 Assert.True(IsShown(All<ScreenLabel>(plot).Single(l => l.Text == "Cancel")));
                 user.Click((int)zoom.Location.X + 10, (int)zoom.Location.Y + 10);
                 AssertArea(RectangularArea.FromMinMax(from.X, to.Y, to.X, from.Y), plot.Camera.VisibleArea());
+                Assert.False(IsShown(zoom));
             }
         }
 
