@@ -102,8 +102,8 @@ namespace ObservatoryLib
             SwapBtn.SetIsMouseAlive(_Quad.AliveFactorFunc);
             SwapBtn.Click += m => OnSwapButtonClicked(Prev, Next);
 
-            // Draw order: black line lowest, blue quad above it, swap button on top so it stays
-            // clickable over the quad.
+            // Draw order: black line lowest, blue quad above it, the hover outlines (layer 2)
+            // above that, swap button on top so it stays clickable over the quad and outlines.
             PlaceChild(_Quad, QuadPlacement(), 1);
             PlaceChild(_Line, QuadPlacement(_LineThicknessPixels), 0);
             
@@ -111,7 +111,7 @@ namespace ObservatoryLib
             PlaceChild(HideNextButton, NextHidePlacement(), 0);
             PlaceChild(ClosePrevButton, PrevClosePlacement(), 0);
             PlaceChild(CloseNextButton, NextClosePlacement(), 0);
-            PlaceChild(SwapBtn, SwapPlacement(), 2);
+            PlaceChild(SwapBtn, SwapPlacement(), 3);
 
             RegisterButtonForHints(HidePrevButton, Colors.Green, true, false);
             RegisterButtonForHints(HideNextButton, Colors.Green, false, true);

@@ -389,7 +389,8 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C17: dragging the border between two plots moves it by the distance dragged; its hide
-        /// button collapses the left plot, and the unhide icon brings it back.
+        /// button collapses the left plot, the unhide icon brings it back, and the swap button
+        /// trades the two plots.
         /// </summary>
         [Fact]
         public void SplitBorderDragsHidesAndUnhides()
@@ -417,6 +418,12 @@ namespace ObservatoryLib.Tests
                 user.Move((int)unhide.Location.X + 5, (int)unhide.Location.Y + 5);
                 user.Click((int)unhide.Location.X + 5, (int)unhide.Location.Y + 5);
                 Assert.Equal(edge, leftArea().Max.X, 3);
+
+                // The swap button sits on the border, over the outlines its hover shows; the
+                // click lands between its arrows.
+                var swap = All<SplitFigureBorder>(overlay).Single().SwapBtn;
+                user.Click((int)swap.Location.X + 10, (int)swap.Location.Y + 13);
+                Assert.Equal(edge, leftArea().Min.X, 3);
             }
         }
 
