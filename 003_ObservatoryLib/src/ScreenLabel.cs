@@ -56,6 +56,7 @@ namespace ObservatoryLib
             double border = selectable ? (fontSize / 8) : 0;
             ScreenBorder sb = new ScreenBorder("", selBackColor, borderColor, border);
             Init(String, sb);
+            Click += OnClick;
         }
 
         public static double DefaultSpacing(double fontSize) => fontSize / 4;
@@ -98,11 +99,11 @@ namespace ObservatoryLib
             String.ReplaceText(text);
         }
 
-        public event Action<string> LabelClick;
         /// <summary>
-        /// Nothing in this class subscribes this handler, so LabelClick is raised only if something
-        /// else routes clicks here.
+        /// Raised with the label's text when the label is clicked.
         /// </summary>
+        public event Action<string> LabelClick;
+
         private void OnClick(MouseEventArgs obj)
         {
             LabelClick?.Invoke(Text);
