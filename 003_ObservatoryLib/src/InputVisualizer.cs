@@ -54,7 +54,7 @@ namespace ObservatoryLib
             };
             Actions.KeyUpOccurred += k => _KeysPressedLabel.Reset("Pressed: " + ActivationPrecondition.KeyString(k.KeyCode));
             // Right-button and wheel highlights clear when their labels start fading; the left
-            // highlight instead follows the live button state in UpdateMouse.
+            // highlight instead follows the button state in UpdateMouse.
             _RiteClickLabel.StartedFading += () => DoAtSync(()=>ClearRiteMouseDown());
             _WheelLabel.StartedFading += () => DoAtSync(() => ClearMouseWheel());
         }
@@ -186,17 +186,26 @@ namespace ObservatoryLib
             });
         }
 
+        /// <summary>
+        /// The buttons as held when the event came: the left one lights while held, the right one
+        /// too (its release lights it until its label fades).
+        /// </summary>
         void UpdateMouse(MouseEventArgs obj)
         {
+            var held = Inputs.CurrentHoldingState();
             DoAtSync(() =>
             {
-                if (Inputs.CurrentHoldingState().leftMouseButton)
+                if (held.leftMouseButton)
                 {
                     DrawLeftMouseButtonDown();
                 }
                 else
                 {
                     ClearLeftMouseDown();
+                }
+                if (held.RightMouseButton)
+                {
+                    DrawRightMouseButtonDown();
                 }
             });
         }
