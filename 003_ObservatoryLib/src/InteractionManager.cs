@@ -205,6 +205,8 @@ namespace ObservatoryLib
         {
             bool over = IsOver(m);
             bool changed = UpdateTarget(m);
+            // A drag's last event comes before the release, which ends it.
+            if (!right && HasMouseCapture && m != null) RaiseDrag(m, false);
             Raise(m, over, MouseUpReceived, MouseUpOccurred);
             if (right)
             {
@@ -220,7 +222,6 @@ namespace ObservatoryLib
             {
                 if (HasMouseCapture)
                 {
-                    if (m != null) RaiseDrag(m, false);
                     HasMouseCapture = false;
                     _DragActions = new List<UserActionMouseDrag>();
                     changed = true;

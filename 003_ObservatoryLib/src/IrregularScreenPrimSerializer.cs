@@ -19,6 +19,12 @@ namespace ObservatoryLib
             : base(id, prim, vao, 7, prim.GetNumberVertsPerElement(), 2)
         { }
 
+        /// <summary>
+        /// Screen prims all lie at one depth, so they are drawn without the depth test, as the
+        /// other screen serializers are: a higher layer then covers a lower one.
+        /// </summary>
+        public override GlConditions GetConditions(IRenderer renderer) => new GlConditions(false, true, renderer.ColorMapTextureId);
+
         public void AddVertices(PickId pickId, Vertex2[] points, double[] pointSize, Stencil[] stencils, bool[] isVisible,
                                 Vector2d[] otherPts = null)
         {

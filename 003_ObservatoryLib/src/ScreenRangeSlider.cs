@@ -129,6 +129,9 @@ namespace ObservatoryLib
         {
             DoAtSync(() =>
             {
+                // Only a release that ends a drag of a knob reports; other releases in the
+                // window reach this handler too.
+                if (!_IsDragging) return;
                 var args = new EventArgs(this, Lower.Value, Upper.Value, isStillDragging: false);
                 _IsDragging = false;
                 Task.Run(() => RangeUpdated?.Invoke(args));

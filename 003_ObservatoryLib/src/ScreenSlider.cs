@@ -121,6 +121,8 @@ namespace ObservatoryLib
             MinValue = minValue;
             MaxValue = maxValue;
             Value = value;
+            // The starting value counts as reported, as one set by SetValue does.
+            _LastReported = value;
 
             PlaceChildLiteral(_Drawing, new Vector2d(0, 0), AlignmentType.Low, AlignmentType.Low);
             PlaceChildLiteral(_HDrawing, new Vector2d(0, 0), AlignmentType.Low, AlignmentType.Low);

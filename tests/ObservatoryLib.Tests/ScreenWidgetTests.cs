@@ -31,12 +31,20 @@ namespace ObservatoryLib.Tests
             var slider = new ScreenSlider(0, 10, 5, 10, 100);
             // Not draggable itself, so a drag of the knob leaves the slider in place.
             viz.Screen.PlaceLiteral(slider, new Vector2d(20, 220), enableDragging: false);
+            var range = new ScreenRangeSlider(0, 10, 10, 100, 2, 8);
+            viz.Screen.PlaceLiteral(range, new Vector2d(20, 260), enableDragging: false);
+            var label = new ScreenLabel("pick", 16, selectable: true);
+            viz.Screen.PlaceLiteral(label, new Vector2d(200, 220));
             var box = new ScreenTextBox("", 16);
             viz.Screen.PlaceLiteral(box, new Vector2d(200, 150));
             int clicks = 0;
             button.Click += _ => clicks++;
             double? slid = null;
             slider.ValueUpdated += e => { if (!e.IsStillDragging) slid = e.Value; };
+            int ranged = 0;
+            range.RangeUpdated += _ => ranged++;
+            string labelled = null;
+            label.LabelClick += t => labelled = t;
             string committed = null;
             box.TextCommitted += t => committed = t;
             var w = Show(viz, 500, 300);
@@ -67,11 +75,20 @@ namespace ObservatoryLib.Tests
             Assert.Equal(1, clicks);
             Assert.True(f.Ink(leftClick.Location, leftClick.ContentSize()) > 20, "B19 left-click label");
             Assert.True(f.Shows(visualiser.Location + new Vector2d(35, 47), Colors.Green), "B19 wheel " + f.At(visualiser.Location + new Vector2d(35, 47)));
+            // A release away from the sliders moves neither.
+            Assert.Null(slid);
+            Assert.Equal(0, ranged);
 
-            // B20: the knob dragged by 30 of its 100 pixels, then "hi" and Enter typed into the
-            // text box. The knob is grabbed above the track: where they overlap, the track, drawn
-            // first, is what the pick pass finds.
-            var knob = slider.Location + new Vector2d(60, 4);
+            // B19: the right button lights while it is held; B20: a selectable label is clicked.
+            Raise(w, "MouseDown", new MouseEventArgs(MouseButtons.Right, 1, 100, 100, 0));
+            Assert.True(new Frame(viz).Shows(visualiser.Location + new Vector2d(48, 38), Colors.Blue), "B19 right button");
+            Raise(w, "MouseUp", new MouseEventArgs(MouseButtons.Right, 1, 100, 100, 0));
+            Click(w, label.Location + label.ContentSize() / 2);
+            Assert.Equal("pick", labelled);
+
+            // B20: the knob, grabbed at its centre over the track, dragged by 30 of its 100
+            // pixels, then "hi" and Enter typed into the text box.
+            var knob = slider.Location + new Vector2d(60, 10);
             Raise(w, "MouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)knob.X, (int)knob.Y, 0));
             Raise(w, "MouseDown", new MouseEventArgs(MouseButtons.Left, 1, (int)knob.X, (int)knob.Y, 0));
             Raise(w, "MouseMove", new MouseEventArgs(MouseButtons.Left, 0, (int)knob.X + 30, (int)knob.Y, 0));
@@ -85,8 +102,8 @@ namespace ObservatoryLib.Tests
             var clock = Stopwatch.StartNew();
             while (slid == null && clock.ElapsedMilliseconds < 2000) Thread.Sleep(20);
             Assert.Equal(8, slid.Value, 6);
-            // The knob's dark disc shows where it now is, not where it was.
-            Assert.True(f.Shows(knob + new Vector2d(30, 0), Colors.Black, 1, 40) && !f.Shows(knob, Colors.Black, 1, 40), "B20 knob");
+            // The knob's light disc, drawn over the track, shows where it now is, not where it was.
+            Assert.True(f.Shows(knob + new Vector2d(30, 0), Colors.LightGray, 1) && !f.Shows(knob, Colors.LightGray, 1), "B20 knob");
             Assert.Equal("hi", committed);
             Assert.True(f.Ink(box.Location, box.ContentSize()) > 20, "B20 typed text");
             w.CloseWindow();
