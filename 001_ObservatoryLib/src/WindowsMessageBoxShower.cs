@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 
 namespace ObservatoryLib
@@ -30,7 +31,9 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// filter is in the Windows Forms form, for example "PNG|*.png".
+        /// filter is in the Windows Forms form, for example "PNG|*.png". The dialog belongs to the
+        /// window that has the focus (the plot that asks), and the focus goes back to that
+        /// window's control when it closes, which Mono does not do by itself.
         /// </summary>
         public string GetSaveFilenameFromDialog(string defaultName, string defaultExt, string filter)
         {
@@ -41,7 +44,11 @@ namespace ObservatoryLib
                     dialog.FileName = defaultName;
                     dialog.DefaultExt = defaultExt;
                     dialog.Filter = filter;
-                    return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+                    var owner = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.ContainsFocus);
+                    var focused = owner?.ActiveControl;
+                    var fileName = dialog.ShowDialog(owner) == DialogResult.OK ? dialog.FileName : null;
+                    focused?.Focus();
+                    return fileName;
                 }
             });
         }

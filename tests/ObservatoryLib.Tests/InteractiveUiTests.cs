@@ -348,7 +348,8 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C10: Ctrl+S opens the save dialog offering ScreenShot.png and writes the frame where
-        /// the dialog says; cancelling the dialog saves nothing and says so.
+        /// the dialog says; cancelling the dialog saves nothing and says so, and the plot has the
+        /// keys again.
         /// </summary>
         [Fact]
         public void CtrlSSavesTheFrameWhereTheDialogSays()
@@ -376,6 +377,7 @@ namespace ObservatoryLib.Tests
 
                     user.InSaveDialog(dialog => button(dialog, "Cancel").PerformClick());
                     lock (said) Assert.Contains("Could not save screenshot because no filename was provided.", said);
+                    Assert.True(user.HasFocus, "the plot has the keys again");
                 }
             }
             finally
@@ -541,6 +543,8 @@ namespace ObservatoryLib.Tests
             }
 
             public FigureWindow Window { get; }
+
+            public bool HasFocus => (bool)_Control.Invoke(new Func<bool>(() => _Control.Focused));
 
             public System.Drawing.Size ClientSize => (System.Drawing.Size)_Control.Invoke(new Func<System.Drawing.Size>(() => _Control.ClientSize));
 
