@@ -72,9 +72,16 @@ namespace ObservatoryLib
             Actions.Drag += Actions_Drag;
         }
 
+        /// <summary>
+        /// Whether Shift was held when the last key went down: a caret key acts on its release,
+        /// and a quick Shift+End may let go of Shift first.
+        /// </summary>
+        private bool _ShiftAtKeyDown;
+
         private void OnKeyDownReceived(KeyEventArgs obj)
         {
             if (!Actions.HasFocus) { return; }
+            _ShiftAtKeyDown = Inputs.IsKeyDown(Keys.ShiftKey);
             if (obj.KeyCode == Keys.Back)
             {
                 OnBackSpaceKeyPressed();
@@ -93,7 +100,7 @@ namespace ObservatoryLib
         {
             if (!Actions.HasFocus) { return; }
 
-            var shiftHeld = Inputs.IsKeyDown(Keys.ShiftKey);
+            var shiftHeld = _ShiftAtKeyDown;
 
             // Caret movement keys act on key up, while editing keys act on key down.
             if (obj.KeyCode == Keys.Left)
@@ -210,7 +217,7 @@ namespace ObservatoryLib
         /// </summary>
         private void OnSpecialKeyPressed(char c)
         {
-            bool shiftHeld = Inputs.IsKeyDown(Keys.None);
+            bool shiftHeld = Inputs.IsKeyDown(Keys.A);
             bool ctrlHeld = Inputs.IsKeyDown(Keys.C);
             bool xHeld = Inputs.IsKeyDown(Keys.X);
             bool pHeld = Inputs.IsKeyDown(Keys.V);

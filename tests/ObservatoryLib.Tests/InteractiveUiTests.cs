@@ -308,7 +308,8 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C7, C11, C15: the main menu leads to Color Range; Max's text copied into Min gives
-        /// min = max, which Update refuses; bounds typed and committed with Enter are applied.
+        /// min = max, which Update refuses; bounds typed over a selection (Shift+Home, Ctrl+A)
+        /// and committed with Enter are applied.
         /// </summary>
         [Fact]
         public void MainMenuColourRangeTakesTypedAndPastedBounds()
@@ -338,7 +339,8 @@ namespace ObservatoryLib.Tests
 
                 user.SelectAll(boxes[0]);
                 user.Type("-1");
-                user.SelectAll(boxes[1]);
+                user.Click((int)boxes[1].Location.X + 10, (int)boxes[1].Location.Y + 10);
+                user.Tap(WF.Keys.A, '\x01', WF.Keys.ControlKey);
                 user.Type("0.5");
                 user.Tap(WF.Keys.Enter, '\r');
                 Assert.Equal(-1, plot.ColorRange.GetColorMin());
@@ -617,12 +619,16 @@ namespace ObservatoryLib.Tests
             }
 
             /// <summary>
-            /// Clicks at the end of a text box and selects its text with Shift+Home.
+            /// Clicks at the end of a text box and selects its text with Shift+Home, letting go of
+            /// Shift first, as a quick tap often does.
             /// </summary>
             public void SelectAll(ScreenTextBox box)
             {
                 Click((int)box.Location.X + 140, (int)box.Location.Y + 10);
-                Tap(WF.Keys.Home, '\0', WF.Keys.ShiftKey);
+                Press(WF.Keys.ShiftKey);
+                Press(WF.Keys.Home);
+                Release(WF.Keys.ShiftKey);
+                Release(WF.Keys.Home);
             }
 
             /// <summary>
