@@ -601,15 +601,20 @@ namespace ObservatoryLib.Tests
             }
 
             /// <summary>
-            /// A key tapped (typing c unless it is '\0') while the held keys are down.
+            /// A key tapped (typing c unless it is '\0') while the held keys are down, quickly: all
+            /// its events come with no frame between them.
             /// </summary>
             public void Tap(WF.Keys key, char c = '\0', params WF.Keys[] held)
             {
-                foreach (var h in held) Press(h);
-                Press(key);
-                if (c != '\0') Raise("OnKeyPress", new WF.KeyPressEventArgs(c));
-                Release(key);
-                foreach (var h in Enumerable.Reverse(held)) Release(h);
+                _Control.Invoke(new Action(() =>
+                {
+                    foreach (var h in held) Handle("OnKeyDown", new WF.KeyEventArgs(h));
+                    Handle("OnKeyDown", new WF.KeyEventArgs(key));
+                    if (c != '\0') Handle("OnKeyPress", new WF.KeyPressEventArgs(c));
+                    Handle("OnKeyUp", new WF.KeyEventArgs(key));
+                    foreach (var h in Enumerable.Reverse(held)) Handle("OnKeyUp", new WF.KeyEventArgs(h));
+                }));
+                Steady();
             }
 
             public void Type(string text)
