@@ -518,8 +518,9 @@ namespace ObservatoryLib.Tests
         /// <summary>
         /// A shown figure and the user in front of it. Each event is raised on the window's
         /// Windows Forms control, on its thread, as Windows Forms raises it for real input; the
-        /// figure then gets frames to take it in (events within one frame would be merged), and
-        /// after the last event of a gesture the view is left to come to rest.
+        /// figure then gets frames to take it in, except within a click or a key tap, which come
+        /// as quickly as a quick user's, and after the last event of a gesture the view is left
+        /// to come to rest.
         /// </summary>
         internal sealed class User : IDisposable
         {
