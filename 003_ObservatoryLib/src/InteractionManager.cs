@@ -205,6 +205,8 @@ namespace ObservatoryLib
         {
             bool over = IsOver(m);
             bool changed = UpdateTarget(m);
+            // A drag's last event comes before the release, which ends it.
+            if (!right && HasMouseCapture && m != null) RaiseDrag(m, false);
             Raise(m, over, MouseUpReceived, MouseUpOccurred);
             if (right)
             {
@@ -220,7 +222,6 @@ namespace ObservatoryLib
             {
                 if (HasMouseCapture)
                 {
-                    if (m != null) RaiseDrag(m, false);
                     HasMouseCapture = false;
                     _DragActions = new List<UserActionMouseDrag>();
                     changed = true;
@@ -347,9 +348,8 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// Key actions are judged by the keys held now plus the event's own key: the key is
-        /// counted as held even if its release was already seen by Inputs, since events are
-        /// handled at the next sync and a quick tap is over by then.
+        /// Key actions are judged by the keys held when the event came plus the event's own key:
+        /// the key is counted as held even for its own release.
         /// </summary>
         private void RunKeyActions(InputEventType trigger, Keys? key, Action<UserActionBase> activateWithArgs)
         {

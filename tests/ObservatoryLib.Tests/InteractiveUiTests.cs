@@ -108,7 +108,7 @@ namespace ObservatoryLib.Tests
         /// <summary>
         /// C6, C8: a right click opens "Save Screenshot" at the pointer and a left click closes
         /// it; S+drag shows the blue selection, its menu offers Zoom and Cancel, and Zoom shows
-        /// just the selected rectangle.
+        /// just the selected rectangle and ends the selection.
         /// </summary>
         [Fact]
         public void RightClickMenuAndRectangleSelectionZoom()
@@ -140,6 +140,7 @@ namespace ObservatoryLib.Tests
                 Assert.True(IsShown(All<ScreenLabel>(plot).Single(l => l.Text == "Cancel")));
                 user.Click((int)zoom.Location.X + 10, (int)zoom.Location.Y + 10);
                 AssertArea(RectangularArea.FromMinMax(from.X, to.Y, to.X, from.Y), plot.Camera.VisibleArea());
+                Assert.False(IsShown(zoom));
             }
         }
 
@@ -307,8 +308,9 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C7, C11, C15: the main menu leads to Color Range; Max's text copied into Min gives
-        /// min = max, which Update refuses; bounds typed and committed with Enter are applied, and
-        /// hold while the colour bar relabels itself for them.
+        /// min = max, which Update refuses; bounds typed over a selection (Shift+Home, Ctrl+A)
+        /// and committed with Enter are applied, and hold while the colour bar relabels itself
+        /// for them.
         /// </summary>
         [Fact]
         public void MainMenuColourRangeTakesTypedAndPastedBounds()
@@ -339,7 +341,8 @@ namespace ObservatoryLib.Tests
 
                 user.SelectAll(boxes[0]);
                 user.Type("-1");
-                user.SelectAll(boxes[1]);
+                user.Click((int)boxes[1].Location.X + 10, (int)boxes[1].Location.Y + 10);
+                user.Tap(WF.Keys.A, '\x01', WF.Keys.ControlKey);
                 user.Type("0.5");
                 user.Tap(WF.Keys.Enter, '\r');
                 Assert.Equal(-1, plot.ColorRange.GetColorMin());
@@ -349,7 +352,8 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C10: Ctrl+S opens the save dialog offering ScreenShot.png and writes the frame where
-        /// the dialog says; cancelling the dialog saves nothing and says so.
+        /// the dialog says; cancelling the dialog saves nothing and says so, and the plot has the
+        /// keys again.
         /// </summary>
         [Fact]
         public void CtrlSSavesTheFrameWhereTheDialogSays()
@@ -377,6 +381,7 @@ namespace ObservatoryLib.Tests
 
                     user.InSaveDialog(dialog => button(dialog, "Cancel").PerformClick());
                     lock (said) Assert.Contains("Could not save screenshot because no filename was provided.", said);
+                    Assert.True(user.HasFocus, "the plot has the keys again");
                 }
             }
             finally
@@ -390,7 +395,8 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C17: dragging the border between two plots moves it by the distance dragged; its hide
-        /// button collapses the left plot, and the unhide icon brings it back.
+        /// button collapses the left plot, the unhide icon brings it back, and the swap button
+        /// trades the two plots.
         /// </summary>
         [Fact]
         public void SplitBorderDragsHidesAndUnhides()
@@ -418,6 +424,12 @@ namespace ObservatoryLib.Tests
                 user.Move((int)unhide.Location.X + 5, (int)unhide.Location.Y + 5);
                 user.Click((int)unhide.Location.X + 5, (int)unhide.Location.Y + 5);
                 Assert.Equal(edge, leftArea().Max.X, 3);
+
+                // The swap button sits on the border, over the outlines its hover shows; the
+                // click lands between its arrows.
+                var swap = All<SplitFigureBorder>(overlay).Single().SwapBtn;
+                user.Click((int)swap.Location.X + 10, (int)swap.Location.Y + 13);
+                Assert.Equal(edge, leftArea().Min.X, 3);
             }
         }
 
@@ -503,8 +515,9 @@ namespace ObservatoryLib.Tests
         /// <summary>
         /// A shown figure and the user in front of it. Each event is raised on the window's
         /// Windows Forms control, on its thread, as Windows Forms raises it for real input; the
-        /// figure then gets frames to take it in (events within one frame would be merged), and
-        /// after the last event of a gesture the view is left to come to rest.
+        /// figure then gets frames to take it in, except within a click or a key tap, which come
+        /// as quickly as a quick user's, and after the last event of a gesture the view is left
+        /// to come to rest.
         /// </summary>
         internal sealed class User : IDisposable
         {
@@ -531,6 +544,8 @@ namespace ObservatoryLib.Tests
 
             public FigureWindow Window { get; }
 
+            public bool HasFocus => (bool)_Control.Invoke(new Func<bool>(() => _Control.Focused));
+
             public System.Drawing.Size ClientSize => (System.Drawing.Size)_Control.Invoke(new Func<System.Drawing.Size>(() => _Control.ClientSize));
 
             public void Down(int x, int y, WF.MouseButtons b = WF.MouseButtons.Left) => Raise("OnMouseDown", new WF.MouseEventArgs(b, 1, x, y, 0));
@@ -547,11 +562,20 @@ namespace ObservatoryLib.Tests
                 Release(key);
             }
 
+            /// <summary>
+            /// A quick click: the press, the release and the move that Mono's Windows Forms raises
+            /// after a release come with no frame between them.
+            /// </summary>
             public void Click(int x, int y, WF.MouseButtons b = WF.MouseButtons.Left)
             {
                 Move(x, y);
-                Down(x, y, b);
-                Up(x, y, b);
+                _Control.Invoke(new Action(() =>
+                {
+                    Handle("OnMouseDown", new WF.MouseEventArgs(b, 1, x, y, 0));
+                    Handle("OnMouseUp", new WF.MouseEventArgs(b, 1, x, y, 0));
+                    Handle("OnMouseMove", new WF.MouseEventArgs(WF.MouseButtons.None, 0, x, y, 0));
+                }));
+                Steady();
             }
 
             /// <summary>
@@ -575,15 +599,20 @@ namespace ObservatoryLib.Tests
             }
 
             /// <summary>
-            /// A key tapped (typing c unless it is '\0') while the held keys are down.
+            /// A key tapped (typing c unless it is '\0') while the held keys are down, quickly: all
+            /// its events come with no frame between them.
             /// </summary>
             public void Tap(WF.Keys key, char c = '\0', params WF.Keys[] held)
             {
-                foreach (var h in held) Press(h);
-                Press(key);
-                if (c != '\0') Raise("OnKeyPress", new WF.KeyPressEventArgs(c));
-                Release(key);
-                foreach (var h in Enumerable.Reverse(held)) Release(h);
+                _Control.Invoke(new Action(() =>
+                {
+                    foreach (var h in held) Handle("OnKeyDown", new WF.KeyEventArgs(h));
+                    Handle("OnKeyDown", new WF.KeyEventArgs(key));
+                    if (c != '\0') Handle("OnKeyPress", new WF.KeyPressEventArgs(c));
+                    Handle("OnKeyUp", new WF.KeyEventArgs(key));
+                    foreach (var h in Enumerable.Reverse(held)) Handle("OnKeyUp", new WF.KeyEventArgs(h));
+                }));
+                Steady();
             }
 
             public void Type(string text)
@@ -593,12 +622,16 @@ namespace ObservatoryLib.Tests
             }
 
             /// <summary>
-            /// Clicks at the end of a text box and selects its text with Shift+Home.
+            /// Clicks at the end of a text box and selects its text with Shift+Home, letting go of
+            /// Shift first, as a quick tap often does.
             /// </summary>
             public void SelectAll(ScreenTextBox box)
             {
                 Click((int)box.Location.X + 140, (int)box.Location.Y + 10);
-                Tap(WF.Keys.Home, '\0', WF.Keys.ShiftKey);
+                Press(WF.Keys.ShiftKey);
+                Press(WF.Keys.Home);
+                Release(WF.Keys.ShiftKey);
+                Release(WF.Keys.Home);
             }
 
             /// <summary>
@@ -632,11 +665,16 @@ namespace ObservatoryLib.Tests
 
             void Raise(string handler, EventArgs e, bool steady = false)
             {
-                var method = typeof(WF.Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null);
-                _Control.Invoke(new Action(() => method.Invoke(_Control, new object[] { e })));
+                _Control.Invoke(new Action(() => Handle(handler, e)));
                 if (steady) Steady();
                 else Settle();
             }
+
+            /// <summary>
+            /// Raises the event on the control; called on the control's thread.
+            /// </summary>
+            void Handle(string handler, EventArgs e) =>
+                typeof(WF.Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(_Control, new object[] { e });
 
             /// <summary>
             /// Waits for two frames (a pick pass and a drawn frame), or a little while when
