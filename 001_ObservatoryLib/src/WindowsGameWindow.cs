@@ -69,14 +69,7 @@ namespace ObservatoryLib
         public event Action<KeyEventArgs> KeyDown, KeyUp;
         public event Action<KeyPressEventArgs> KeyPress;
 
-        public Drawing.Size ClientSize
-        {
-            get
-            {
-                var size = _Window.ClientSize;
-                return new Drawing.Size(size.Width, size.Height);
-            }
-        }
+        public Drawing.Size ClientSize => new Drawing.Size(_Window.ClientSize.Width, _Window.ClientSize.Height);
 
         /// <summary>
         /// Asks for a repaint, which the next render frame raises as Paint.

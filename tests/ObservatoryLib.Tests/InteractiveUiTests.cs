@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -497,20 +496,7 @@ namespace ObservatoryLib.Tests
         /// <summary>
         /// Every item of type T in the plot: its syncables and all below them.
         /// </summary>
-        static List<T> All<T>(Viz viz) => viz.Sync.ContentOfType<object>().SelectMany(Tree).Distinct().OfType<T>().ToList();
-
-        static IEnumerable<object> Tree(object element)
-        {
-            yield return element;
-            for (var type = element.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField("_Children", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                if (field == null) continue;
-                foreach (var child in ((IEnumerable)field.GetValue(element)).Cast<object>().ToList())
-                    foreach (var below in Tree(child)) yield return below;
-                yield break;
-            }
-        }
+        static List<T> All<T>(Viz viz) => viz.Sync.ContentOfType<object>().SelectMany(i => new[] { i }.Concat(PlotKindTests.Descendants(i))).Distinct().OfType<T>().ToList();
 
         /// <summary>
         /// A shown figure and the user in front of it. Each event is raised on the window's

@@ -110,28 +110,20 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// B20: a label made struck through from the start shows a line across its whole width.
+        /// B20: a label made struck through from the start shows a line across its whole width,
+        /// and a colour picker's R, G and B boxes show the colour it starts with.
         /// </summary>
         [Fact]
-        public void StrikeLabelShownStruckIsCrossedOut()
+        public void StrikeLabelAndColorPickerShowHowTheyStart()
         {
             var label = new StrikeLabel("struck through", 16, showStrike: true);
+            var picker = new ScreenColorPicker(Colors.Blue);
             var viz = new ScreenOnlyViz(label);
-            var w = Show(viz, 300, 100);
+            viz.Screen.PlaceLiteral(picker, new Vector2d(0, 40));
+            var w = Show(viz, 300, 300);
             var size = label.ContentSize();
             // The struck text is grey, so the dark ink on the middle rows is the line's.
             Assert.True(new Frame(viz).Ink(label.Location + new Vector2d(0, size.Y / 2 - 1), new Vector2d(size.X, 3)) > size.X, "B20 strike");
-            w.CloseWindow();
-        }
-
-        /// <summary>
-        /// B20: a colour picker's R, G and B boxes show the colour it starts with.
-        /// </summary>
-        [Fact]
-        public void ColorPickerBoxesShowItsColour()
-        {
-            var picker = new ScreenColorPicker(Colors.Blue);
-            var w = Show(new ScreenOnlyViz(picker), 300, 300);
             var shown = Descendants(picker).OfType<NumericTextBox>().Select(b => b.Text);
             Assert.Equal(new[] { Colors.Blue.R, Colors.Blue.G, Colors.Blue.B }.Select(c => c.ToString()), shown);
             w.CloseWindow();
