@@ -219,8 +219,8 @@ namespace ObservatoryLib
             }
             
             // Corners in order lower-left, lower-right, upper-right, upper-left relative to the
-            // shifted anchor.
-            var frame = new List<Vector2d> { loc, loc + new Vector2d(SizeInPixels.X, 0), loc + SizeInPixels, loc + new Vector2d(0, SizeInPixels.Y) };
+            // shifted anchor; pixel y grows downward, so the lower corners are at loc + sizeY.
+            var frame = new List<Vector2d> { loc + sizeY, loc + SizeInPixels, loc + sizeX, loc };
             var result = frame.Select(i => _PlotSync.ToDataCoords(i)).Select(i => _PlotSync.View.Converter.ToScaledCoords(i)).ToList();
             return new RectangleFrame<V3<Real, Real, Real>>(result.Select(i => new V3<Real, Real, Real>(i.X, i.Y, i.Z)).ToList());
         }

@@ -9,7 +9,8 @@ namespace ObservatoryLib
     {
         /// <summary>
         /// Given to each cache made here, for items whose serializer brings no conditions of its
-        /// own; a world layer other than 0 turns it off, so its items draw in layer order.
+        /// own; a world layer other than 0 turns it off, so its items draw in layer order, and
+        /// RenderAll then draws them in reverse.
         /// </summary>
         public bool DepthTest = true;
         private object _Baton = new object();
@@ -140,8 +141,14 @@ namespace ObservatoryLib
             lock (_Baton)
             {
                 // Each cache takes its own lock and the renderer's lock inside this group's lock.
-                foreach (var kvp in _Items)
-                    kvp.Value.RenderAll(renderer);
+                // With no depth test the last drawn covers the rest, so the items draw in reverse:
+                // the first added (a drawing's points, then its lines) stays on top, as the depth
+                // test kept it at equal depth.
+                var caches = new System.Collections.Generic.List<SerializedVaoCache<T>>(_Items.Values);
+                if (!DepthTest)
+                    caches.Reverse();
+                foreach (var cache in caches)
+                    cache.RenderAll(renderer);
             }
         }
 

@@ -29,6 +29,8 @@ namespace ObservatoryLib.Tests
             plot.Drawing.AddPoints(new[] { 0.0, 0.5, 1 }, new[] { 0.0, 0, 0 }, new[] { 0.0, 0.5, 1 }, new double?[] { 16, 16, 16 });
             plot.Drawing.AddPoint(0, 1, Colors.Red, 16);
             plot.Drawing.AddLine(0.2, 0.6, 0.8, 0.6, Colors.Orange, 6);
+            plot.Drawing.AddLine(0.6, 0.95, 0.9, 0.95, Colors.Orange, 6);
+            plot.Drawing.AddPoint(0.85, 0.85, Colors.Red, 16);
             var quad = Name.NewName();
             plot.Drawing.AddQuad(new Vector2d(0.6, 0.8), new Vector2d(0.9, 0.8), new Vector2d(0.9, 1), new Vector2d(0.6, 1), Colors.Green, quad);
             var moving = Name.NewName();
@@ -46,6 +48,8 @@ namespace ObservatoryLib.Tests
             Assert.True(f.Shows(Pixel(plot, 0, 1), Colors.Red), "B1 point");
             Assert.True(f.Shows(Pixel(plot, 0.5, 0.6), Colors.Orange), "B1 line");
             Assert.True(f.Shows(Pixel(plot, 0.75, 0.9), Colors.Green), "B1 quad");
+            // Within one drawing, points over lines over fills, whatever order they came in.
+            Assert.True(f.Shows(Pixel(plot, 0.7, 0.95), Colors.Orange, 0) && f.Shows(Pixel(plot, 0.85, 0.85), Colors.Red, 0), "B1 over the quad");
             Assert.True(f.Shows(Pixel(plot, 0.2, 0.3), Colors.Blue), "B1 point");
 
             // B2: a named point recoloured and moved, a named quad clicked, then the point cleared.
@@ -70,6 +74,7 @@ namespace ObservatoryLib.Tests
             var picture = Quadrants();
             plot.Images2.Add2d(picture, new Vector2d(0.05, 0.05), new Vector2d(0.35, 0.05), new Vector2d(0.35, 0.35), new Vector2d(0.05, 0.35));
             plot.Screen.AddImageFractional(picture, new Vector2d(0.25, 0.3), new Vector2d(0.1, 0.1));
+            plot.Images2.AddFacingCamera(picture, new Vector2d(0.85, 0.45), new Vector2d(40, 40));
             plot.Images2.Add2d(new RealImage(new[] { 0.0, 1 }, 2, 1), new Vector2d(0.5, 0.05), new Vector2d(0.8, 0.05), new Vector2d(0.8, 0.2), new Vector2d(0.5, 0.2));
             plot.Add(new FunctionGraph<Real, Real>(x => 0.5 + 0.25 * x.Value, x => (RealColor)Colors.Purple));
             var title = plot.Screen.AddTitle("Title");
@@ -86,6 +91,9 @@ namespace ObservatoryLib.Tests
             // B6: a value image beside the picture, its values 0 and 1 through the whole colour map.
             var map = plot.ColorRange.GetColorMap();
             Assert.True(f.Shows(Pixel(plot, 0.575, 0.125), map.GetColor(0)) && f.Shows(Pixel(plot, 0.725, 0.125), map.GetColor(1)), "B6 values " + f.At(Pixel(plot, 0.725, 0.125)));
+            // B6: a camera-facing picture hangs from its top left corner, the right way up.
+            var corner = Pixel(plot, 0.85, 0.45);
+            Assert.True(f.Shows(corner + new Vector2d(10, 10), Colors.Red) && f.Shows(corner + new Vector2d(30, 30), Colors.Green), "B6 facing " + f.At(corner + new Vector2d(10, 10)));
             // B15: in window fractions, Y down.
             Assert.True(f.Shows(new Vector2d(0.23 * f.Width, 0.28 * f.Height), Colors.Red), "B15 " + f.At(new Vector2d(0.23 * f.Width, 0.28 * f.Height)));
             Assert.True(f.Shows(new Vector2d(0.27 * f.Width, 0.32 * f.Height), Colors.Green), "B15 " + f.At(new Vector2d(0.27 * f.Width, 0.32 * f.Height)));
