@@ -39,8 +39,8 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// min, min + spacing, min + 2 spacing ... up to and including max. A spacing that is not
-        /// positive gives only min.
+        /// min, min + spacing, min + 2 spacing ... up to and including max, and a value that
+        /// passes max only by rounding. A spacing that is not positive gives only min.
         /// </summary>
         public static IEnumerable<double> RegularSpacing(double min, double max, double spacing)
         {
@@ -50,7 +50,7 @@ namespace ObservatoryLib
                     yield return min;
                 yield break;
             }
-            for (long i = 0; min + i * spacing <= max; i++)
+            for (long i = 0; min + i * spacing <= max + 1e-9 * spacing; i++)
                 yield return min + i * spacing;
         }
 
@@ -120,13 +120,21 @@ namespace ObservatoryLib
             return sign * y;
         }
 
+        /// <summary>
+        /// The smallest X and the smallest Y of the vectors; no vectors give (0, 0).
+        /// </summary>
         public static Vector2d ComponentWiseMin(IEnumerable<Vector2d> v)
         {
+            v = v.DefaultIfEmpty();
             return new Vector2d(v.Min(i => i.X), v.Min(i => i.Y));
         }
 
+        /// <summary>
+        /// The largest X and the largest Y of the vectors; no vectors give (0, 0).
+        /// </summary>
         public static Vector2d ComponentWiseMax(IEnumerable<Vector2d> v)
         {
+            v = v.DefaultIfEmpty();
             return new Vector2d(v.Max(i => i.X), v.Max(i => i.Y));
         }
 

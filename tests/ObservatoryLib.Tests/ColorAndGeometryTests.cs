@@ -122,6 +122,20 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
+        /// The default average's bins cover every point: here 10 bins of 9.9, the last centred on
+        /// 94.05 (up to rounding).
+        /// </summary>
+        [Fact]
+        public void DefaultMovingAverageBinsEveryPoint()
+        {
+            var raw = Enumerable.Range(0, 100).Select(i => new Vector2d(i, 2 * i)).ToArray();
+
+            var bins = MovingAverage.FromDefault(raw).Calculate();
+            Assert.Equal(10, bins.Count);
+            Assert.Equal(100, bins.Values.Sum(m => m.numberOfSamples));
+        }
+
+        /// <summary>
         /// Polygons: area, centroid, convexity, containment and the first edge a ray meets; areas:
         /// scaling to pixels, clipping and eroding.
         /// </summary>

@@ -123,6 +123,25 @@ namespace ObservatoryLib.Tests
         }
 
         [Fact]
+        public void AnAxisWithItsTickLabelsAndLabelHiddenShowsNoText()
+        {
+            var plot = new Plot2d();
+            plot.Drawing.AddPoints(new[] { 0.0, 1 }, new[] { 0.0, 1 }, Colors.Blue);
+            plot.Axes.SetLabels("x", "amplitude");
+            var w = Show(plot);
+            plot.Camera.SetMinMax(new Vector2d(0, 0), new Vector2d(1, 1), goNow: true);
+            // Left of the y axis and its tick marks.
+            var at = new Vector2d(2, Pixel(plot, 0, 0.9).Y);
+            var size = new Vector2d(Pixel(plot, 0, 0).X - 15, Pixel(plot, 0, 0.1).Y - at.Y);
+            Assert.True(new Frame(plot).Ink(at, size) > 20, "labels before");
+
+            plot.Axes.Y.ShowHideTickLabels = false;
+            plot.Axes.Y.ShowHideAxisLabel = false;
+            Assert.Equal(0, new Frame(plot).Ink(at, size));
+            w.CloseWindow();
+        }
+
+        [Fact]
         public void TimePlotPutsPointsAtTheirDatesAndLabelsTheAxisWithMonths()
         {
             var plot = Plot2d.NewTimePlot();
