@@ -33,7 +33,9 @@ namespace ObservatoryLib
             :base(null)
         {
             Label = label;
-            Label.Click += (_) => ToggleStrike();
+            // Clicks on the label and on its strike line, which lies over it, both reach this
+            // stage.
+            Actions.Click += (_) => ToggleStrike();
             // The label has its size only once its text has joined a sync, so a strike drawn
             // before then is laid across it again when the size comes.
             Label.ContentSizeUpdated += () => DoAtSync(() =>

@@ -124,6 +124,9 @@ namespace ObservatoryLib.Tests
             var size = label.ContentSize();
             // The struck text is grey, so the dark ink on the middle rows is the line's.
             Assert.True(new Frame(viz).Ink(label.Location + new Vector2d(0, size.Y / 2 - 1), new Vector2d(size.X, 3)) > size.X, "B20 strike");
+            // A click on the line, which lies over the label, takes the strike away.
+            Click(w, label.Location + size / 2);
+            Assert.NotEqual(Colors.Gray, label.Label.ForeColor);
             var shown = Descendants(picker).OfType<NumericTextBox>().Select(b => b.Text);
             Assert.Equal(new[] { Colors.Blue.R, Colors.Blue.G, Colors.Blue.B }.Select(c => c.ToString()), shown);
             w.CloseWindow();
