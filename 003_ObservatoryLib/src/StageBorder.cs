@@ -538,9 +538,9 @@ namespace ObservatoryLib
                         {
                             allCombos.Add(single);
                             allDirs.Add(fromBeforeDir);
-                            // After the final visible child, icons are aligned inward (Low) so
-                            // they stay inside its rectangle instead of hanging outside the
-                            // figure.
+                            // After a visible child, the last one too, icons are aligned inward
+                            // (High) so they stay inside its rectangle instead of hanging past
+                            // its far edge, outside the figure after the last one.
                             allPlacements.Add(HiddenIconPlacement(rectangles[i], node.Horizontal, isLast ? HiddenLocation.Last : HiddenLocation.After, tempCount++));
                         }
 
@@ -645,7 +645,7 @@ namespace ObservatoryLib
             bool afterOrLast = loc != HiddenLocation.First;
             Vector2d lift = new Vector2d(0,ix * 25);
             if (afterOrLast)
-                return Placement.Literal(lift + new Vector2d(rect.Right, rect.Y + rect.Height / 2), loc == HiddenLocation.Last ? AlignmentType.Low : AlignmentType.High, AlignmentType.Center);
+                return Placement.Literal(lift + new Vector2d(rect.Right, rect.Y + rect.Height / 2), AlignmentType.High, AlignmentType.Center);
             else
                 return Placement.Literal(lift + new Vector2d(rect.Left, rect.Y + rect.Height / 2), AlignmentType.Low, AlignmentType.Center);
         }
@@ -655,7 +655,7 @@ namespace ObservatoryLib
             bool afterOrLast = loc != HiddenLocation.First;
             Vector2d lift = new Vector2d(ix * 25, 0);
             if (afterOrLast)
-                return Placement.Literal(lift + new Vector2d(rect.X + rect.Width / 2,rect.Bottom), AlignmentType.Center, loc == HiddenLocation.Last ? AlignmentType.Low : AlignmentType.High);
+                return Placement.Literal(lift + new Vector2d(rect.X + rect.Width / 2,rect.Bottom), AlignmentType.Center, AlignmentType.High);
             else
                 return Placement.Literal(lift + new Vector2d(rect.X + rect.Width / 2, rect.Top), AlignmentType.Center, AlignmentType.Low);
         }

@@ -429,6 +429,13 @@ namespace ObservatoryLib.Tests
                 var swap = All<SplitFigureBorder>(overlay).Single().SwapBtn;
                 user.Click((int)swap.Location.X + 10, (int)swap.Location.Y + 13);
                 Assert.Equal(edge, leftArea().Min.X, 3);
+
+                // The right plot hidden, its unhide icon stays inside the window.
+                hide = All<SplitFigureBorder>(overlay).Single().HideNextButton;
+                user.Move((int)hide.Location.X + 8, (int)hide.Location.Y + 8);
+                user.Click((int)hide.Location.X + 8, (int)hide.Location.Y + 8);
+                unhide = All<UnhideButton>(overlay).Single(IsShown);
+                Assert.True(unhide.Location.X + unhide.ContentSize().X <= user.ClientSize.Width, "unhide at " + unhide.Location);
             }
         }
 
