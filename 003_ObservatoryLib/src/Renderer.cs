@@ -784,6 +784,10 @@ namespace ObservatoryLib {
 
         public PickId ReadPixel(int x, int y) {
             return DoCurrent(() => {
+                // x and y are window pixels, and the GL flips y against the last viewport's
+                // height, which the pick pass leaves at one pane's: the whole window is made the
+                // viewport first.
+                _GL.Viewport(0, 0, _Control.Width, _Control.Height);
                 Shorthand.Start("GLReadPixel");
                 var color = _GL.ReadPixel(x, y);
                 Shorthand.Stop("GLReadPixel");

@@ -33,10 +33,15 @@ namespace ObservatoryLib
             PlaceChild(_MainCanvas, Placement.Literal(new Vector2d(-100, -100), AlignmentType.Low, AlignmentType.Low), depth: 10);
             
         }
+        /// <summary>
+        /// Opens the menu with its upper left at location, in the plot's pixels; where it would
+        /// pass the plot's right or bottom edge, it opens to the left of or above location, whole.
+        /// </summary>
         public void Show(Vector2d location) => DoAtSync(() =>
         {
             this.IsVisible = true;
-            UpdatePlacement(_MainCanvas, Placement.Literal(location, AlignmentType.Low, AlignmentType.Low));
+            var room = _Sync.GetWindowArea(WindowAreaType.VizOnly).SideLengths - location - _MainCanvas.ContentSize();
+            UpdatePlacement(_MainCanvas, Placement.Literal(location, room.X < 0 ? AlignmentType.High : AlignmentType.Low, room.Y < 0 ? AlignmentType.High : AlignmentType.Low));
         });
         public void Hide() => DoAtSync(() =>
         {

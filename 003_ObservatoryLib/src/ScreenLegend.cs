@@ -142,8 +142,8 @@ namespace ObservatoryLib
 
         void DisplayContextMenu(MouseEventIdArgs mouse)
         {
-            // Shows the menu at the click's pixel position, relative to this canvas.
-            DoAtSync(() => _Menu.Show(new Vector2d(mouse.X, mouse.Y)));
+            // Shows the menu at the click, turned from window pixels into this plot's.
+            DoAtSync(() => _Menu.Show(_Sync.View.Camera.WindowPixelToScreenPixel(new Vector2d(mouse.X, mouse.Y))));
         }
     }
 }

@@ -440,6 +440,35 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
+        /// C16 in a tile figure: each pane's legend takes its own right-click, and its menu opens
+        /// at the click, whole inside the pane.
+        /// </summary>
+        [Fact]
+        public void EachLegendOfATileFigureOpensItsOwnMenuAtTheClick()
+        {
+            var plots = Enumerable.Range(0, 4).Select(_ => new Plot2d()).ToList();
+            var legends = plots.Select(p => p.AddLegend(new List<Tuple<string, IColor>> { Tuple.Create("item", (IColor)(RealColor)Colors.Orange) })).ToList();
+            var menus = legends.Select(l => PlotKindTests.Descendants(l).OfType<RightClickMenu>().Single()).ToList();
+            var tile = new TileFigure(2, 2);
+            for (int i = 0; i < 4; i++)
+                tile.Add(plots[i], i % 2, i / 2);
+            using (var user = new User(tile, plots[0], new Size(1000, 700), "legends"))
+            {
+                for (int i = 0; i < 4; i++)
+                {
+                    var camera = plots[i].Sync.View.Camera;
+                    var at = legends[i].Location + legends[i].ContentSize() * 0.5;
+                    user.Click((int)at.X + camera.ViewPortLeft, (int)at.Y + camera.ViewportTopFlipped, WF.MouseButtons.Right);
+                    Assert.Equal(new[] { i }, Enumerable.Range(0, 4).Where(j => menus[j].IsVisible));
+                    var box = PlotKindTests.Descendants(menus[i]).OfType<ScreenCanvas>().First();
+                    var near = at.ComponentWiseMax(box.Location).ComponentWiseMin(box.Location + box.ContentSize());
+                    Assert.True((near - at).Length < 5 && box.Location.X + box.ContentSize().X <= camera.ViewPort.Width, $"menu {i} at {box.Location}");
+                    user.Click(camera.ViewPortLeft + 100, camera.ViewportTopFlipped + 200);
+                }
+            }
+        }
+
+        /// <summary>
         /// C18: hovering and clicking a slice raise the pie's events; the image viewer reads out
         /// the clicked pixel's value until its check box switches the interactions off.
         /// </summary>

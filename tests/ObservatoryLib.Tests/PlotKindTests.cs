@@ -110,7 +110,9 @@ namespace ObservatoryLib.Tests
             foreach (var name in new[] { "MouseMove", "MouseDown", "MouseUp" })
                 Raise(w, name, new MouseEventArgs(MouseButtons.Right, 1, (int)at.X, (int)at.Y, 0));
             var hide = Descendants(menu).OfType<ScreenString>().Single(s => s.Text == "Hide");
-            Assert.True((hide.Location - at).Length < 50 && new Frame(plot).Ink(hide.Location, hide.ContentSize()) > 20, "B16 menu at " + hide.Location);
+            var box = Descendants(menu).OfType<ScreenCanvas>().First();
+            var near = at.ComponentWiseMax(box.Location).ComponentWiseMin(box.Location + box.ContentSize());
+            Assert.True((near - at).Length < 5 && new Frame(plot).Ink(hide.Location, hide.ContentSize()) > 20, "B16 menu at " + box.Location);
             // B17: both ends of the colour map in the bar.
             Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.02)), "B17 low end");
             Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.98)), "B17 high end");
