@@ -24,6 +24,13 @@ namespace ObservatoryLib
 
         ScreenStackPanel _MainStack = new ScreenStackPanel("screenstackpanel");
         RightClickMenu _Menu = new RightClickMenu();
+        /// <summary>
+        /// The settings: what a caller can set on a legend, its layout, as a check box shown by
+        /// DisplayUIControl. Like the menu, it covers the plot and places the box in its pixels.
+        /// </summary>
+        ScreenStage _Settings = new ScreenStage();
+        ScreenCheckBox _Horizontal = new ScreenCheckBox("Horizontal");
+        ScreenCanvas _SettingsBox;
 
         SyncActionToken _AddToPlotsToken = new SyncActionToken("AddToPlots");
         /// <summary>
@@ -44,6 +51,12 @@ namespace ObservatoryLib
             // right-click.
             this.AddScreenChild(_Menu);
             _Menu.IsVisible = false;
+
+            _Horizontal.Checked += SetLayoutHorizontal;
+            _SettingsBox = new ScreenCanvas(_Horizontal, ScreenBorder.DefaultDarkBorder());
+            _Settings.PlaceChild(_SettingsBox, Placement.OffScreen(), depth: 10);
+            this.AddScreenChild(_Settings);
+            _Settings.IsVisible = false;
 
             _Menu.AddItem(new RightClickMenu.Item("Legend Settings...", () => DisplayUIControl()));
             _Menu.AddItem(new RightClickMenu.Item("Hide", () => HideLegend()));
@@ -99,7 +112,7 @@ namespace ObservatoryLib
 
         void HideLegend()
         {
-
+            DoAtSync(() => IsVisible = false);
         }
 
         public override Bounds<IColor> ColorMinMax()
@@ -111,15 +124,25 @@ namespace ObservatoryLib
             lock (_Baton)
             {
                 base.WasAddedToSync(sync);
-                // Re-hides the menu under the lock, in case it was left open before the legend
-                // joined a new sync.
+                // Re-hides the menu and the settings under the lock, in case they were left open
+                // before the legend joined a new sync.
                 _Menu.IsVisible = false;
+                _Settings.IsVisible = false;
             }
         }
 
+        /// <summary>
+        /// Shows the settings just below the legend, or hides them if they are showing.
+        /// </summary>
         public void DisplayUIControl()
         {
-
+            DoAtSync(() =>
+            {
+                _Horizontal.SetIsChecked(IsHorizontal);
+                var below = Location - _Sync.GetWindowArea(WindowAreaType.VizOnly).Min + new Vector2d(0, ContentSize().Y);
+                _Settings.UpdatePlacement(_SettingsBox, Placement.Literal(below));
+                _Settings.IsVisible = !_Settings.IsVisible;
+            });
         }
 
         Vector2d _DragStartOffset;

@@ -113,6 +113,15 @@ namespace ObservatoryLib.Tests
             var box = Descendants(menu).OfType<ScreenCanvas>().First();
             var near = at.ComponentWiseMax(box.Location).ComponentWiseMin(box.Location + box.ContentSize());
             Assert.True((near - at).Length < 5 && new Frame(plot).Ink(hide.Location, hide.ContentSize()) > 20, "B16 menu at " + box.Location);
+            // B16: the settings' check box lays the legend out in a row, and Hide hides it.
+            Click(w, Descendants(menu).OfType<ScreenString>().Single(s => s.Text == "Legend Settings...").Location + new Vector2d(5, 5));
+            Click(w, Descendants(legend).OfType<ScreenCheckBox>().Single().Location + new Vector2d(8, 8));
+            Assert.True(legend.IsHorizontal, "B16 settings");
+            at = legend.Location + new Vector2d(10, 10);
+            foreach (var name in new[] { "MouseMove", "MouseDown", "MouseUp" })
+                Raise(w, name, new MouseEventArgs(MouseButtons.Right, 1, (int)at.X, (int)at.Y, 0));
+            Click(w, hide.Location + new Vector2d(5, 5));
+            Assert.False(legend.IsVisible, "B16 hidden");
             // B17: both ends of the colour map in the bar.
             Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.02)), "B17 low end");
             Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.98)), "B17 high end");
