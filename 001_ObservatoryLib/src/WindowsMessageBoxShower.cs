@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -11,45 +12,57 @@ namespace ObservatoryLib
     {
         public bool ShowMessageBoxYesNo(string message)
         {
-            return NetFormsThreadRunner.Only.Invoke(() => MessageBox.Show(message, "", MessageBoxButtons.YesNo) == DialogResult.Yes);
+            return ShowOwned(owner => MessageBox.Show(owner, message, "", MessageBoxButtons.YesNo) == DialogResult.Yes);
         }
 
         public void ShowMessageBoxOk(string message)
         {
-            NetFormsThreadRunner.Only.Invoke(() => MessageBox.Show(message, "", MessageBoxButtons.OK));
+            ShowOwned(owner => MessageBox.Show(owner, message, "", MessageBoxButtons.OK));
         }
 
         public string GetOpenFilenameFromDialog()
         {
-            return NetFormsThreadRunner.Only.Invoke(() =>
+            return ShowOwned(owner =>
             {
                 using (var dialog = new OpenFileDialog())
                 {
-                    return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+                    return dialog.ShowDialog(owner) == DialogResult.OK ? dialog.FileName : null;
                 }
             });
         }
 
         /// <summary>
-        /// filter is in the Windows Forms form, for example "PNG|*.png". The dialog belongs to the
-        /// window that has the focus (the plot that asks), and the focus goes back to that
-        /// window's control when it closes, which Mono does not do by itself.
+        /// filter is in the Windows Forms form, for example "PNG|*.png".
         /// </summary>
         public string GetSaveFilenameFromDialog(string defaultName, string defaultExt, string filter)
         {
-            return NetFormsThreadRunner.Only.Invoke(() =>
+            return ShowOwned(owner =>
             {
                 using (var dialog = new SaveFileDialog())
                 {
                     dialog.FileName = defaultName;
                     dialog.DefaultExt = defaultExt;
                     dialog.Filter = filter;
-                    var owner = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.ContainsFocus);
-                    var focused = owner?.ActiveControl;
-                    var fileName = dialog.ShowDialog(owner) == DialogResult.OK ? dialog.FileName : null;
-                    focused?.Focus();
-                    return fileName;
+                    return dialog.ShowDialog(owner) == DialogResult.OK ? dialog.FileName : null;
                 }
+            });
+        }
+
+        /// <summary>
+        /// Shows a dialog on the message loop thread. It belongs to the window that has the focus
+        /// (the plot that asks), else to the active or last shown one, and the focus goes back to
+        /// that window's control when it closes, which Mono does not do by itself.
+        /// </summary>
+        private static T ShowOwned<T>(Func<IWin32Window, T> show)
+        {
+            return NetFormsThreadRunner.Only.Invoke(() =>
+            {
+                var forms = Application.OpenForms.Cast<Form>().ToList();
+                var owner = forms.FirstOrDefault(f => f.ContainsFocus) ?? Form.ActiveForm ?? forms.LastOrDefault();
+                var focused = owner?.ActiveControl;
+                var result = show(owner);
+                focused?.Focus();
+                return result;
             });
         }
     }

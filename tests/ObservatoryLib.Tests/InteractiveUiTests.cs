@@ -352,7 +352,7 @@ namespace ObservatoryLib.Tests
         /// <summary>
         /// C10: Ctrl+S opens the save dialog offering ScreenShot.png and writes the frame where
         /// the dialog says; cancelling the dialog saves nothing and says so, and the plot has the
-        /// keys again.
+        /// keys again, as it has after a message box a worker asks for.
         /// </summary>
         [Fact]
         public void CtrlSSavesTheFrameWhereTheDialogSays()
@@ -369,7 +369,7 @@ namespace ObservatoryLib.Tests
                 {
                     Func<WF.Form, string, WF.Button> button = (dialog, text) => Controls(dialog).OfType<WF.Button>().Single(b => b.Text == text);
                     user.Click(300, 200);
-                    user.InSaveDialog(dialog =>
+                    user.InDialog(dialog =>
                     {
                         Controls(dialog).OfType<WF.ComboBox>().Single(c => c.Text == "ScreenShot.png").Text = file;
                         button(dialog, "Save").PerformClick();
@@ -378,9 +378,12 @@ namespace ObservatoryLib.Tests
                     Assert.Equal(user.ClientSize.Width, saved.Width);
                     Assert.Equal(user.ClientSize.Height, saved.Height);
 
-                    user.InSaveDialog(dialog => button(dialog, "Cancel").PerformClick());
+                    user.InDialog(dialog => button(dialog, "Cancel").PerformClick());
                     lock (said) Assert.Contains("Could not save screenshot because no filename was provided.", said);
                     Assert.True(user.HasFocus, "the plot has the keys again");
+
+                    user.InDialog(box => button(box, "No").PerformClick(), () => Assert.False(PlatformInjectionFactory.GetMessageBoxShower().ShowMessageBoxYesNo("Keys?")));
+                    Assert.True(user.HasFocus, "the plot has the keys after a message box");
                 }
             }
             finally
@@ -621,12 +624,12 @@ namespace ObservatoryLib.Tests
             }
 
             /// <summary>
-            /// Presses Ctrl+S, which shows a modal save dialog on the window's thread, and answers
-            /// the dialog there as a user would.
+            /// Does ask on a worker (unless given, presses Ctrl+S, which shows a modal save dialog
+            /// on the window's thread), and answers the modal dialog there as a user would.
             /// </summary>
-            public void InSaveDialog(Action<WF.Form> answer)
+            public void InDialog(Action<WF.Form> answer, Action ask = null)
             {
-                var keys = System.Threading.Tasks.Task.Run(() => Tap(WF.Keys.S, '\x13', WF.Keys.ControlKey));
+                var asked = System.Threading.Tasks.Task.Run(ask ?? (() => Tap(WF.Keys.S, '\x13', WF.Keys.ControlKey)));
                 WF.Form dialog = null;
                 var clock = Stopwatch.StartNew();
                 while (dialog == null && clock.ElapsedMilliseconds < 20000)
@@ -636,7 +639,7 @@ namespace ObservatoryLib.Tests
                 }
                 Assert.NotNull(dialog);
                 _Control.Invoke(new Action(() => answer(dialog)));
-                Assert.True(keys.Wait(TimeSpan.FromSeconds(20)));
+                Assert.True(asked.Wait(TimeSpan.FromSeconds(20)));
             }
 
             public Bitmap Frame()
