@@ -53,7 +53,7 @@ namespace ObservatoryLib
         /// (the plot that asks), else to the active or last shown one, and the focus goes back to
         /// that window's control when it closes, which Mono does not do by itself.
         /// </summary>
-        private static T ShowOwned<T>(Func<IWin32Window, T> show)
+        internal static T ShowOwned<T>(Func<IWin32Window, T> show)
         {
             return NetFormsThreadRunner.Only.Invoke(() =>
             {

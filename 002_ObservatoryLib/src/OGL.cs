@@ -653,7 +653,7 @@ namespace ObservatoryLib
         public static void DisplayWarning(string title, string message)
         {
             // Choosing No ends the whole process with exit code -1.
-            if (MessageBox.Show(message + "\n\nIf you continue anyway, unexpected behavior, including temporary disruption of your system display, may occur. \n\nWould you like to continue anyway? \n", title, MessageBoxButtons.YesNo) == DialogResult.No)
+            if (WindowsMessageBoxShower.ShowOwned(owner => MessageBox.Show(owner, message + "\n\nIf you continue anyway, unexpected behavior, including temporary disruption of your system display, may occur. \n\nWould you like to continue anyway? \n", title, MessageBoxButtons.YesNo)) == DialogResult.No)
                 Environment.Exit(-1);
 
         }
