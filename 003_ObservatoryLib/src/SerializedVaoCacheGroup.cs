@@ -1,6 +1,7 @@
 namespace ObservatoryLib
 {
     using System;
+    using System.Linq;
 
     /// <summary>
     /// A simple, very basic VAO manager.
@@ -144,10 +145,7 @@ namespace ObservatoryLib
                 // With no depth test the last drawn covers the rest, so the items draw in reverse:
                 // the first added (a drawing's points, then its lines) stays on top, as the depth
                 // test kept it at equal depth.
-                var caches = new System.Collections.Generic.List<SerializedVaoCache<T>>(_Items.Values);
-                if (!DepthTest)
-                    caches.Reverse();
-                foreach (var cache in caches)
+                foreach (var cache in DepthTest ? _Items.Values : _Items.Values.Reverse())
                     cache.RenderAll(renderer);
             }
         }
