@@ -30,6 +30,19 @@ namespace ObservatoryLib
         }
 
         /// <summary>
+        /// The resize handler added in WasAddedToSync is removed before the base clears the sync.
+        /// </summary>
+        public override void RemoveFromSync()
+        {
+            lock (_Baton)
+            {
+                if (_Sync != null)
+                    _Sync.WindowSizeUpdated -= sync_WindowSizeUpdated;
+                base.RemoveFromSync();
+            }
+        }
+
+        /// <summary>
         /// Recompute the stencil first, then flag the source as changed so the next sync uses the
         /// new stencil.
         /// </summary>

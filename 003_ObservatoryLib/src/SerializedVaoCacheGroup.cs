@@ -97,6 +97,9 @@ namespace ObservatoryLib
                 if (!_Items.ContainsKey(id))
                     return;
                 _Items.Remove(id);
+                // A later add would take the freed slot and enumerate before older items; a copy
+                // keeps the add order that RenderAll draws in.
+                _Items = new System.Collections.Generic.Dictionary<Name, SerializedVaoCache<T>>(_Items);
                 _Owners.RemoveResource(id);
             }
         }

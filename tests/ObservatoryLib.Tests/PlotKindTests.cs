@@ -64,6 +64,19 @@ namespace ObservatoryLib.Tests
             plot.Drawing.Clear(moving);
             f = new Frame(plot);
             Assert.False(f.Shows(Pixel(plot, 0.4, 0.3), Colors.Purple, 4), "B2 cleared");
+
+            // B1: a drawing that takes the place of a removed one keeps points over fills, and
+            // only it follows the window's resize.
+            Assert.True(plot.Remove(plot.Drawing));
+            var later = new Drawing2();
+            later.SetLayer(2);
+            later.AddQuad(new Vector2d(0, 0), new Vector2d(1, 0), new Vector2d(1, 1), new Vector2d(0, 1), Colors.Green);
+            later.AddPoint(0.5, 0.5, Colors.Red, 16);
+            plot.Add(later);
+            plot.Camera.SetMinMax(new Vector2d(0, 0), new Vector2d(1, 1), goNow: true);
+            w.SetWindowSize(900, 700);
+            f = new Frame(plot);
+            Assert.True(f.Shows(Pixel(plot, 0.5, 0.5), Colors.Red, 0) && f.Shows(Pixel(plot, 0.95, 0.95), Colors.Green), "B1 after a removal " + f.At(Pixel(plot, 0.95, 0.95)));
             w.CloseWindow();
         }
 
@@ -373,7 +386,7 @@ namespace ObservatoryLib.Tests
 
         static System.Drawing.Color Sys(Color c) => System.Drawing.Color.FromArgb(c.R, c.G, c.B);
 
-        static Vector2d Pixel(Viz plot, double x, double y)
+        internal static Vector2d Pixel(Viz plot, double x, double y)
         {
             var view = (IViewer2d)plot.Sync.View;
             return view.ToPixels(view.To3d(new Vector2d(x, y)));
