@@ -230,7 +230,7 @@ namespace ObservatoryLib
 		{
 			if(instructions.IsEmpty()) return;
 
-			if(vao.Format == VaoType.WorldPrim) RenderWorld(vao.VaoId, vao.ElementBuffer, VaoElementLengths[vao], instructions.Prim);
+			if(vao.Format == VaoType.WorldPrim) RenderWorld(vao.VaoId, vao.ElementBuffer, VaoElementLengths[vao], instructions.Prim, conditions.Flags[EnableEnum.DepthTest]);
 			else if(vao.Format == VaoType.ScreenPrim) RenderScreen(vao.VaoId, vao.ElementBuffer, VaoElementLengths[vao], instructions.Prim);
 			else if(vao.Format == VaoType.ScreenImage || vao.Format == VaoType.WorldImage)
 			{
@@ -312,7 +312,7 @@ namespace ObservatoryLib
 			_GL.End();
 		}
 
-		private void RenderWorld(int vaoId, ObsBufferId elementId, int length, PrimType prim)
+		private void RenderWorld(int vaoId, ObsBufferId elementId, int length, PrimType prim, bool depthTest)
 		{
 			SetCameraForWorld();
 			var vaoBinding = _MyGC.GetVaoBinding(vaoId);
@@ -323,8 +323,9 @@ namespace ObservatoryLib
 
 			PrintErrorIfAny("rworld before");
 
-			// World geometry is depth-tested, while screen geometry is always drawn over it.
-			_GL.Enable(EnableEnum.DepthTest);
+			// World geometry is depth-tested as its conditions say (an ordered layer's is not),
+			// while screen geometry is always drawn over it.
+			ToggleDepthTest(depthTest);
 
 			_GL.Enable(EnableEnum.Blend);
 

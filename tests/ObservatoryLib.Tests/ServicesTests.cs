@@ -130,11 +130,14 @@ namespace ObservatoryLib.Tests
         static IRenderer RendererThatDrawsASquare()
         {
             var plot = FigureTests.Square(Colors.Blue);
+            plot.Drawing.AddPoint(0.25, 0.25, Colors.Red, 16);
             IRenderer renderer = null;
             ((PlotSyncBase)plot.Sync).RendererCreated += r => renderer = r;
             var w = plot.Display(new Size(300, 200), "renderer");
             Assert.True(w.WaitForDisplay.Wait(FigureTests.Timeout));
             Assert.Equal(Colors.Blue, FigureTests.At(FigureTests.Shot(plot.ObtainScreenShot), 0.5, 0.5));
+            // A drawing's point stays over its fill, whichever renderer draws them.
+            Assert.True(new PlotKindTests.Frame(plot).Shows(PlotKindTests.Pixel(plot, 0.25, 0.25), Colors.Red, 0), "point over the square");
             FigureTests.Close(w);
             return renderer;
         }
