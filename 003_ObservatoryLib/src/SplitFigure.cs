@@ -374,7 +374,7 @@ namespace ObservatoryLib
             {
                 var viz = p.Key;
                 var area = p.Value;
-                syncAreaMapping.Add(viz.Sync, GetRectangle(area, true, size));
+                syncAreaMapping.Add(viz.Sync, GetRectangle(area, false, size));
             }
 
             // Only branch nodes get draggers, because borders exist only between siblings.

@@ -443,6 +443,36 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
+        /// C17 split vertically: the first plot is on top, its pane ends where the border is drawn
+        /// as the border is dragged, and the hide button above the border hides it.
+        /// </summary>
+        [Fact]
+        public void AVerticalSplitsBorderLiesWhereItsPanesMeet()
+        {
+            var top = new Plot2d();
+            var split = new SplitFigure(false, top, new Plot2d());
+            var overlay = (ScreenOnlyViz)typeof(SplitFigure).GetField("Screen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(split);
+            using (var user = new User(split, overlay, new Size(800, 600), "vertical split"))
+            {
+                var border = All<SplitFigureBorder>(overlay).Single();
+                int y = (int)border.Location.Y;
+                user.Drag(150, y, 150, y - 86);
+                Thread.Sleep(500);
+                var camera = top.Sync.View.Camera;
+                Assert.Equal(0, camera.ViewportTopFlipped);
+                Assert.Equal(y - 86, camera.ViewPort.Height, 2.0);
+                Assert.Equal(y - 86, border.Location.Y, 2.0);
+
+                var hide = border.HidePrevButton;
+                Assert.True(hide.Location.Y < border.Location.Y, "hide above at " + hide.Location);
+                user.Move((int)hide.Location.X + 8, (int)hide.Location.Y + 8);
+                user.Click((int)hide.Location.X + 8, (int)hide.Location.Y + 8);
+                Thread.Sleep(500);
+                Assert.Equal(0, split.AllVizAreas()[top].SideLengths.Y, 6);
+            }
+        }
+
+        /// <summary>
         /// C16 in a tile figure: each pane's legend takes its own right-click, and its menu opens
         /// at the click, whole inside the pane.
         /// </summary>
