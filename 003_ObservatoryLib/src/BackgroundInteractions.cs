@@ -76,12 +76,18 @@ namespace ObservatoryLib
 
         Vector2d ShiftMouseForViewport(int x, int y)
         {
-            return new Vector2d(x - _Sync.View.Camera.ViewPortLeft,
-                y - _Sync.View.Camera.ViewPortTop);
+            // The camera's ViewPortTop counts from the bottom, as GL does.
+            return _Sync.View.Camera.WindowPixelToScreenPixel(new Vector2d(x, y));
         }
 
         bool IsInsideThisPlot(int x, int y)
         {
+            // A see-through layer, such as a figure's full-window layer over its panes, leaves the
+            // pointer and keys to the plots drawn under it.
+            if (_Sync.ClearColor == null)
+            {
+                return false;
+            }
             //to trace the math just sketch the geometry on paper
             y = _Sync.View.Camera.WindowHeight - y;
             // Edges are inclusive: a point exactly on the viewport border counts as inside.

@@ -168,15 +168,15 @@ namespace ObservatoryLib {
                     _Renderer.ResetForNewFrame(false);
                     foreach (var sync in _Rects.Order) {
                         _Renderer.SetActiveSubPlot(sync.SyncName, sync.ClearColor);
-                        // Only the screenshot sync captures, so one saved image holds the whole
-                        // composed frame.
-                        sync.ScreenShot.EnableDisable(sync == _Rects.Screenshot);
                         sync.SynchronizeAndSerialize();
                         sync.Render(_Renderer);
                     }
                     _Renderer.SwapBuffers();
-                    // Marks the frame readable only after SwapBuffers has finished it.
-                    _Rects.Screenshot.ScreenShot.FrameIsNowReadable();
+                    // Marks the frame readable only after SwapBuffers has finished it. Each
+                    // sync's saver reads the whole window, so a pane's screenshot holds the whole
+                    // composed frame too.
+                    foreach (var sync in _Rects.Order)
+                        sync.ScreenShot.FrameIsNowReadable();
                     _Renderer.FreeGpuResources(false);
                 }
                 // Layout and refresh work is read and reset under the lock, then done outside it,

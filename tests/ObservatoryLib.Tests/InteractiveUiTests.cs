@@ -474,7 +474,7 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C16 in a tile figure: each pane's legend takes its own right-click, and its menu opens
-        /// at the click, whole inside the pane.
+        /// at the click, whole inside the pane; so does the pane's own menu.
         /// </summary>
         [Fact]
         public void EachLegendOfATileFigureOpensItsOwnMenuAtTheClick()
@@ -498,6 +498,19 @@ namespace ObservatoryLib.Tests
                     Assert.True((near - at).Length < 5 && box.Location.X + box.ContentSize().X <= camera.ViewPort.Width, $"menu {i} at {box.Location}");
                     user.Click(camera.ViewPortLeft + 100, camera.ViewportTopFlipped + 200);
                 }
+
+                // A right-click on a pane's background near its right edge opens one menu, the
+                // pane's, at the click and inside the pane.
+                var screen = (ScreenOnlyViz)typeof(TileFigure).GetField("Screen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tile);
+                var pane = plots[2].Sync.View.Camera;
+                user.Click(pane.ViewPortLeft + 480, pane.ViewportTopFlipped + 200, WF.MouseButtons.Right);
+                Func<Viz, IEnumerable<RightClickMenu>> shown = v => All<RightClickMenu>(v).Where(m => m.IsVisible && ((ISyncableChild)m).Parent is BackgroundInteractions);
+                var open = plots.Concat(new Viz[] { screen }).SelectMany(shown).ToList();
+                Assert.Equal(shown(plots[2]), open);
+                var menu = PlotKindTests.Descendants(open.Single()).OfType<ScreenCanvas>().First();
+                Assert.True(menu.Location.X <= 480 && menu.Location.X + menu.ContentSize().X <= pane.ViewPort.Width && Math.Abs(menu.Location.Y - 200) < 30, "pane menu at " + menu.Location);
+                // A pane's screenshot, as its menu saves, is the window's picture.
+                Assert.Equal(user.ClientSize.Width, user.Frame().Width);
             }
         }
 
