@@ -252,20 +252,31 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// Undo and redo replace the text but leave the caret index and history unchanged.
+        /// Undo and redo show a text from the history and tell listeners, without adding to the
+        /// history.
         /// </summary>
         private void UndoTextEdit()
         {
             ReplaceText(_PastFuture.MoveBack());
+            OnTextChanged(false);
         }
         private void RedoTextEdit()
         {
             ReplaceText(_PastFuture.MoveForward());
+            OnTextChanged(false);
         }
 
+        /// <summary>
+        /// A shorter text brings the caret and the selection's other end back inside it.
+        /// </summary>
         public void ReplaceText(string value)
         {
             String.ReplaceText(value);
+            if (CursorIndex > value.Length || HighlightIndex > value.Length)
+            {
+                HighlightIndex = Math.Min(HighlightIndex, value.Length);
+                AdvanceCursor(Math.Min(CursorIndex, value.Length), true);
+            }
         }
 
         private void TypeSingleCharacter(char c)

@@ -307,9 +307,9 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C7, C11, C15: the main menu leads to Color Range; Max's text copied into Min gives
-        /// min = max, which Update refuses; bounds typed over a selection (Shift+Home, Ctrl+A)
-        /// and committed with Enter are applied, and hold while the colour bar relabels itself
-        /// for them.
+        /// min = max, which Update refuses; bounds typed over a selection (Shift+Home, Ctrl+A),
+        /// with an undo between, and committed with Enter are applied, and hold while the colour
+        /// bar relabels itself for them.
         /// </summary>
         [Fact]
         public void MainMenuColourRangeTakesTypedAndPastedBounds()
@@ -338,8 +338,14 @@ namespace ObservatoryLib.Tests
                 Assert.Equal(0, plot.ColorRange.GetColorMin());
                 Assert.Equal(1, plot.ColorRange.GetColorMax());
 
+                // Ctrl+Z takes back the "1", with the caret inside the shorter text, and tells of it.
+                var changes = new List<string>();
+                boxes[0].TextChanged += changes.Add;
                 user.SelectAll(boxes[0]);
                 user.Type("-1");
+                user.Tap(WF.Keys.Z, '\x1a', WF.Keys.ControlKey);
+                user.Type("1");
+                Assert.Equal(new[] { "", "-", "-1", "-", "-1" }, changes);
                 user.Click((int)boxes[1].Location.X + 10, (int)boxes[1].Location.Y + 10);
                 user.Tap(WF.Keys.A, '\x01', WF.Keys.ControlKey);
                 user.Type("0.5");
