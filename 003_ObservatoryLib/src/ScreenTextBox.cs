@@ -251,18 +251,24 @@ namespace ObservatoryLib
             }
         }
 
-        /// <summary>
-        /// Undo and redo show a text from the history and tell listeners, without adding to the
-        /// history.
-        /// </summary>
         private void UndoTextEdit()
         {
-            ReplaceText(_PastFuture.MoveBack());
-            OnTextChanged(false);
+            ShowFromHistory(_PastFuture.MoveBack());
         }
         private void RedoTextEdit()
         {
-            ReplaceText(_PastFuture.MoveForward());
+            ShowFromHistory(_PastFuture.MoveForward());
+        }
+
+        /// <summary>
+        /// Undo and redo show a text from the history and tell listeners, without adding to the
+        /// history; when the history gives the text already shown (nothing to undo or redo),
+        /// nothing is told.
+        /// </summary>
+        private void ShowFromHistory(string text)
+        {
+            if (text == String.Text) { return; }
+            ReplaceText(text);
             OnTextChanged(false);
         }
 
