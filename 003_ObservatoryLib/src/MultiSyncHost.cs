@@ -196,6 +196,10 @@ namespace ObservatoryLib {
             } catch (Exception panic) {
                 // Paint errors are logged and not rethrown, so one bad frame does not end the UI
                 // loop; as after a good frame, requests made meanwhile ask for the next paint.
+                // A plot's redraw latch is reopened here too, as a frame that failed before its
+                // SynchronizeAndSerialize (e.g. in a key handler) left it shut.
+                foreach (var sync in Syncs.OfType<PlotSyncBase>())
+                    sync.ReopenRedraw();
                 lock (_InvalidationLock) {
                     _Invalidated = false;
                     if (_OutstandingRequests)

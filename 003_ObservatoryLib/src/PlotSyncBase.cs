@@ -428,8 +428,9 @@ namespace ObservatoryLib
         public event Action Redraw;
         /// <summary>
         /// Coalesces redraw requests. After the first fire, later calls are dropped until
-        /// SynchronizeAndSerialize clears _AlreadyFired, but only once a frame has rendered. With
-        /// no subscriber the latch is reset, so the first subscriber still gets a request.
+        /// SynchronizeAndSerialize (or ReopenRedraw) clears _AlreadyFired, but only once a frame
+        /// has rendered. With no subscriber the latch is reset, so the first subscriber still gets
+        /// a request.
         /// </summary>
         protected void OnRedraw()
         {
@@ -448,6 +449,14 @@ namespace ObservatoryLib
         public void ForceRedraw()
         {
             OnRedraw();
+        }
+        /// <summary>
+        /// After a failed frame, which may not have reached SynchronizeAndSerialize, lets the next
+        /// change ask for a frame again.
+        /// </summary>
+        internal void ReopenRedraw()
+        {
+            _AlreadyFired = false;
         }
 
         public event Action<Size, RectangularArea> WindowSizeUpdated;

@@ -72,25 +72,32 @@ namespace ObservatoryLib
                     actions = _SyncTokens.GetActionsAndClear();
                 }
 
-                // Fires on the first sync, since _LastVisibility starts as null, and then only on
-                // a change. It runs before the queued actions.
-                if (_LastVisibility == null || _LastVisibility.Value != this.IsVisible)
+                try
                 {
-                    VisibilityChanged?.Invoke();
-                }
-                _LastVisibility = this.IsVisible;
+                    // Fires on the first sync, since _LastVisibility starts as null, and then only
+                    // on a change. It runs before the queued actions.
+                    if (_LastVisibility == null || _LastVisibility.Value != this.IsVisible)
+                    {
+                        VisibilityChanged?.Invoke();
+                    }
+                    _LastVisibility = this.IsVisible;
 
-                foreach (var i in actions)
-                {
-                    i();
+                    foreach (var i in actions)
+                    {
+                        i();
+                    }
                 }
-
-                // Cleared under the queue lock so other threads stop seeing this thread as the one
-                // that runs actions inline.
-                lock (_QueueBaton)
+                finally
                 {
-                    SyncThreadId = -1;
-                    _SynchronizingSelf = false;
+                    // Cleared under the queue lock so other threads stop seeing this thread as the
+                    // one that runs actions inline; cleared also when an action throws, or later
+                    // DoAtSync calls from this thread (the window's input events) would run at
+                    // once, outside the paint's catch.
+                    lock (_QueueBaton)
+                    {
+                        SyncThreadId = -1;
+                        _SynchronizingSelf = false;
+                    }
                 }
             }
         }

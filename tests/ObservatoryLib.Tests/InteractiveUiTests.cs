@@ -356,6 +356,25 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
+        /// A program's key handler that throws does not stop the window: the next keys are still
+        /// taken in at the next frames, not run in the window's event handler, where a throw ends
+        /// Platform.Run.
+        /// </summary>
+        [Fact]
+        public void AKeyHandlerThatThrowsLeavesTheWindowTakingKeys()
+        {
+            var box = new ScreenTextBox("", 16);
+            var viz = new ScreenOnlyViz(box);
+            box.TextChanged += t => throw new InvalidOperationException("handler of " + t);
+            using (var user = new User(viz, new Size(300, 100), "throwing handler"))
+            {
+                user.Click(20, 10);
+                user.Type("12");
+                Assert.Equal("12", box.Text);
+            }
+        }
+
+        /// <summary>
         /// C10: Ctrl+S opens the save dialog offering ScreenShot.png and writes the frame where
         /// the dialog says; cancelling the dialog saves nothing and says so, and the plot has the
         /// keys again, as it has after a message box a worker asks for.
