@@ -251,21 +251,38 @@ namespace ObservatoryLib
             }
         }
 
-        /// <summary>
-        /// Undo and redo replace the text but leave the caret index and history unchanged.
-        /// </summary>
         private void UndoTextEdit()
         {
-            ReplaceText(_PastFuture.MoveBack());
+            ShowFromHistory(_PastFuture.MoveBack());
         }
         private void RedoTextEdit()
         {
-            ReplaceText(_PastFuture.MoveForward());
+            ShowFromHistory(_PastFuture.MoveForward());
         }
 
+        /// <summary>
+        /// Undo and redo show a text from the history and tell listeners, without adding to the
+        /// history; when the history gives the text already shown (nothing to undo or redo),
+        /// nothing is told.
+        /// </summary>
+        private void ShowFromHistory(string text)
+        {
+            if (text == String.Text) { return; }
+            ReplaceText(text);
+            OnTextChanged(false);
+        }
+
+        /// <summary>
+        /// A shorter text brings the caret and the selection's other end back inside it.
+        /// </summary>
         public void ReplaceText(string value)
         {
             String.ReplaceText(value);
+            if (CursorIndex > value.Length || HighlightIndex > value.Length)
+            {
+                HighlightIndex = Math.Min(HighlightIndex, value.Length);
+                AdvanceCursor(Math.Min(CursorIndex, value.Length), true);
+            }
         }
 
         private void TypeSingleCharacter(char c)
