@@ -180,8 +180,9 @@ namespace ObservatoryLib
             {
                 // A live item is overwritten in place with values.Length floats; a longer array
                 // throws and a shorter one leaves the old tail, so callers must keep the length
-                // unchanged.
-                if (_Items.ContainsKey(id))
+                // unchanged. Pending data replaces the slot at the next serialize, so an item
+                // with pending data takes the values there instead.
+                if (_Items.ContainsKey(id) && !_PendingAdditions.ContainsKey(id))
                 {
                     WriteToSlot(values, _Items[id]);       
                 }

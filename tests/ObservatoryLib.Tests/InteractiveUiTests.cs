@@ -199,7 +199,7 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C5: ticks on good numbers, the axis titles set, and tick labels 2 % of the mean window
-        /// size, also after a resize.
+        /// size, also after a resize; the axis line is drawn at a small area away from zero.
         /// </summary>
         [Fact]
         public void AxesShowTicksTitlesAndLabelsSizedByTheWindow()
@@ -220,6 +220,15 @@ namespace ObservatoryLib.Tests
                 user.Window.SetWindowSize(1200, 900);
                 user.Steady();
                 Assert.Equal(font(), tick(), 6);
+
+                // A small area far from zero for its width: the Y axis line runs between its
+                // corners, in a column of dark pixels.
+                plot.Camera.SetMinMax(new Vector2d(4.3, 1), new Vector2d(4.33, 3), true);
+                var frame = user.Frame();
+                var low = plot.Camera.GetPixel(plot.Camera.VisibleArea().Min);
+                var high = plot.Camera.GetPixel(plot.Camera.VisibleArea().Max);
+                var rows = Enumerable.Range((int)high.Y + 5, (int)(low.Y - high.Y) - 10);
+                Assert.All(rows, y => Assert.Contains(Enumerable.Range((int)low.X - 2, 5), x => frame.GetPixel(x, y).G < 100));
             }
         }
 
