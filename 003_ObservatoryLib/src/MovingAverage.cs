@@ -70,6 +70,10 @@ namespace ObservatoryLib
 		{
 			var leftOfBins = SampleAt.Select(i => i - binWidth / 2.0).ToList();
 			var rightOfBins = SampleAt.Select(i => i + binWidth / 2.0).ToList();
+			// An outer edge that misses minValue or maxValue only by rounding is put on it, so a point
+			// there is counted, as RegularSpacing keeps a centre that passes max only by rounding.
+			if (leftOfBins.Count > 0 && Math.Abs(leftOfBins[0] - minValue) <= 1e-9 * binSpacing) { leftOfBins[0] = minValue; }
+			if (rightOfBins.Count > 0 && Math.Abs(rightOfBins[rightOfBins.Count - 1] - maxValue) <= 1e-9 * binSpacing) { rightOfBins[rightOfBins.Count - 1] = maxValue; }
 
 			var valuesInBins = Enumerable.Range(0, leftOfBins.Count)
 				.Select(i => new KeyValuePair<int, List<double>>(i, new List<double>()))

@@ -134,6 +134,11 @@ namespace ObservatoryLib
 			{
 				rst[i] = new EndPoints(samples[i] - overlap, samples[i] + overlap);
 			}
+			// An outer edge that misses MinValue or MaxValue only by rounding is put on it, so a
+			// point there is counted.
+			var last = samples.Length - 1;
+			if (Math.Abs(rst[0].Min - MinValue) <= 1e-9 * BinSpacing) { rst[0].Min = MinValue; }
+			if (Math.Abs(rst[last].Max - MaxValue) <= 1e-9 * BinSpacing) { rst[last].Max = MaxValue; }
 
 			return rst;
 		}

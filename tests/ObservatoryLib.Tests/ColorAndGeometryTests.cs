@@ -123,7 +123,9 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// The default average's bins cover every point: here 10 bins of 9.9, the last centred on
-        /// 94.05 (up to rounding).
+        /// 94.05 (up to rounding). A point on min or max that the outer bins reach only up to
+        /// rounding is counted: x = 8 for bins of 8/3 from 0, x = 0.3 for bins from 0.3, and the
+        /// trend's x = 9.9.
         /// </summary>
         [Fact]
         public void DefaultMovingAverageBinsEveryPoint()
@@ -133,6 +135,13 @@ namespace ObservatoryLib.Tests
             var bins = MovingAverage.FromDefault(raw).Calculate();
             Assert.Equal(10, bins.Count);
             Assert.Equal(100, bins.Values.Sum(m => m.numberOfSamples));
+
+            var nine = raw.Take(9).ToArray();
+            var fromTenths = nine.Select(p => new Vector2d(0.3 + 0.1 * p.X, p.Y)).ToArray();
+            Assert.Equal(9, MovingAverage.FromDefault(nine).Calculate().Values.Sum(m => m.numberOfSamples));
+            Assert.Equal(9, MovingAverage.FromDefault(fromTenths).Calculate().Values.Sum(m => m.numberOfSamples));
+            var tenths = Enumerable.Range(0, 100).Select(i => new Vector2d(0.1 * i, i)).ToArray();
+            Assert.Equal(100, TrendBinSpec.DefaultFromValues(tenths).Measurements(tenths).Values.Sum(m => m.numberOfSamples));
         }
 
         /// <summary>
