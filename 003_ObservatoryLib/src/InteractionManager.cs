@@ -18,7 +18,8 @@ namespace ObservatoryLib
     /// MouseStateUpdated), turns a left press over this item into a captured Drag (a resetting
     /// first event at the press, one event per move, a last one at the release), raises Click and
     /// RightClick for a press and release both over this item, and runs the registered user
-    /// actions whose trigger and activation match.</para>
+    /// actions whose trigger and activation match. The plot's background does the same with the
+    /// wheel, double-click and left press over named items that do not take them (IsUnder).</para>
     /// </summary>
     public class InteractionManager
     {
@@ -70,7 +71,8 @@ namespace ObservatoryLib
         public bool HasFocus { get; private set; }
 
         /// <summary>
-        /// True from a left press over this item until the next left release, wherever it is.
+        /// True from a left press over this item (or, for the background, under it: IsUnder) until
+        /// the next left release, wherever it is.
         /// </summary>
         public bool HasMouseCapture { get; private set; }
 
@@ -134,7 +136,7 @@ namespace ObservatoryLib
             if (m != null && m.Button == MouseButtons.Left)
             {
                 _LeftDownOver = over;
-                if (over)
+                if (over || IsUnder(m, i => i.Drag != null))
                 {
                     changed |= !HasMouseCapture;
                     HasMouseCapture = true;
@@ -171,7 +173,7 @@ namespace ObservatoryLib
             bool over = IsOver(m);
             bool changed = UpdateTarget(m);
             Raise(m, over, MouseWheelReceived, MouseWheelOccurred);
-            if (over) RunMouseActions(InputEventType.Wheel, m);
+            if (over || IsUnder(m, i => i.MouseWheelReceived != null)) RunMouseActions(InputEventType.Wheel, m);
             if (changed) MouseStateUpdated?.Invoke();
         }
 
@@ -180,7 +182,7 @@ namespace ObservatoryLib
             bool over = IsOver(m);
             bool changed = UpdateTarget(m);
             Raise(m, over, MouseDoubleClickReceived, MouseDoubleClickOccurred);
-            if (over) RunMouseActions(InputEventType.MouseDoubleClick, m);
+            if (over || IsUnder(m, i => i.MouseDoubleClickReceived != null)) RunMouseActions(InputEventType.MouseDoubleClick, m);
             if (changed) MouseStateUpdated?.Invoke();
         }
 
@@ -245,6 +247,17 @@ namespace ObservatoryLib
         private bool IsOver(MouseEventActivatedArgs m)
         {
             return m != null && (ReferenceEquals(m, _Received) || m.IsOverAny(this));
+        }
+
+        /// <summary>
+        /// True for the plot's background (the item the misses are picked as) when m is over named
+        /// items none of which takes the input (takes says whether one does): the wheel,
+        /// double-click and drag act on the plot there as over empty space.
+        /// </summary>
+        private bool IsUnder(MouseEventActivatedArgs m, Func<InteractionManager, bool> takes)
+        {
+            return m?.Direct != null && PickNames.Contains(PickId.MissName)
+                && !takes(m.Direct) && (m.Indirect == null || !m.Indirect.Any(takes));
         }
 
         private void Raise(MouseEventActivatedArgs m, bool over, Action<MouseEventActivatedArgs> received, Action<MouseEventActivatedArgs> occurred)
