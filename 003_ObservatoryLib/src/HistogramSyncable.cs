@@ -113,6 +113,10 @@ namespace ObservatoryLib
         public bool IsIntegers { get; private set; }
         private Vector2d? _LastMouseZoom;
         private bool _LastZoomFine;
+        /// <summary>
+        /// Where the last press over the histogram was, in pixels.
+        /// </summary>
+        private Vector2d _PressedAt;
         public bool IsStacked { get; private set; }
         public event Action<HistCountingMode> CountingModeUpdated;
         public HistCountingMode CountingMode { get; private set; }
@@ -204,6 +208,7 @@ namespace ObservatoryLib
             _IndicatorLineDrawing.ExcludeFromDataMinMax = true;
             _IndicatorLineDrawing.SetLayer(3);
             AddChildToTree(_IndicatorLineDrawing);
+            Actions.MouseDownReceived += m => _PressedAt = new Vector2d(m.X, m.Y);
             Actions.Click += Actions_Click;
         }
 
@@ -325,16 +330,13 @@ namespace ObservatoryLib
                     BinUnselected();
             }, null, false, null);
         }
-        private void OnClick(MouseEventIdArgs obj)
+        /// <summary>
+        /// The bin under the pixel, or null past the last one.
+        /// </summary>
+        private BinInfo? BinAt(double x, double y)
         {
-            // Check if within either triangle or line strokes
-            if (obj.Id != _TriName && obj.Id != _LinName)
-                return;
-
-            // Find the recipient bin
-            Vector2d data_pos = _PlotSync.ToDataCoords<TX, Real>(new Vector2d(obj.X, obj.Y));
-            BinInfo? target_bin = null;
-            // Bins are ordered by X, so the first one whose Max lies past the click holds it. Only
+            Vector2d data_pos = _PlotSync.ToDataCoords<TX, Real>(new Vector2d(x, y));
+            // Bins are ordered by X, so the first one whose Max lies past the point holds it. Only
             // the first ticks.Length - 1 entries are filled by UpdateDrawingSources.
             for (int i = 0; i < _BinInfos.Length; i++)
             {
@@ -342,11 +344,26 @@ namespace ObservatoryLib
                 // value. Since primary axis is horizontal
                 if (_BinInfos[i].Max.Value > data_pos.X)
                 {
-                    target_bin = _BinInfos[i];
-                    break;
+                    return _BinInfos[i];
                 }
             }
+            return null;
+        }
+
+        private void OnClick(MouseEventIdArgs obj)
+        {
+            // Check if within either triangle or line strokes
+            if (obj.Id != _TriName && obj.Id != _LinName)
+                return;
+
+            // Find the recipient bin
+            BinInfo? target_bin = BinAt(obj.X, obj.Y);
             if (!target_bin.HasValue)
+                return;
+            // A press on another bin made this a drag of the plot (which moves the bars under the
+            // pointer), not a click on a bar.
+            BinInfo? pressed_bin = BinAt(_PressedAt.X, _PressedAt.Y);
+            if (!pressed_bin.HasValue || pressed_bin.Value.Min.Value != target_bin.Value.Min.Value)
                 return;
             var cLabels = new List<ObservatoryLib.Drawing.Rectangle>();
             _SelectedBin = target_bin.Value;

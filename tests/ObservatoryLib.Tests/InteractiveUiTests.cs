@@ -226,6 +226,7 @@ namespace ObservatoryLib.Tests
         /// <summary>
         /// C12, C13, C8: a click on a bar gives its bin and count, H+2 counts fractions,
         /// Shift+wheel narrows the bins by 1.1, and S+drag then Stats counts the selected range.
+        /// Over a bar the wheel, Shift+wheel, drag and double-click act on the plot (issue 29.3).
         /// </summary>
         [Fact]
         public void HistogramKeysWheelBarClickAndStatsOfASelection()
@@ -257,12 +258,23 @@ namespace ObservatoryLib.Tests
                 Assert.Equal(HistCountingMode.Fraction, bars.CountingMode);
                 Assert.Contains("Fraction", VisibleTexts(hist));
 
-                // Above the bars, where the pointer is over the plot's background.
-                user.Hold(WF.Keys.ShiftKey, () => user.Wheel(400, 120, 1));
+                // Over a bar the plot's mouse actions work as over its background, and a drag
+                // selects no bin.
+                user.Hold(WF.Keys.ShiftKey, () => user.Wheel(400, 400, 1));
                 ClickBar();
                 Assert.Equal(width / 1.1, bin.Max.Value - bin.Min.Value, 6);
-
                 var view = (IViewer2d)hist.Sync.View;
+                var start = view.VisibleAreaData();
+                user.Wheel(400, 400, 1);
+                var zoomed = view.VisibleAreaData();
+                Assert.True(zoomed.SideLengths.X < start.SideLengths.X);
+                bin = default;
+                user.Drag(400, 400, 500, 400);
+                Assert.True(view.VisibleAreaData().Min.X < zoomed.Min.X);
+                Assert.Null(bin.CountsByHist);
+                user.DoubleClick(400, 400);
+                Assert.Equal(start.Min.X, view.VisibleAreaData().Min.X, 6);
+
                 double from = view.PixelToDataCoords(new Vector2d(300, 150)).X, to = view.PixelToDataCoords(new Vector2d(500, 150)).X;
                 user.Hold(WF.Keys.S, () => user.Drag(300, 150, 500, 180));
                 // The selection's menu item, not the stats box's header at the upper left.
