@@ -454,7 +454,7 @@ namespace ObservatoryLib.Tests
             var right = new Plot2d();
             right.Drawing.AddPoint(0, 0, Colors.Blue);
             var split = new SplitFigure(true, left, right);
-            var overlay = (ScreenOnlyViz)typeof(SplitFigure).GetField("Screen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(split);
+            var overlay = FigureLayer(split);
             using (var user = new User(split, overlay, new Size(1000, 500), "split"))
             {
                 Func<RectangularArea> leftArea = () => { Thread.Sleep(500); return split.AllVizAreas()[left]; };
@@ -497,7 +497,7 @@ namespace ObservatoryLib.Tests
         {
             var top = new Plot2d();
             var split = new SplitFigure(false, top, new Plot2d());
-            var overlay = (ScreenOnlyViz)typeof(SplitFigure).GetField("Screen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(split);
+            var overlay = FigureLayer(split);
             using (var user = new User(split, overlay, new Size(800, 600), "vertical split"))
             {
                 var border = All<SplitFigureBorder>(overlay).Single();
@@ -547,7 +547,7 @@ namespace ObservatoryLib.Tests
 
                 // A right-click on a pane's background near its right edge opens one menu, the
                 // pane's, at the click and inside the pane.
-                var screen = (ScreenOnlyViz)typeof(TileFigure).GetField("Screen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tile);
+                var screen = FigureLayer(tile);
                 var pane = plots[2].Sync.View.Camera;
                 user.Click(pane.ViewPortLeft + 480, pane.ViewportTopFlipped + 200, WF.MouseButtons.Right);
                 Func<Viz, IEnumerable<RightClickMenu>> shown = v => All<RightClickMenu>(v).Where(m => m.IsVisible && ((ISyncableChild)m).Parent is BackgroundInteractions);
@@ -618,6 +618,12 @@ namespace ObservatoryLib.Tests
                 if (i is SyncableBase s && !s.IsVisible) return false;
             return true;
         }
+
+        /// <summary>
+        /// A tile or split figure's full-window layer, drawn over its panes.
+        /// </summary>
+        static ScreenOnlyViz FigureLayer(Figure figure) =>
+            (ScreenOnlyViz)figure.GetType().GetField("Screen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(figure);
 
         static List<string> VisibleTexts(Viz viz) => All<ScreenString>(viz).Where(IsShown).Select(t => t.Text).ToList();
 
