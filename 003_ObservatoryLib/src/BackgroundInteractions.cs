@@ -25,6 +25,8 @@ namespace ObservatoryLib
             IsVisible = true;
             Actions.RightClick += ShowMenu;
             Actions.Click += MouseClicked;
+            // A press on anything that is not this background or its menu closes the menu too.
+            Actions.MouseDownOccurred += m => _Menu.Hide();
             Actions.PickNames.AddManual(PickId.MissName);
             Actions.PickNames.AddManual(PickId.UnNamedName);
             AddScreenChild(_BlanketChild, -1);
@@ -68,6 +70,8 @@ namespace ObservatoryLib
         {
             if (!IsInsideThisPlot(m.X, m.Y))
             {
+                // A right-click in another plot of the window opens that plot's menu only.
+                _Menu.Hide();
                 return;
             }
             // The menu is placed in viewport coordinates, not window coordinates.
@@ -82,9 +86,9 @@ namespace ObservatoryLib
 
         bool IsInsideThisPlot(int x, int y)
         {
-            // A see-through layer, such as a figure's full-window layer over its panes, leaves the
-            // pointer and keys to the plots drawn under it.
-            if (_Sync.ClearColor == null)
+            // A see-through plot drawn over others, such as a figure's full-window layer over its
+            // panes, leaves the pointer and keys to the plots under it.
+            if (_Sync.ClearColor == null && _Sync.HasPlotsUnder)
             {
                 return false;
             }

@@ -76,6 +76,11 @@ namespace ObservatoryLib
 
         void Dispose();
         Color? ClearColor { get; set; }
+        /// <summary>
+        /// Set by the window's layout: true when other plots of the window are drawn before this
+        /// one, under it.
+        /// </summary>
+        bool HasPlotsUnder { get; set; }
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ namespace ObservatoryLib
     /// first event at the press, one event per move, a last one at the release), raises Click and
     /// RightClick for a press and release both over this item, and runs the registered user
     /// actions whose trigger and activation match. The plot's background does the same with the
-    /// wheel, double-click and left press over named items that do not take them (IsUnder).</para>
+    /// wheel, double-click and left press over data items that do not take them (IsUnder).</para>
     /// </summary>
     public class InteractionManager
     {
@@ -250,13 +250,14 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// True for the plot's background (the item the misses are picked as) when m is over named
-        /// items none of which takes the input (takes says whether one does): the wheel,
-        /// double-click and drag act on the plot there as over empty space.
+        /// True for the plot's background (the item the misses are picked as) when m is over the
+        /// plot's data, named items none of which takes the input (takes says whether one does):
+        /// the wheel, double-click and drag act on the plot there as over empty space. Screen
+        /// widgets (buttons, menus, legends) leave the plot as it is.
         /// </summary>
         private bool IsUnder(MouseEventActivatedArgs m, Func<InteractionManager, bool> takes)
         {
-            return m?.Direct != null && PickNames.Contains(PickId.MissName)
+            return m?.Direct != null && PickNames.Contains(PickId.MissName) && !(m.Direct._Owner is ScreenBase)
                 && !takes(m.Direct) && (m.Indirect == null || !m.Indirect.Any(takes));
         }
 

@@ -132,6 +132,7 @@ namespace ObservatoryLib {
                     // height so it can turn that back into a top-down offset.
                     sync.View.Camera.ViewPortTop = Control.ClientSize.Height - rect.Bottom;
                     sync.View.Camera.WindowHeight = Control.ClientSize.Height;
+                    sync.HasPlotsUnder = Array.IndexOf(rects.Order, sync) > 0;
                     sync.Resize(new Size(rect.Width, rect.Height));
                 }
             } catch(Exception e) {

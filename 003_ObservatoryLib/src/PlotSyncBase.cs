@@ -18,6 +18,7 @@ namespace ObservatoryLib
         static GlobalIncrementingId _NextId = new GlobalIncrementingId();
         public readonly int MyId;
         public Nullable<Color> ClearColor { get; set; } = Colors.White;
+        public bool HasPlotsUnder { get; set; }
 
         public Name SyncName { get; private set; }
 

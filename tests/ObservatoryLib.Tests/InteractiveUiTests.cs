@@ -107,12 +107,14 @@ namespace ObservatoryLib.Tests
         /// <summary>
         /// C6, C8: a right click opens "Save Screenshot" at the pointer and a left click closes
         /// it; S+drag shows the blue selection, its menu offers Zoom and Cancel, and Zoom shows
-        /// just the selected rectangle and ends the selection.
+        /// just the selected rectangle and ends the selection. The plot has no clear colour, as
+        /// alone in its window it still takes the pointer (issue 33.1).
         /// </summary>
         [Fact]
         public void RightClickMenuAndRectangleSelectionZoom()
         {
             var plot = new Plot2d();
+            plot.SetClearColor();
             plot.Drawing.AddPoints(new[] { 0.0, 10 }, new[] { 0.0, 5 }, Colors.Blue);
             using (var user = new User(plot, new Size(800, 600), "2d menus"))
             {
@@ -328,7 +330,8 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C7, C11, C15: the main menu leads to Color Range; Max's text copied into Min gives
-        /// min = max, which Update refuses; bounds typed over a selection (Shift+Home, Ctrl+A),
+        /// min = max, which Update refuses; the wheel, a double click and a drag over Update leave
+        /// the view as it is; bounds typed over a selection (Shift+Home, Ctrl+A),
         /// with an undo between, and committed with Enter are applied, and hold while the colour
         /// bar relabels itself for them.
         /// </summary>
@@ -358,6 +361,15 @@ namespace ObservatoryLib.Tests
                 user.Click((int)update.Location.X + 10, (int)update.Location.Y + 10);
                 Assert.Equal(0, plot.ColorRange.GetColorMin());
                 Assert.Equal(1, plot.ColorRange.GetColorMax());
+
+                // Over a screen widget the wheel, a double click and a drag leave the plot as it is.
+                user.Wheel(400, 400, 1);
+                var zoomed = plot.Camera.VisibleArea();
+                int ux = (int)update.Location.X + 10, uy = (int)update.Location.Y + 10;
+                user.Wheel(ux, uy, 1);
+                user.DoubleClick(ux, uy);
+                user.Drag(ux, uy, ux + 100, uy + 100);
+                AssertArea(zoomed, plot.Camera.VisibleArea());
 
                 // Ctrl+Z takes back the "1", with the caret inside the shorter text, and tells of it.
                 var changes = new List<string>();
@@ -442,9 +454,9 @@ namespace ObservatoryLib.Tests
         static IEnumerable<WF.Control> Controls(WF.Control c) => c.Controls.Cast<WF.Control>().SelectMany(k => new[] { k }.Concat(Controls(k)));
 
         /// <summary>
-        /// C17: dragging the border between two plots moves it by the distance dragged; its hide
-        /// button collapses the left plot, the unhide icon brings it back, and the swap button
-        /// trades the two plots.
+        /// C17: a click on the border between two plots closes a pane's menu; dragging the border
+        /// moves it by the distance dragged; its hide button collapses the left plot, the unhide
+        /// icon brings it back, and the swap button trades the two plots.
         /// </summary>
         [Fact]
         public void SplitBorderDragsHidesAndUnhides()
@@ -459,6 +471,10 @@ namespace ObservatoryLib.Tests
             {
                 Func<RectangularArea> leftArea = () => { Thread.Sleep(500); return split.AllVizAreas()[left]; };
                 int x = (int)All<SplitFigureBorder>(overlay).Single().Location.X;
+                // A left click on the border closes a pane's right-click menu.
+                user.Click(200, 100, WF.MouseButtons.Right);
+                user.Click(x, 100);
+                Assert.DoesNotContain(All<RightClickMenu>(left).Concat(All<RightClickMenu>(right)), m => m.IsVisible && ((ISyncableChild)m).Parent is BackgroundInteractions);
                 user.Drag(x, 100, x - 100, 100);
                 double edge = 0.5 - 100.0 / user.ClientSize.Width;
                 Assert.Equal(edge, leftArea().Max.X, 3);
@@ -520,7 +536,7 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C16 in a tile figure: each pane's legend takes its own right-click, and its menu opens
-        /// at the click, whole inside the pane; so does the pane's own menu.
+        /// at the click, whole inside the pane; so does the pane's own menu, one open at a time.
         /// </summary>
         [Fact]
         public void EachLegendOfATileFigureOpensItsOwnMenuAtTheClick()
@@ -555,6 +571,10 @@ namespace ObservatoryLib.Tests
                 Assert.Equal(shown(plots[2]), open);
                 var menu = PlotKindTests.Descendants(open.Single()).OfType<ScreenCanvas>().First();
                 Assert.True(menu.Location.X <= 480 && menu.Location.X + menu.ContentSize().X <= pane.ViewPort.Width && Math.Abs(menu.Location.Y - 200) < 30, "pane menu at " + menu.Location);
+                // A right-click in another pane leaves one menu open, that pane's.
+                var other = plots[1].Sync.View.Camera;
+                user.Click(other.ViewPortLeft + 200, other.ViewportTopFlipped + 200, WF.MouseButtons.Right);
+                Assert.Equal(shown(plots[1]), plots.Concat(new Viz[] { screen }).SelectMany(shown));
                 // A pane's screenshot, as its menu saves, is the window's picture.
                 Assert.Equal(user.ClientSize.Width, user.Frame().Width);
             }
