@@ -40,6 +40,16 @@ namespace ObservatoryLib
             }
         }
 
+        public override void RemoveFromSync()
+        {
+            lock (_Baton)
+            {
+                if (_Sync != null)
+                    _Sync.WindowSizeUpdated -= sync_WindowSizeUpdated;
+                base.RemoveFromSync();
+            }
+        }
+
         void sync_WindowSizeUpdated(ObservatoryLib.Drawing.Size arg1, RectangularArea arg2)
         {
             lock (_Baton)

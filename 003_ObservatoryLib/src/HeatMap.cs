@@ -391,15 +391,35 @@ namespace ObservatoryLib
 
 
 				// Add us to the camera's update arsenal.
-				sync.View.VisibleVolumeUpdated += () => SetDataVolume(sync.View.VisibleVolumeData());
+				sync.View.VisibleVolumeUpdated += OnVisibleVolumeUpdated;
 
 				UpdateSpecForAspectRatio();
 
-				sync.WindowSizeUpdated += (_, __) => UpdateSpecForAspectRatio();
+				sync.WindowSizeUpdated += OnWindowSizeUpdated;
 
 			}
 
 		}
+
+		/// <summary>
+		/// Every handler added in WasAddedToSync is removed before the base clears the sync.
+		/// </summary>
+		public override void RemoveFromSync()
+		{
+			lock (_Baton)
+			{
+				if (_Sync != null)
+				{
+					_Sync.View.VisibleVolumeUpdated -= OnVisibleVolumeUpdated;
+					_Sync.WindowSizeUpdated -= OnWindowSizeUpdated;
+				}
+				base.RemoveFromSync();
+			}
+		}
+
+		private void OnVisibleVolumeUpdated() => SetDataVolume(_Sync.View.VisibleVolumeData());
+
+		private void OnWindowSizeUpdated(Size size, RectangularArea area) => UpdateSpecForAspectRatio();
 
 		private void UpdateSpecForAspectRatio()
 		{

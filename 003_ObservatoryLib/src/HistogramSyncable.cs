@@ -1181,12 +1181,22 @@ namespace ObservatoryLib
                 // The first bounds are set straight away. After that, every change to the visible
                 // volume re-bins.
                 UpdateForNewBounds(volume);
-                sync.View.VisibleVolumeUpdated += () =>
-                {
-                    UpdateForNewBounds(sync.View.VisibleVolumeData());
-                };
+                sync.View.VisibleVolumeUpdated += OnVisibleVolumeUpdated;
             }
         }
+
+        public override void RemoveFromSync()
+        {
+            lock (_Baton)
+            {
+                if (_Sync != null)
+                    _Sync.View.VisibleVolumeUpdated -= OnVisibleVolumeUpdated;
+                base.RemoveFromSync();
+            }
+        }
+
+        void OnVisibleVolumeUpdated() => UpdateForNewBounds(_Sync.View.VisibleVolumeData());
+
         public List<UserActionBase> BackgroundInteractions()
         {
             var result = new List<UserActionBase>();

@@ -139,6 +139,12 @@ namespace ObservatoryLib
 			var last = samples.Length - 1;
 			if (Math.Abs(rst[0].Min - MinValue) <= 1e-9 * BinSpacing) { rst[0].Min = MinValue; }
 			if (Math.Abs(rst[last].Max - MaxValue) <= 1e-9 * BinSpacing) { rst[last].Max = MaxValue; }
+			// Abutting bins share one edge, not two that differ by rounding, so a point on it is
+			// counted once.
+			for (int i = 0; i < last; i++)
+			{
+				if (Math.Abs(rst[i].Max - rst[i + 1].Min) <= 1e-9 * BinSpacing) { rst[i].Max = rst[i + 1].Min; }
+			}
 
 			return rst;
 		}

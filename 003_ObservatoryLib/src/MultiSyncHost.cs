@@ -157,7 +157,9 @@ namespace ObservatoryLib {
                     // reads.
                     if (!_FirstFrame) {
                         _Renderer.ResetForNewFrame(true);
-                        foreach (var sync in Syncs) {
+                        // Picks are drawn as the frame is, so what is drawn on top is picked, and a
+                        // plot out of the layout (removed or hidden) leaves no picks behind.
+                        foreach (var sync in _Rects.Order) {
                             _Renderer.SetActiveSubPlot(sync.SyncName);
                             sync.Render(_Renderer, true);
                         }

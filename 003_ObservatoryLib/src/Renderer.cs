@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System;
 using System.Diagnostics;
@@ -710,7 +711,10 @@ namespace ObservatoryLib {
                 if (!_Control.IsCurrent) {
                     this.MakeCurrent();
                 }
-                foreach (var m in _MultiSamplers.Values) {
+                // Every subplot draws into the frame buffer bound last, and each subplot's is its
+                // own size: the largest (the window-wide one) is bound last, so no subplot's
+                // drawing falls outside it when a subplot is added after the first frame.
+                foreach (var m in _MultiSamplers.Values.OrderBy(m => m.ViewW * m.ViewH)) {
                     m.SetFrameBuffer(clickPick);
                 }
                 // Picking clears to the miss colour so empty pixels read back as no item;

@@ -125,7 +125,8 @@ namespace ObservatoryLib.Tests
         /// The default average's bins cover every point: here 10 bins of 9.9, the last centred on
         /// 94.05 (up to rounding). A point on min or max that the outer bins reach only up to
         /// rounding is counted: x = 8 for bins of 8/3 from 0, x = 0.3 for bins from 0.3, and the
-        /// trend's x = 9.9.
+        /// trend's x = 9.9. A trend point on an edge two bins share is counted once (x = 13 of 27
+        /// points, x = 14 of 29).
         /// </summary>
         [Fact]
         public void DefaultMovingAverageBinsEveryPoint()
@@ -142,6 +143,11 @@ namespace ObservatoryLib.Tests
             Assert.Equal(9, MovingAverage.FromDefault(fromTenths).Calculate().Values.Sum(m => m.numberOfSamples));
             var tenths = Enumerable.Range(0, 100).Select(i => new Vector2d(0.1 * i, i)).ToArray();
             Assert.Equal(100, TrendBinSpec.DefaultFromValues(tenths).Measurements(tenths).Values.Sum(m => m.numberOfSamples));
+            foreach (var n in new[] { 27, 29 })
+            {
+                var pts = raw.Take(n).ToArray();
+                Assert.Equal(n, TrendBinSpec.DefaultFromValues(pts).Measurements(pts).Values.Sum(m => m.numberOfSamples));
+            }
         }
 
         /// <summary>

@@ -298,7 +298,8 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C14: H+wheel makes the heat map's bins bigger (fewer colour steps across a frame), and
-        /// T+1 shows the trend's source points too.
+        /// T+1 shows the trend's source points too. Once removed, the heat map leaves the plot's
+        /// zoom and pan as they are without it.
         /// </summary>
         [Fact]
         public void HeatMapAndTrendHotKeys()
@@ -307,7 +308,8 @@ namespace ObservatoryLib.Tests
             var x = Enumerable.Range(0, 20000).Select(i => r.NextDouble() + r.NextDouble()).ToArray();
             var y = Enumerable.Range(0, 20000).Select(i => r.NextDouble() + r.NextDouble()).ToArray();
             var plot = new Plot2d();
-            plot.Add(new HeatMap(x, y));
+            var heatMap = new HeatMap(x, y);
+            plot.Add(heatMap);
             var trend = new Trend(x.Take(300).ToArray(), y.Take(300).ToArray());
             plot.Add(trend);
             using (var user = new User(plot, new Size(800, 600), "heat map"))
@@ -325,6 +327,13 @@ namespace ObservatoryLib.Tests
                 user.Tap(WF.Keys.D1, '1', WF.Keys.T);
                 Assert.Equal(TrendVisibility.SourceAndTrend, trend.Settings.Visibility);
                 Assert.Contains("T+1|KeyPress|Toggle trend source/trend visibility (SourceAndTrend)", VisibleTexts(plot));
+
+                Assert.True(plot.Remove(heatMap));
+                user.Wheel(400, 300, 1);
+                var start = plot.Camera.VisibleArea();
+                double perPixel = start.SideLengths.X / (plot.Camera.GetPixel(start.Max).X - plot.Camera.GetPixel(start.Min).X);
+                user.Drag(400, 300, 500, 300);
+                Assert.Equal(start.Min.X - 100 * perPixel, plot.Camera.VisibleArea().Min.X, 6);
             }
         }
 
@@ -454,7 +463,8 @@ namespace ObservatoryLib.Tests
         static IEnumerable<WF.Control> Controls(WF.Control c) => c.Controls.Cast<WF.Control>().SelectMany(k => new[] { k }.Concat(Controls(k)));
 
         /// <summary>
-        /// C17: a click on the border between two plots closes a pane's menu; dragging the border
+        /// C17: in a figure whose right plot was replaced after it was shown, a click on the border
+        /// between two plots closes a pane's menu; dragging the border
         /// moves it by the distance dragged; its hide button collapses the left plot, the unhide
         /// icon brings it back, and the swap button trades the two plots.
         /// </summary>
@@ -465,10 +475,14 @@ namespace ObservatoryLib.Tests
             left.Drawing.AddPoint(0, 0, Colors.Red);
             var right = new Plot2d();
             right.Drawing.AddPoint(0, 0, Colors.Blue);
-            var split = new SplitFigure(true, left, right);
+            var first = new Plot2d();
+            var split = new SplitFigure(true, left, first);
             var overlay = FigureLayer(split);
             using (var user = new User(split, overlay, new Size(1000, 500), "split"))
             {
+                // The right plot takes the place of the first one in the shown figure.
+                split.Replace(first, right);
+                user.Steady();
                 Func<RectangularArea> leftArea = () => { Thread.Sleep(500); return split.AllVizAreas()[left]; };
                 int x = (int)All<SplitFigureBorder>(overlay).Single().Location.X;
                 // A left click on the border closes a pane's right-click menu.

@@ -37,6 +37,7 @@ namespace ObservatoryLib.Tests
             plot.Drawing.AddPoint(0.2, 0.3, Colors.Blue, 16, moving);
             Name clicked = null;
             plot.Drawing.NamedItemClicked += e => clicked = e.Id;
+            var facing = plot.Images2.AddFacingCamera(Quadrants(), new Vector2d(0.1, 0.9), new Vector2d(20, 20));
             plot.ColorRange.SetColorMinMax(0, 1);
             var w = Show(plot);
             var f = new Frame(plot);
@@ -66,8 +67,9 @@ namespace ObservatoryLib.Tests
             Assert.False(f.Shows(Pixel(plot, 0.4, 0.3), Colors.Purple, 4), "B2 cleared");
 
             // B1: a drawing that takes the place of a removed one keeps points over fills, and
-            // only it follows the window's resize.
+            // only it follows the window's resize, not the removed drawing or image.
             Assert.True(plot.Remove(plot.Drawing));
+            Assert.True(plot.Images2.RemoveImage(facing));
             var later = new Drawing2();
             later.SetLayer(2);
             later.AddQuad(new Vector2d(0, 0), new Vector2d(1, 0), new Vector2d(1, 1), new Vector2d(0, 1), Colors.Green);
