@@ -38,7 +38,14 @@ namespace ObservatoryLib.Extensions
         /// </summary>
         public static KeyEventArgs ToObs(this System.Windows.Forms.KeyEventArgs s)
         {
-            return new KeyEventArgs(s.KeyCode.ToObs());
+            try
+            {
+                return new KeyEventArgs(s.KeyCode.ToObs());
+            }
+            catch (System.Exception)
+            {
+                return new KeyEventArgs(Keys.None);
+            }
         }
         /// <summary>
         /// KeyChar is the character produced after the keyboard layout and Shift state are applied,

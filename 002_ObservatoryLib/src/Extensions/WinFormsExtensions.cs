@@ -24,7 +24,14 @@ namespace ObservatoryLib.Extensions
         /// </summary>
         public static KeyEventArgs ToObs(this System.Windows.Forms.KeyEventArgs s)
         {
-            return new KeyEventArgs(s.KeyCode.ToObs());
+            try
+            {
+                return new KeyEventArgs(s.KeyCode.ToObs());
+            }
+            catch (System.Exception)
+            {
+                return new KeyEventArgs(Keys.None);
+            }
         }
 
         /// <summary>
