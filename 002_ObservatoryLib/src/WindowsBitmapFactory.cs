@@ -21,9 +21,22 @@ namespace ObservatoryLib {
       var im = Image.FromFile(filename) as Bitmap;
       
       // The RGB split assumes three bytes per pixel in the raw buffer that was read.
-      var doubles = (from i in AverageRgbToGray(GetRgbaPixels(im))
+      var doubles = (from i in AverageRgbToGray(GetPackedRgbPixels(im))
         select (double) i).ToArray();
       return new DataImage(doubles, im.Width, im.Height);
+    }
+
+    private static byte[] GetPackedRgbPixels(System.Drawing.Bitmap bmp) {
+      var w = bmp.Width;
+      var h = bmp.Height;
+      var bmd = bmp.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.ReadOnly,
+        PixelFormat.Format24bppRgb);
+      var packed = new byte[w * 3 * h];
+      for (var y = 0; y < h; ++y) {
+        Marshal.Copy(IntPtr.Add(bmd.Scan0, y * bmd.Stride), packed, y * w * 3, w * 3);
+      }
+      bmp.UnlockBits(bmd);
+      return packed;
     }
     
     /// <summary>
@@ -92,7 +105,7 @@ namespace ObservatoryLib {
       var w = bmp.Width;
       var h = bmp.Height;
       var bmd = bmp.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.ReadOnly,
-        bmp.PixelFormat);
+        PixelFormat.Format24bppRgb);
       // Stride * h covers the whole locked buffer, including any padding at the end of each row.
       var pNum = bmd.Stride * h;
       var arr = new byte[pNum];
@@ -100,12 +113,12 @@ namespace ObservatoryLib {
       // The pixels were already copied into a managed array, so unlocking here leaves the array
       // usable.
       bmp.UnlockBits(bmd);
-      var len = arr.Length / 3;
+      var len = w * h;
       var grayscale = new byte[len];
       for (var i = 0; i < len; ++i) {
         // Only the first byte of each three-byte group is kept. In a 24bpp layout that is the blue
         // channel, which equals the gray level when all channels match.
-        grayscale[i] = arr[3 * i];
+        grayscale[i] = arr[(i / w) * bmd.Stride + 3 * (i % w)];
       }
 
       return grayscale;
@@ -143,7 +156,9 @@ namespace ObservatoryLib {
       var bmp = new Bitmap(width, height, PixelFormat.Format24bppRgb);
       var bmd = bmp.LockBits(new Rectangle(0, 0, width, height),
         ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
-      Marshal.Copy(coming, 0, bmd.Scan0, coming.Length);
+      for (var y = 0; y < height; ++y) {
+        Marshal.Copy(coming, y * width * 3, IntPtr.Add(bmd.Scan0, y * bmd.Stride), width * 3);
+      }
       bmp.UnlockBits(bmd);
       return bmp;
     }
