@@ -214,9 +214,9 @@ namespace ObservatoryLib
             int lowIndex = GetIndex(MinValue, ZeroPoint, BinWidth);
             double low = ZeroPoint + lowIndex * BinWidth;
             int atMostIndex = GetIndex(MaxValue, ZeroPoint, BinWidth);
-            // The top edge is the end of the bin that holds MaxValue, so the edges can extend past
-            // MaxValue.
-            double atMostHigh = (ZeroPoint + (atMostIndex + 1) * BinWidth);
+            // The top edge is the end of the bin that holds MaxValue, or of the second bin if that is
+            // later, so the edges can extend past MaxValue.
+            double atMostHigh = (ZeroPoint + Math.Max(atMostIndex + 1, lowIndex + NumberOfBins()) * BinWidth);
 
             return ObsMath.Linspace(low, atMostHigh, NumberOfBins() + 1).ToArray();
         }
