@@ -148,9 +148,8 @@ namespace ObservatoryLib
         {
             Vector3d dir, right, up;
             camera.GetOrientation(out dir, out right, out up);
-            // Passes the same facing and up it just read back. The vectors themselves are not
-            // changed here.
-            camera.SetOrientation(dir, up, goImmediately);
+            // Only the facing is negated. Up is kept, so left and right swap on screen.
+            camera.SetOrientation(-dir, up, goImmediately);
         }
 
         #endregion
