@@ -81,11 +81,11 @@ namespace ObservatoryLib {
 			var p = 0.0;
 			var px0 = 0.0;
 			var py0 = 0.0;
-			// The 3x3 centroid around the peak gives a sub-pixel position; a peak on the outer row
-			// or column indexes outside the array.
+			// The 3x3 centroid around the peak gives a sub-pixel position; neighbours past the outer
+			// row or column wrap around, as the map is circular.
 			for (int j = iry - 1; j <= iry + 1; j++) {
 				for (int i = irx - 1; i <= irx + 1; i++) {
-					var ind = i + j * im.Width;
+					var ind = ((i % im.Width + im.Width) % im.Width) + ((j % im.Height + im.Height) % im.Height) * im.Width;
 					var val = rotated[ind];
 					p += val;
 					px0 += val * i;
