@@ -16,10 +16,8 @@ namespace ObservatoryLib
 
             var sin = Math.Sin(theta);
             var cos = Math.Cos(theta);
-            // This simplifies to sqrt(2)·|sin θ|; for θ = π/2 it is sqrt(2), and the result is
-            // 0.5·sqrt(2)/sin(π/4) = 1.
-            var hyp = Math.Sqrt(sin * sin + (1 - (cos * cos)));
-            return 0.5 * hyp / Math.Sin(theta / 2);
+            // The result is cot(θ/2) = (1 + cos θ) / sin θ, which is 1 for θ = π/2.
+            return (1 + cos) / sin;
         }
 
         /// <summary>
