@@ -127,8 +127,8 @@ namespace ObservatoryLib {
 		}
 
 		/// <summary>
-		/// A box kernel of 1/(size*size). An even size reads one past the kernel because the loop
-		/// spans -half to +half.
+		/// A box kernel of 1/(size*size). An even size is offset by one pixel toward lower indices,
+		/// since the loop spans -half to size - half - 1.
 		/// </summary>
 		public DataImage Smooth(int size) {
 			var totsize = size * size;
@@ -144,8 +144,8 @@ namespace ObservatoryLib {
 			for (int i = 0; i < Width; i++) {
 				for (int j = 0; j < Height; j++) {
 					var ind = Index(i, j);
-					for (int i2 = -halfx; i2 <= halfx; i2++) {
-						for (int j2 = -halfy; j2 <= halfy; j2++) {
+					for (int i2 = -halfx; i2 < other.Width - halfx; i2++) {
+						for (int j2 = -halfy; j2 < other.Height - halfy; j2++) {
 							var i2a = i + i2;
 							var j2a = j + j2;
 							// Edge pixels are repeated outward, so sampling outside the image uses
