@@ -123,6 +123,11 @@ namespace ObservatoryLib
             _Menu = new ScreenScrollWindow1d(_DropdownHeight, false, Mode == DropdownMode.Auto, "scroller");
             _Menu.AddItems(labels.Select(i => (ScreenBase)i).ToList());
             _Menu.SetMinSize(HeaderSize);
+
+            if (Mode == DropdownMode.AlwaysShowing && _DropdownShowing)
+            {
+                ShowDropdownMenu();
+            }
         }
 
         private void Actions_MouseWheelReceived(MouseEventActivatedArgs obj)
