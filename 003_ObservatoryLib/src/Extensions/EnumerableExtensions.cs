@@ -186,7 +186,7 @@ namespace ObservatoryLib.Extensions
         
         /// <summary>
         /// If n exceeds the item count, it is clamped. Each step fills ret from the back of the
-        /// first n slots.
+        /// array.
         /// </summary>
         public static T[] ShuffleTake<T>(this IEnumerable<T> items, int n, Random r = null)
         {
@@ -201,13 +201,14 @@ namespace ObservatoryLib.Extensions
             T[] ret = new T[n];
             for (int i = n-1; i >= 0; i--)
             {
-                T elem = arr[i];
-                // Draws the choice from [0, i + arrLen - n). For example, with arrLen 10 and n 3,
-                // the first step (i = 2) picks from 0..8.
-                int choice = r.Next(i + (arrLen - n));
-                arr[i] = arr[choice];
+                int j = i + (arrLen - n);
+                T elem = arr[j];
+                // Draws the choice from [0, i + arrLen - n]. For example, with arrLen 10 and n 3,
+                // the first step (i = 2) picks from 0..9.
+                int choice = r.Next(j + 1);
+                arr[j] = arr[choice];
                 arr[choice] = elem;
-                ret[idx++] = arr[i]; // populate here rather than later
+                ret[idx++] = arr[j]; // populate here rather than later
             }
             return ret;
         }
@@ -225,7 +226,7 @@ namespace ObservatoryLib.Extensions
         /// </summary>
         public static Task Warily(this Task t)
         {
-            return t.ContinueWith(prec =>
+            t.ContinueWith(prec =>
             {
                 // Example file name: "C:\Obs\Crash_@2024-01-02_03-04-05-678" followed by 10 GUID
                 // characters and ".txt". The GUID part keeps names apart when two crashes land in
@@ -233,10 +234,15 @@ namespace ObservatoryLib.Extensions
                 string path = _CrashFileBase + "@" + DateTime.UtcNow.ToString("yyyy-MM-dd_HH-mm-ss-fff") + Guid.NewGuid().ToString().Substring(0, 10) + ".txt";
                 string output = $"A task crashed: {prec.Exception.InnerException?.ToString()}";
                 Console.WriteLine(output);
-                System.IO.File.WriteAllLines(path, new string[] { output });
+                try
+                {
+                    System.IO.File.WriteAllLines(path, new string[] { output });
+                }
+                catch (Exception) { }
                 Debugger.Break();
                 Environment.Exit(1);
             }, TaskContinuationOptions.OnlyOnFaulted);
+            return t;
         }
         /// <summary>
         /// Unlike the overloads above, these two return the bare Task.Run task, without Warily.
