@@ -93,9 +93,9 @@ namespace ObservatoryLib
 
         public CoordSet<TDim, TValue> Copy()
         {
-            // This passes the same list instance, so the copy and the original share their
+            // This passes a new list instance, so the copy and the original have separate
             // storage.
-            return new CoordSet<TDim, TValue>(_Names);
+            return new CoordSet<TDim, TValue>(_Names.ToList());
         }
 
         private Dictionary<TDim, int> MakeIndices()
