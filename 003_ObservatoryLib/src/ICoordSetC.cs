@@ -75,9 +75,9 @@ namespace ObservatoryLib
 
         public override CoordSetC<D2C, D2, T> Copy()
         {
-            // The new set wraps the same backing list, so writes through either set affect the
-            // other.
-            return new D2CSet<T>(_Names);
+            // The new set wraps its own copy of the backing list, so writes through either set do
+            // not affect the other.
+            return new D2CSet<T>(_Names.ToList());
         }
 
         public override D2 StaticGetAsTDim(D2C dim)
@@ -134,7 +134,7 @@ namespace ObservatoryLib
 
         public override CoordSetC<D3C, D3, T> Copy()
         {
-            return new D3CSet<T>(_Names);
+            return new D3CSet<T>(_Names.ToList());
         }
 
         public override D3 StaticGetAsTDim(D3C dim)
