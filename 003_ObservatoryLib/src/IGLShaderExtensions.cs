@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text;
 using System;
+using System.Globalization;
 
 namespace ObservatoryLib {
     public static class IGLShaderExtensions {
@@ -51,7 +52,7 @@ namespace ObservatoryLib {
             // Joins the first two tokens as "major.minor", so "3.3.0 NVIDIA" parses to 3.3; a
             // string with no '.' or ' ' throws on the second index.
             var glParts = glStr.Split(new char[] { '.' , ' ' }).ToArray();
-            if (!double.TryParse(glParts[0] + "." + glParts[1], out glVal)) {
+            if (!double.TryParse(glParts[0] + "." + glParts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out glVal)) {
                 return new GLVersion(glVal, slVal, false);
             }
             ObsLogger.RenderLogger.Info("version GL value is " + glVal.ToString(), "wgl2");
@@ -63,7 +64,7 @@ namespace ObservatoryLib {
             ObsLogger.RenderLogger.Info("version SL is " + slStr, "wgl2");
 
             var slParts = slStr.Split(new char[] { '.', ' ' }).ToArray();
-            if (!double.TryParse(slParts[0] + "." + slParts[1], out slVal)) {
+            if (!double.TryParse(slParts[0] + "." + slParts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out slVal)) {
                 slVal = -2;
             }
              ObsLogger.RenderLogger.Info("version SL value is " + slVal.ToString(), "wgl2");
