@@ -104,8 +104,12 @@ namespace ObservatoryLib
                 Color c = BmpSource.Source.GetPixel((int) pix.X, (int) pix.Y);
                 return " | RGBA: " + c.R + "," + c.G + "," + c.B + "," + c.A;
             }
-            // Reached for any source that is not a BitmapImage, so RealSource is assumed non-null
-            // here.
+            // Reached for any source that is not a BitmapImage; sources that are neither kind
+            // have no value to show.
+            if (RealSource == null)
+            {
+                return "";
+            }
             return " | Value: " + RealSource[(int) pix.X, (int) pix.Y];
         }
 
