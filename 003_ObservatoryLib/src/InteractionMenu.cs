@@ -49,8 +49,9 @@ namespace ObservatoryLib
             DoAtSync(() =>
             {
                 _MainMenu.AddItem(item);
-                // Null reloads the root level, so a newly added top-level menu appears at once.
-                PromoteSubItem(null);
+                // Null reloads the root level while nothing is opened, so a newly added top-level menu appears at once.
+                if (!_SelectedStack.Any())
+                    PromoteSubItem(null);
                 UpdateChildPlacements();
             });
         }
