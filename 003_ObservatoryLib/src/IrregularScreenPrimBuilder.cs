@@ -334,14 +334,19 @@ namespace ObservatoryLib
                 var pts = _Lines.GetPointsForNameLines(name);
 
                 var n1 = c1.Length;
-                // Two colours per segment, one for each end.
-                var n = n1 * 2;
+                // Six colours per segment, following the vertex layout of AddLines.
+                var n = n1 * 6;
                 var idx = 0;
                 var colors = new GLColor[n];
                 for (var i = 0; i < n1; i++)
                 {
-                    colors[idx++] = _ConvertToGl(pts[i].Item1).Color;
-                    colors[idx++] = _ConvertToGl(pts[i].Item2).Color;
+                    var col1 = _ConvertToGl(pts[i].Item1).Color;
+                    var col2 = _ConvertToGl(pts[i].Item2).Color;
+                    for (var k = 0; k < 3; k++)
+                    {
+                        colors[idx++] = col1;
+                        colors[idx++] = col2;
+                    }
                 }
 
                 _LineSerializer.UpdateColors(name, colors, 1);
@@ -416,19 +421,17 @@ namespace ObservatoryLib
                 _Lines.UpdateLinesPositions(name, v1, v2);
                 var pts = _Lines.GetPointsForNameLines(name);
 
-                var n1 = v1.Length;
-                // Two positions per segment are written, although each segment owns six vertices
-                // in the line buffer.
-                var n = n1 * 2;
-                var idx = 0;
-                var verts = new Vector2d[n];
-                for (var i = 0; i < n1; i++)
-                {
-                    verts[idx++] = _ConvertToGl(pts[i].Item1).Location;
-                    verts[idx++] = _ConvertToGl(pts[i].Item2).Location;
-                }
-                
-                _LineSerializer.UpdatePositions(name, verts);
+                // Each vertex also carries the other end of its segment, so the segments under
+                // the name are rebuilt with their stored widths.
+                _Lines.GetPointsFlattened(out var lw1, out var lw2);
+                var w1 = lw1[name];
+                var w2 = lw2[name];
+                var p1 = pts.Select(i => i.Item1).ToArray();
+                var p2 = pts.Select(i => i.Item2).ToArray();
+
+                _Lines.Clear(name);
+                _LineSerializer.Clear(name);
+                AddLines(p1, p2, w1, w2, name);
             }
         }
 
