@@ -363,11 +363,11 @@ namespace ObservatoryLib
             lock(_Baton)
             {
                 // Pending additions count as present and pending removals as absent even though
-                // _Items still holds them; a name in both sets is left out by Except.
+                // _Items still holds them; a name in both sets has been updated and is kept.
                 return _Items.Keys
                     .Concat(_PendingAdditions.Keys)
                     .Distinct()
-                    .Except(_PendingRemovals)
+                    .Except(_PendingRemovals.Except(_PendingAdditions.Keys))
                     .ToList();
             }
         }
