@@ -48,20 +48,23 @@ namespace ObservatoryLib
         }
         /// <summary>
         /// Returns false when the name is absent. The points stay in _Points; only their ids are
-        /// freed, so a later add can overwrite those slots. This method takes no lock itself.
+        /// freed, so a later add can overwrite those slots. This method holds the lock while it runs.
         /// </summary>
         public bool Clear(Name name)
         {
-            if(!_Elements.ContainsKey(name))
-                return false;
-            var which = _Elements[name];
-            _Elements.Remove(name);
-            foreach(var item in which)
+            lock(_Baton)
             {
-                _Generator.UnUse(item.P1);
-                _Generator.UnUse(item.P2);
+                if(!_Elements.ContainsKey(name))
+                    return false;
+                var which = _Elements[name];
+                _Elements.Remove(name);
+                foreach(var item in which)
+                {
+                    _Generator.UnUse(item.P1);
+                    _Generator.UnUse(item.P2);
+                }
+                return true;
             }
-            return true;
         }
         /// <summary>
         /// Copies the keys first, because Clear(name) removes entries and the dictionary cannot
@@ -168,10 +171,13 @@ namespace ObservatoryLib
         /// </summary>
         public void UpdateLinesColors(Name name, IColor[] c1, IColor[] c2)
         {
-            var lines = _Elements[name];
-            for(var c = 0; c < lines.Count; c++)
+            lock(_Baton)
             {
-                UpdateLineColor(lines[c].P1, lines[c].P2, c1[c], c2[c]);
+                var lines = _Elements[name];
+                for(var c = 0; c < lines.Count; c++)
+                {
+                    UpdateLineColor(lines[c].P1, lines[c].P2, c1[c], c2[c]);
+                }
             }
         }
         void UpdateLineColor(int i1, int i2, IColor c1, IColor c2)
@@ -184,10 +190,13 @@ namespace ObservatoryLib
         /// </summary>
         public void UpdateLinesPositions(Name name, TVector[] v1, TVector[] v2)
         {
-            var lines = _Elements[name];
-            for (var c = 0; c < lines.Count; c++)
+            lock(_Baton)
             {
-                UpdateLinePositions(lines[c].P1, lines[c].P2, v1[c], v2[c]);
+                var lines = _Elements[name];
+                for (var c = 0; c < lines.Count; c++)
+                {
+                    UpdateLinePositions(lines[c].P1, lines[c].P2, v1[c], v2[c]);
+                }
             }
         }
         void UpdateLinePositions(int i1, int i2, TVector v1, TVector v2)
