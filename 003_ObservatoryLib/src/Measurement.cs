@@ -73,9 +73,9 @@ namespace ObservatoryLib
             // weight 1 give mean 2 and sdev sqrt(2).
             double sdev = Math.Sqrt(sqrSum / (n - 1));
 
-            // The median ignores the weights; the standard error divides by sqrt(n - 1), so the
-            // example above gives sqrt(2) / 1.
-            return new Measurement(mean, Median(yvalues), sdev, sdev / Math.Sqrt(n - 1), n);
+            // The median ignores the weights; the standard error divides by sqrt(n), so the
+            // example above gives sqrt(2) / sqrt(2) = 1.
+            return new Measurement(mean, Median(yvalues), sdev, sdev / Math.Sqrt(n), n);
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace ObservatoryLib.Tests
             Assert.Equal(2.5, m.value.Value, 10);
             Assert.Equal(2.5, m.median.Value, 10);
             Assert.Equal(Math.Sqrt(5.0 / 3.0), m.standardDeviation.Value, 10);
-            Assert.Equal(Math.Sqrt(5.0 / 3.0) / Math.Sqrt(3), m.standardError.Value, 10);
+            Assert.Equal(Math.Sqrt(5.0 / 3.0) / 2, m.standardError.Value, 10);
             Assert.Equal(4, m.numberOfSamples);
         }
 
