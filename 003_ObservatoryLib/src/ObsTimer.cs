@@ -28,6 +28,7 @@ namespace ObservatoryLib
         public void SetInterval(double ms)
         {
             _Timer.Interval = ms;
+            Interval = ms;
         }
 
         public bool AutoReset
