@@ -95,11 +95,12 @@ namespace ObservatoryLib
         {
             lock (_Baton)
             {
-                if (!_ManyToOne.ContainsKey(resource))
+                if (!_ManyToOne.TryGetValue(resource, out var owner))
                 {
                     return;
                 }
 
+                _OneToMany[owner].Remove(resource);
                 _ManyToOne.Remove(resource);
             }
         }

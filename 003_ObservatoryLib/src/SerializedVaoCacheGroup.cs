@@ -114,7 +114,7 @@ namespace ObservatoryLib
                 var ownerName = new Name(ownerId);
                 if (!_Owners.ContainsOwner(ownerName))
                     return;
-                foreach (var resourceId in _Owners.LeavesOnly(ownerName, 0))
+                foreach (var resourceId in _Owners.LeavesOnly(ownerName, 0).ToList())
                 {
                     // ReleaseItem takes the same lock again; this works because C# monitors are
                     // reentrant.
@@ -176,7 +176,6 @@ namespace ObservatoryLib
                 var ownerName = new Name(ownerId);
                 if (!_Owners.ContainsOwner(ownerName))
                     return;
-                // Owner entries whose item is already gone from _Items make RenderItem throw here.
                 foreach (Name resourceId in _Owners.LeavesOnly(ownerName, 0))
                 {
                     RenderItem(renderer, resourceId);

@@ -143,9 +143,9 @@ namespace ObservatoryLib
                 {
                     return;
                 }
-                // The id list is walked before the owner node is removed; ReleaseItem also removes
-                // each id from the owner tree.
-                foreach (var id in _Owners.LeavesOnly(owner, 0))
+                // The id list is copied before it is walked, as ReleaseItem also removes each id
+                // from the owner tree.
+                foreach (var id in _Owners.LeavesOnly(owner, 0).ToList())
                 {
                     ReleaseItem(id);
                 }
