@@ -55,8 +55,12 @@ namespace ObservatoryLib
             {
                 lock (_Baton)
                 {
-                    // Setting a key that is not present adds it to the lookup but not to the key
-                    // list, so it is missing from Keys, Values, Count and enumeration.
+                    // Setting a key that is not present adds it to the lookup and appends it to the
+                    // key list.
+                    if (!_Data.ContainsKey(key))
+                    {
+                        _OrderedKeys.Add(key);
+                    }
                     _Data[key] = value;
                 }
             }
