@@ -349,8 +349,9 @@ namespace ObservatoryLib
                 }
                 // Points per slice scale with its share of NumPoints but are never below 1. For
                 // example, a slice worth 10 of 1000 gets 5 points, and a tiny slice still gets 1.
-                int num = (int)Math.Max(1, NumPoints * slice.Value / total);
-                double angle2 = angle + (slice.Value / total) * Math.PI * 2;
+                double share = total > 0 ? slice.Value / total : 0;
+                int num = (int)Math.Max(1, NumPoints * share);
+                double angle2 = angle + share * Math.PI * 2;
                 range[i] = new SliceSpec(new Interval(angle, angle2), num, color, getId(slice));
 
                 angle = angle2;
