@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ObservatoryLib
 {
@@ -31,12 +32,12 @@ namespace ObservatoryLib
             }
 
             // Applied after the Mac defaults, so a configured GLVersion wins. The value is parsed
-            // with the current culture, and an unparsable value throws. For example, "3.3" gives
+            // with the invariant culture, and an unparsable value throws. For example, "3.3" gives
             // major 3 and minor 3, because 33 % 10 = 3.
             string forceGlVersion = Config.Get().ValueOf("GLVersion");
             if (forceGlVersion != null)
             {
-                var d = double.Parse(forceGlVersion);
+                var d = double.Parse(forceGlVersion, CultureInfo.InvariantCulture);
                 OverrideMajor = (int)d;
                 OverrideMinor = (int)Math.Round(d * 10) % 10;
             }
