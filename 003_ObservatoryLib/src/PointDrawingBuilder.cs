@@ -60,11 +60,13 @@ namespace ObservatoryLib
             }
         }
         /// <summary>
-        /// Returns false for an absent name. Slots are freed for reuse but not emptied, and no lock
+        /// Returns false for an absent name. Slots are freed for reuse but not emptied, and the lock
         /// is taken.
         /// </summary>
         public bool Clear(Name name)
         {
+            lock(_Baton)
+            {
             if(!_Elements.ContainsKey(name))
                 {
                 return false;
@@ -76,6 +78,7 @@ namespace ObservatoryLib
                 _Generator.UnUse(item.P1);
             }
             return true;
+            }
         }
         public List<Name> AllNames()
         {
