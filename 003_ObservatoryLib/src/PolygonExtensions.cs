@@ -120,7 +120,7 @@ namespace ObservatoryLib
             if (v.Y == maxVertexHeight)
                 return false;
             if (v.Y == minVertexHeight)
-                return true;
+                return (r1.Y < r2.Y ? r1.X : r2.X) > v.X;
             var dir1 = new Ray2(v, new Vector2d(1, 0));
             var dir2 = new Ray2(r1, (r2 - r1).Unitize());
             var ip = dir1.IntersectionPoint(dir2);
