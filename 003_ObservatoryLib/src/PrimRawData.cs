@@ -91,11 +91,9 @@ namespace ObservatoryLib
             if (r == (float)0.3)
                 return double.NaN;
 
-            double d = g / b;
-            if (r == (float)0.4)
-                d *= -1;
-
-            return d;
+            // G already holds the signed value, as the shader reads it; R = 0.4 only marks it
+            // negative.
+            return g / b;
         }
     }
 
