@@ -26,6 +26,8 @@ namespace ObservatoryLib
             var dot1 = cd.Dot(Direction);
             //this should be projection onto normal
             var dot2 = (dot1 * Direction) - cd;
+            if (dot2.Length == 0)
+                return other.Origin;
             // Distance along the other ray to the crossing. It can be negative, in which case the
             // point lies behind the other ray's origin.
             var len = dot2.Length / dot2.Unitize().Dot(other.Direction);

@@ -29,6 +29,8 @@ namespace ObservatoryLib
             var dot1 = cd.Dot(Direction);
             //this should be projection onto normal
             var dot2 = (dot1 * Direction) - cd;
+            if (dot2.Length == 0)
+                return other.Origin;
             // Uses the same projection as Ray2. Skew lines do not meet, so the result lies on the
             // other ray but not on this one.
             var len = dot2.Length / dot2.Unitize().Dot(other.Direction);
