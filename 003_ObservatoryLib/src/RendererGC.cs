@@ -111,11 +111,11 @@ public class RendererGC
             if (buuff.Count > 0)
                 _GL.DeleteBuffers(buuff.Count, buuff.ToArray());
 
-            // List.Remove drops only the first match, so an id queued twice leaves one copy behind
-            // and is deleted again on the next pass.
+            // RemoveAll drops every match, so an id queued twice leaves no copy behind for the
+            // next pass.
             foreach (var id in buuff)
             {
-                _ToDeleteBuffers.Remove(id);
+                _ToDeleteBuffers.RemoveAll(x => EqualityComparer<ObsBufferId>.Default.Equals(x, id));
                 _ExistingBuffers.Remove(id);
             }
 
@@ -127,7 +127,7 @@ public class RendererGC
 
             foreach (var id in vao)
             {
-                _ToDeleteVertexArrays.Remove(id);
+                _ToDeleteVertexArrays.RemoveAll(x => x == id);
                 _ExistingVertexArrays.Remove(id);
             }
             var textures = _ToDeleteTextures.ToHashSet();
@@ -138,7 +138,7 @@ public class RendererGC
 
             foreach (var id in textures)
             {
-                _ToDeleteTextures.Remove(id);
+                _ToDeleteTextures.RemoveAll(x => EqualityComparer<ObsTextureId>.Default.Equals(x, id));
                 _ExistingTextures.Remove(id);
             }
         }
