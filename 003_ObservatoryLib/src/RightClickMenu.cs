@@ -28,6 +28,17 @@ namespace ObservatoryLib
             _Items = items;
             if (_Items == null) _Items = new List<Item>();
             _MainStack = new ScreenStackPanel();
+            foreach (var item in _Items)
+            {
+                var label = new ScreenLabel(item.Label);
+                label.SetPadding(0);
+                label.Click += _ =>
+                {
+                    item.OnClick();
+                    Hide();
+                };
+                _MainStack.AddToStack(label);
+            }
             _MainCanvas = new ScreenCanvas(_MainStack, ScreenBorder.DefaultDarkBorder());
 
             PlaceChild(_MainCanvas, Placement.Literal(new Vector2d(-100, -100), AlignmentType.Low, AlignmentType.Low), depth: 10);
