@@ -86,6 +86,9 @@ namespace ObservatoryLib
 			{
 				SetState(target);
 				_OnUpdated();
+				if (alsoOnComplete != null)
+					alsoOnComplete();
+				_OnCompleteAlways();
 				return;
 			}
 
