@@ -13,6 +13,7 @@ namespace ObservatoryLib
 	{
 		private Quad1Serializer _Quad;
 		private bool _IsStretchy;
+		private Vector2d _LayoutSize = new Vector2d(1, 1);
 
 		#region User Set/update
 
@@ -141,8 +142,8 @@ namespace ObservatoryLib
 
 			foreach (var pt in _Verts())
             {
-                var x = pt.Point.X.Value;
-                var y = pt.Point.Y.Value;
+                var x = pt.Point.X.Value * (_IsStretchy ? _LayoutSize.X : 1);
+                var y = pt.Point.Y.Value * (_IsStretchy ? _LayoutSize.Y : 1);
                 if (x > maxX) { maxX = x; }
                 if (x < minX) { minX = x; }
                 if (y > maxY) { maxY = y; }
@@ -198,6 +199,7 @@ namespace ObservatoryLib
 		public override void LayoutAndSerialize(int baseLayer, Vector2d location, Vector2d size)
 		{
             Location = location;
+            _LayoutSize = size;
 			// Location is stored before the short-circuit so mouse fading stays correct even when
 			// serialization is skipped.
 			if (ShortCircuit(baseLayer, location, size)) { DoneSerializing(baseLayer, location, size); return; }
