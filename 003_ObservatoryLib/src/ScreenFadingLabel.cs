@@ -109,7 +109,7 @@ namespace ObservatoryLib
                 }
                 if(_SinceFadeStart != null)
                 {
-                    _SinceFadeStart = null;
+                    _SinceFadeStart.Stop();
                 }
             }
         }
