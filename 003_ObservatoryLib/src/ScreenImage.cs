@@ -46,7 +46,7 @@ namespace ObservatoryLib
 
         public void UpdateImageSource(ImageSource image)
         {
-            DoAtSync(() => { Image = image; _Serializer.UpdateImageSource(image.BmpTexture); }, _ImageSourceToken);
+            DoAtSync(() => { Image = image; _Serializer.UpdateImageSource(image.BmpTexture); OnContentSizeUpdated(); }, _ImageSourceToken);
         }
 
         public void StretchToFit(Vector2d? size)
