@@ -115,9 +115,9 @@ namespace ObservatoryLib
                 var val = VectorExtensions.Clamp(_ValAtStart + deltaFrac * (MaxValue - MinValue), MinValue, MaxValue);
                 // Each knob is stopped by the other, so Lower never exceeds Upper through
                 // dragging.
-                if (_DragIsLower) Lower = Math.Min(val, Upper.Value);
-                else Upper = Math.Max(val, Lower.Value);
-                var args = new EventArgs(this, Lower.Value, Upper.Value, true);
+                if (_DragIsLower) Lower = Math.Min(val, Upper ?? MaxValue);
+                else Upper = Math.Max(val, Lower ?? MinValue);
+                var args = new EventArgs(this, Lower ?? MinValue, Upper ?? MaxValue, true);
                 // Fired on a pool thread with isStillDragging true; the final value comes from the
                 // mouse-up handler with false.
                 Task.Run(() => RangeUpdated?.Invoke(args));
@@ -132,7 +132,7 @@ namespace ObservatoryLib
                 // Only a release that ends a drag of a knob reports; other releases in the
                 // window reach this handler too.
                 if (!_IsDragging) return;
-                var args = new EventArgs(this, Lower.Value, Upper.Value, isStillDragging: false);
+                var args = new EventArgs(this, Lower ?? MinValue, Upper ?? MaxValue, isStillDragging: false);
                 _IsDragging = false;
                 Task.Run(() => RangeUpdated?.Invoke(args));
             });
