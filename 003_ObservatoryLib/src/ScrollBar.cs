@@ -45,7 +45,7 @@ namespace ObservatoryLib
         /// Drawing with 8 pick names and 3 layers in use: 0 for the bar, 1 for tick lines, 2 for
         /// the grabber, so the grabber is drawn over the ticks.
         /// </summary>
-        ScreenDrawing _Drawing = new ScreenDrawing(8, 2);
+        ScreenDrawing _Drawing = new ScreenDrawing(8, 3);
         
         ScreenButton _Back;
         ScreenButton _Forward;
