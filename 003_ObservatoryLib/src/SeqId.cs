@@ -481,11 +481,13 @@ namespace ObservatoryLib
         /// </summary>
         public void SequenceUnUsed(PickNameSequence sequence)
         {
+            // Read before the lock is taken, as AllNames takes the sequence's own lock.
+            var names = sequence.AllNames();
             lock (_Baton)
             {
                 _SequenceToSyncable.Remove(sequence.SequenceId);
 
-                foreach (var name in sequence.AllNames())
+                foreach (var name in names)
                 {
                     if (name == InteractionManager.SPECIAL_NAME)
                         Shorthand.W("UNUSING + " + name + " !!!");
@@ -505,10 +507,10 @@ namespace ObservatoryLib
 
                 // Add throws ArgumentException if the sequence is already registered.
                 _SequenceToSyncable.Add(sequence.SequenceId, item);
-                // Must come after Add, because SetListener calls SequenceInUse, which looks the
-                // item up by sequence.
-                sequence.SetListener(this);
             }
+            // Must come after Add, because SetListener calls SequenceInUse, which looks the
+            // item up by sequence.
+            sequence.SetListener(this);
         }
     }
 
@@ -547,7 +549,7 @@ namespace ObservatoryLib
                 _Manual.Add(id.Name);
 
                 if (_Listener != null)
-                    _Listener.NewNameInUse(SequenceId, name);
+                    _Listener.NewNameInUse(SequenceId, id.Name);
             }
         }
 
