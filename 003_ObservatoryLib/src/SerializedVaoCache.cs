@@ -36,8 +36,8 @@ namespace ObservatoryLib
         public uint[] Elements { get; private set; }
 
         /// <summary>
-        /// Holds only the arrays the source reported as outdated, packed in order, so Values[k] is
-        /// not necessarily source array k.
+        /// Holds one slot per source array; arrays not reported as outdated keep their previous
+        /// data, so Values[k] is source array k.
         /// </summary>
         public float[][] Values { get; private set; }
 
@@ -57,31 +57,18 @@ namespace ObservatoryLib
                 // First update the float arrays if any is out of date...
                 // Only query those that are needed
                 bool[] outdated = item.OutdatedArrays();
-                // Maps each source array index to its slot in Values, or -1 when that array is
-                // skipped. For outdated {true,false,true} this gives {0,-1,1} and d ends at 2.
-                int[] updateIndicces = new int[outdated.Length];
-                int d = 0;
-                // Get the necessary size of the array
-                for (int i = 0; i < outdated.Length; i++)
-                {
-                    if (outdated[i])
-                    {
-                        updateIndicces[i] = d;
-                        d++;
-                    }
-                    else
-                    {
-                        updateIndicces[i] = -1;
-                    }
-                }
                 // Query the source for the necessary data and update
-                Values = new float[d][];
+                float[][] previous = Values;
+                Values = new float[outdated.Length][];
                 for (int i = 0; i < outdated.Length; i++)
                 {
                     if (outdated[i])
                     {
-                        int index = updateIndicces[i];
-                        Values[index] = item.GetArray(i);
+                        Values[i] = item.GetArray(i);
+                    }
+                    else if (previous != null && i < previous.Length)
+                    {
+                        Values[i] = previous[i];
                     }
                 }
 
