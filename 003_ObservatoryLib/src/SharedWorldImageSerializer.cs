@@ -32,12 +32,19 @@ namespace ObservatoryLib
         {
             base.OnAddedOrUpdatedItem(item);
             _IndicesByTexture.Clear();
+            foreach (var t in _ItemsByTexture.Keys.ToArray())
+            {
+                if (!t.Equals(item.Source) && _ItemsByTexture[t].Remove(item.Id) && _ItemsByTexture[t].Count == 0)
+                {
+                    _ItemsByTexture.Remove(t);
+                }
+            }
             if (!_ItemsByTexture.ContainsKey(item.Source))
             {
                 _ItemsByTexture.Add(item.Source, new Dictionary<Name, WorldImageSerializer>());
             }
-            // If an updated item switches Source, its old entry stays under the previous texture
-            // key.
+            // If an updated item switches Source, its old entry is removed from the previous
+            // texture key above.
             _ItemsByTexture[item.Source][item.Id] = item;
         }
 
