@@ -49,6 +49,7 @@ namespace ObservatoryLib
             if(!stencil.HasValue)
                 stencil = Stencil.None;
             
+            Stencil = stencil.Value;
             _Dynamic = new IrregularScreenPrimBuilder(stencil.Value, pointSize, lineWidth);
 
             VisibilityChanged += WorldPrims_VisibilityChanged;
