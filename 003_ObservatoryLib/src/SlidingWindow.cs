@@ -141,7 +141,7 @@ namespace ObservatoryLib
                 }
 
             }
-            if (windowRelative <= _DisplayLength)
+            if (windowRelative <= _DisplayLength && visible.Keys.Any())
             {
                 // This means, "not found but on the End side of me, so the last one matched."
                 return visible.Keys.Last();
