@@ -280,7 +280,7 @@ namespace ObservatoryLib
 			// Attribute 6 differing from the first position makes the batch draw as lines, with a
 			// width of twice the size. For example, a size of 2.6 gives 5.2, which is floored to
 			// 5.
-			if(arrays[6][0] != arrays[0][0] || arrays[6][1] != arrays[0][1] || arrays[6][2] != arrays[0][2]) // decouople
+			if(arrays[6][0] != arrays[0][0] || arrays[6][1] != arrays[0][1]) // decouople
 			{
 				prim = PrimType.Lines;
 				var ps = SanitizePointSize((float)(2.0 * Math.Abs(arrays[3][0])));
@@ -591,7 +591,7 @@ namespace ObservatoryLib
 				for(int j = 0; j < 4; j++)
 				{
 					float u = arrays[1][k++], v = arrays[1][k++];
-					if (arrays[3][j] == 0) continue;
+					if (arrays[3][i + j] == 0) continue;
 
 					if (_ClickPicking) GLColor3(arrays[2], i);
 					_GL.TexCoord2(u, v);
@@ -629,6 +629,7 @@ namespace ObservatoryLib
 				if(_NeverBufferedChars)
 				{
 					Renderer.BufferImageStatic(_GL, CharSource.SourceBitmap, true);
+					_NeverBufferedChars = false;
 				}
 
 				_GL.BindTexture2d(textureId);
@@ -809,6 +810,7 @@ namespace ObservatoryLib
 		{
 			_GL.Viewport(0, 0, state.ViewPort.Width, state.ViewPort.Height);
 			_Camera = state;
+			_CameraLastSetForWorld = null;
 			SetCameraForWorld();
 		}
 
