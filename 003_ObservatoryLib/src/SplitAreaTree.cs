@@ -252,8 +252,11 @@ namespace ObservatoryLib
                 return false;
             }
 
-            // indexOfB is not checked, so this assumes itemB is a sibling of itemA under this same
-            // node. Allocations stay at their indices, so the two panels take each other's sizes.
+            if (indexOfB == -1)
+                return false;
+
+            // itemB must be a sibling of itemA under this same node.
+            // Allocations stay at their indices, so the two panels take each other's sizes.
             _Children[indexOfA] = itemB;
             _Children[indexOfB] = itemA;
             UpdateArea(Area);
