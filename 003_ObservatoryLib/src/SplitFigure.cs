@@ -193,10 +193,12 @@ namespace ObservatoryLib
             }
 
             // The new plot takes over the old plot's chaser, so it starts from the old rectangle
-            // instead of appearing at once. This throws if remove had no chaser yet.
-            var oldChaser = _Chasers[remove.Sync];
-            _Chasers.Remove(remove.Sync);
-            _Chasers.Add(add.Sync, oldChaser);
+            // instead of appearing at once. If remove had no chaser yet, add gets one on the next layout pass.
+            if (_Chasers.TryGetValue(remove.Sync, out var oldChaser))
+            {
+                _Chasers.Remove(remove.Sync);
+                _Chasers.Add(add.Sync, oldChaser);
+            }
 
             UnregisterChild(remove);
             RegisterChild(add);
@@ -337,6 +339,9 @@ namespace ObservatoryLib
                     _Chasers[component].TryAdvanceTowardTarget();
             }
 
+            if (_AllowTweens && _Chasers.Values.All(i => i.IsComplete()))
+                _AllowTweens = false;
+
             var final = new OrderedDictionary<IPlotSyncBase, Rectangle>(targetLayouts.Select(i => new KeyValuePair<IPlotSyncBase, Rectangle>(i.Key, ToRect(_Chasers[i.Key].Current))));
 
             // The screen overlay is added last in TargetLayouts, so final.Keys.Last() always
@@ -429,12 +434,12 @@ namespace ObservatoryLib
             double proportion;
 
             if (borderHoriz) // if the boundary is horizontal we drag in the Y direction
-                proportion = dragDelta.Y / cont.Height;
+                proportion = dragDelta.Y / _LastSize.Height;
             else // or if the boundary is vertical we drag in the X direction
-                proportion = dragDelta.X / cont.Width;
+                proportion = dragDelta.X / _LastSize.Width;
 
-            // The delta in pixels becomes a fraction of the container. Dragging 100 px across an
-            // 800 px container adds 0.125 to the starting edge.
+            // The delta in pixels becomes a fraction of the whole figure. Dragging 100 px across an
+            // 800 px figure adds 0.125 to the starting edge.
             return _DragPrevMaxInitial + proportion;
         }
 
