@@ -96,7 +96,8 @@ namespace ObservatoryLib
             {
                 block.Wait();
                 var finalBlock = new ResetWaiter();
-                _Finals.Enqueue(finalBlock);
+                lock (_Baton)
+                    _Finals.Enqueue(finalBlock);
                 finalBlock.Wait();
             }
             else
@@ -136,6 +137,7 @@ namespace ObservatoryLib
                 _Disposed = true;
                 foreach (var action in _ToDo)
                     action.Item2.Set();
+                _ToDo.Clear();
                 foreach (var final in _Finals)
                     final.Set();
                 foreach (var inner in _WaitWhenDisplaying)
