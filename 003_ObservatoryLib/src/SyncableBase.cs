@@ -119,7 +119,7 @@ namespace ObservatoryLib
         public void DoWork(Action action, SyncActionToken token = null, IResetWaiter waiter = null)
         {
 
-            DoAtSync(action, token);
+            DoAtSync(action, token, waiter: waiter);
         }
 
         // if this function is called on the sync thread, then the action
