@@ -97,7 +97,7 @@ namespace ObservatoryLib
                 {
                     // When replacing at an index, the displaced child is detached from the sync.
                     var replacedItem = _Children.Replace(child, index);
-                    if (replacedItem != null) replacedItem.RemoveFromSync();
+                    if (replacedItem != null) { replacedItem.RemoveFromSync(); replacedItem.Parent = null; }
                 }
                 else
                 {
