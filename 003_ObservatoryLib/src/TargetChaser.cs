@@ -142,7 +142,7 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// Snaps to Target so rounding from easing leaves no residue. onComplete is cleared after
+        /// Snaps to Target so rounding from easing leaves no residue. onComplete is cleared before
         /// it runs.
         /// </summary>
         void Complete()
@@ -152,8 +152,9 @@ namespace ObservatoryLib
             StartedAt = Target;
             if(_OnComplete != null)
             {
-                _OnComplete();
+                var onComplete = _OnComplete;
                 _OnComplete = null;
+                onComplete();
             }
         }
         protected abstract T MakeFractional(double frac);
