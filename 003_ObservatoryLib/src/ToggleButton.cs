@@ -104,6 +104,7 @@ namespace ObservatoryLib
 
             // Border colour at full radius, then the state colour at 0.9 radius over it, leaving a
             // thin border.
+            _Drawing.Clear(_BkgdName);
             _Drawing.AddTris(pInside.ToArray(), _BordColor.ToObsColor(), name: _BkgdName);
             _Drawing.AddTris(pOutside.ToArray(), col.ToObsColor(), name: _BkgdName);
         }
