@@ -117,21 +117,24 @@ namespace ObservatoryLib
         }
         /// <summary>
         /// Frees all three ids of every triangle in the group. The slots keep their old points
-        /// until they are reused. No lock is taken here.
+        /// until they are reused. The lock is held while the group is removed.
         /// </summary>
         public bool Clear(Name name)
         {
-            if(!_Elements.ContainsKey(name))
-                return false;
-            var which = _Elements[name];
-            _Elements.Remove(name);
-            foreach(var item in which)
+            lock(_Baton)
             {
-                _Generator.UnUse(item.P1);
-                _Generator.UnUse(item.P2);
-                _Generator.UnUse(item.P3);
+                if(!_Elements.ContainsKey(name))
+                    return false;
+                var which = _Elements[name];
+                _Elements.Remove(name);
+                foreach(var item in which)
+                {
+                    _Generator.UnUse(item.P1);
+                    _Generator.UnUse(item.P2);
+                    _Generator.UnUse(item.P3);
+                }
+                return true;
             }
-            return true;
         }
         /// <summary>
         /// Uses a key snapshot because Clear(name) removes from _Elements.
