@@ -21,18 +21,21 @@ public class TrigTable
     {
       lock(_Baton)
       {
-        SIN = new double[N];
-        COS = new double[N];
-        THETA = new double[N];
+        var sin = new double[N];
+        var cos = new double[N];
+        var thetas = new double[N];
         
         F = .006289474781961547;
         for (int i = 0; i < N; ++i)
         {
             double theta = i * F;
-            THETA[i]= theta;
-            SIN[i]= Math.Sin(theta);
-            COS[i]= Math.Cos(theta);
+            thetas[i]= theta;
+            sin[i]= Math.Sin(theta);
+            cos[i]= Math.Cos(theta);
         }
+        THETA = thetas;
+        SIN = sin;
+        COS = cos;
       }
     }
     
