@@ -111,10 +111,9 @@ namespace ObservatoryLib
 
         public bool Contains(KeyValuePair<TKey, TValue> item)
         {
-            // True when the key and the value are both present, whether or not they are paired
-            // with each other. The nested locks work because the lock is reentrant.
+            // True only when the key is stored with this very value.
             lock (_Baton)
-                return ContainsKey(item.Key) && ContainsValue(item.Value);
+                return _Forward.TryGetValue(item.Key, out var v) && EqualityComparer<TValue>.Default.Equals(v, item.Value);
         }
 
         public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
