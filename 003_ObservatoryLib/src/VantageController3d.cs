@@ -955,7 +955,6 @@ namespace ObservatoryLib
                 var targetSize = ortho
                     ? ViewSizeFractionCubeOrtho
                     : ViewSizeFractionCubePerspective;
-                targetSize = targetSize * AxisSizeFactor.X;
                 var args = Camera.TransitionProjection(ortho);
                 var t = new Tween(ViewSizeFractionCube, targetSize, o =>
                 {
