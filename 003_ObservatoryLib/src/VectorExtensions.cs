@@ -486,9 +486,9 @@ namespace ObservatoryLib
         public static Vector3d AnyUnitPerpVector(this Vector3d v)
         {
             Vector3d r = new Vector3d(1, 0, 0);
-            // When v lies near +X the cross product with X would be tiny or zero, so Y is used
-            // instead; v near -X gives a negative dot and keeps X, which still works.
-            if (r.Dot(v.Unitize()) > 0.9f)
+            // When v lies near +X or -X the cross product with X would be tiny or zero, so Y is used
+            // instead.
+            if (Math.Abs(r.Dot(v.Unitize())) > 0.9f)
                 r = new Vector3d(0, 1, 0);
 
             return Cross(v.Unitize(), r).Unitize();
