@@ -116,7 +116,7 @@ namespace ObservatoryLib {
             // The depth centre is always the Z of the conversion centre in render coordinates,
             // whatever axis the basis uses for depth.
             var subjectValue = CoordinateConverter.ConversionCenterGl.Z;
-            var area_side = arMax.X - arMin.X;
+            var area_side = arMax.GetComponent(xAxis) - arMin.GetComponent(xAxis);
             arMin = arMin.SetComponent(zAxis, subjectValue - area_side);
             arMax = arMax.SetComponent(zAxis, subjectValue + area_side);
             return RectangularSolid.FromMinMax(arMin, arMax);
