@@ -290,7 +290,7 @@ public abstract class Viz: IDisplayable
         // because getFrame handles the timeout.
         cancel = DoEachFrame(each, maxFrames, -1, -1);
         // The returned canceller takes the same lock, so it cannot run in the middle of a frame.
-        return ()=> {lock(baton) { complete(); }
+        return ()=> {lock(baton) { if(!stop) { complete(); } }
         };
     }
     
