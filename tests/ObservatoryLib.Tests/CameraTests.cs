@@ -8,7 +8,8 @@ namespace ObservatoryLib.Tests
 {
     /// <summary>
     /// The rules the 3-D views rest on: CameraState's projection and unprojection (GLProjections
-    /// over the camera's matrices), its serialization, and RotationChaser's two-step rotation.
+    /// over the camera's matrices), its serialization, RotationChaser's two-step rotation, and
+    /// chases that follow one another.
     /// </summary>
     public class CameraTests
     {
@@ -73,6 +74,32 @@ namespace ObservatoryLib.Tests
             // Part way the frame stays a rotation (unit, orthogonal columns).
             Assert.Equal(1, midway.Column3.Length, 9);
             Assert.Equal(0, VectorExtensions.Dot(midway.Column2, midway.Column3), 9);
+
+            // A jump straight to the target ends the move as a chase does: both completions run.
+            int completions = 0;
+            var jumper = new RotationChaser(start, () => { }, () => completions++);
+            jumper.SetTarget(target, true, () => completions++);
+            Assert.Equal(2, completions);
+        }
+
+        /// <summary>
+        /// A chase set when another ends, as the histogram's held y rescale is, runs to its own
+        /// end, and each completion runs once.
+        /// </summary>
+        [Fact]
+        public void AChaseSetWhenAnotherEndsRunsToItsOwnEnd()
+        {
+            var chaser = new TargetChaser(0) { Duration = TimeSpan.FromMilliseconds(1) };
+            int firstDone = 0, secondDone = 0;
+            chaser.SetTarget(1, _ => { }, () => { firstDone++; chaser.SetTarget(2, _ => { }, () => secondDone++); });
+            for (int i = 0; i < 100 && !chaser.IsComplete(); i++)
+            {
+                System.Threading.Thread.Sleep(5);
+                chaser.TryAdvanceTowardTarget();
+            }
+            Assert.Equal(1, firstDone);
+            Assert.Equal(1, secondDone);
+            Assert.Equal(2, chaser.Current);
         }
 
         static Vector3d Column(Matrix3 m, int i) => i == 1 ? m.Column1 : i == 2 ? m.Column2 : m.Column3;

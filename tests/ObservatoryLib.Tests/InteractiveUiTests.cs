@@ -298,8 +298,8 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C14: H+wheel makes the heat map's bins bigger (fewer colour steps across a frame), and
-        /// T+1 shows the trend's source points too. Once removed, the heat map leaves the plot's
-        /// zoom and pan as they are without it.
+        /// T+1 shows the trend's source points too; a key with no name is passed over. Once
+        /// removed, the heat map leaves the plot's zoom and pan as they are without it.
         /// </summary>
         [Fact]
         public void HeatMapAndTrendHotKeys()
@@ -320,6 +320,9 @@ namespace ObservatoryLib.Tests
                     return Enumerable.Range(101, 600).Count(i => frame.GetPixel(i, 290) != frame.GetPixel(i - 1, 290));
                 };
                 int before = steps();
+                // A key with no name, as some keyboards send, is passed over.
+                user.Press((WF.Keys)0xF3);
+                user.Release((WF.Keys)0xF3);
                 user.Hold(WF.Keys.H, () => user.Wheel(400, 300, 1));
                 Assert.True(steps() < before);
 
@@ -520,17 +523,23 @@ namespace ObservatoryLib.Tests
 
         /// <summary>
         /// C17 split vertically: the first plot is on top, its pane ends where the border is drawn
-        /// as the border is dragged, and the hide button above the border hides it.
+        /// as the border is dragged, a border inside the lower pane follows the pointer too, and
+        /// the hide button above the border hides it.
         /// </summary>
         [Fact]
         public void AVerticalSplitsBorderLiesWhereItsPanesMeet()
         {
             var top = new Plot2d();
-            var split = new SplitFigure(false, top, new Plot2d());
+            var bottom = new Plot2d();
+            var placeholder = new Plot2d();
+            var split = new SplitFigure(false, top, placeholder);
+            // A plot put in another's place before the figure is shown takes its pane.
+            split.Replace(placeholder, bottom);
+            split.SplitChild(false, bottom, new Plot2d());
             var overlay = FigureLayer(split);
             using (var user = new User(split, overlay, new Size(800, 600), "vertical split"))
             {
-                var border = All<SplitFigureBorder>(overlay).Single();
+                var border = All<SplitFigureBorder>(overlay).OrderBy(b => b.Location.Y).First();
                 int y = (int)border.Location.Y;
                 user.Drag(150, y, 150, y - 86);
                 Thread.Sleep(500);
@@ -538,6 +547,12 @@ namespace ObservatoryLib.Tests
                 Assert.Equal(0, camera.ViewportTopFlipped);
                 Assert.Equal(y - 86, camera.ViewPort.Height, 2.0);
                 Assert.Equal(y - 86, border.Location.Y, 2.0);
+                // The lower pane, split again, has its own border, which follows the pointer too.
+                var inner = All<SplitFigureBorder>(overlay).Single(b => b != border);
+                int y2 = (int)inner.Location.Y;
+                user.Drag(150, y2, 150, y2 + 60);
+                Thread.Sleep(500);
+                Assert.Equal(y2 + 60, inner.Location.Y, 2.0);
 
                 var hide = border.HidePrevButton;
                 Assert.True(hide.Location.Y < border.Location.Y, "hide above at " + hide.Location);

@@ -121,9 +121,12 @@ namespace ObservatoryLib.Tests
 
         static void ForcedSoftware()
         {
+            // Version strings are read the same where the decimal mark is a comma.
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
             TestPlatform.EnsureInit();
             Assert.Equal(3, PlatformBase.OverrideMajor);
             Assert.Equal(3, PlatformBase.OverrideMinor);
+            Assert.Equal(4.5, IGLShaderExtensions.CheckWarnVersionsStatic(s => "4.5 (Core Profile) Mesa").GL);
             Assert.IsType<SoftwareRenderer>(RendererThatDrawsASquare());
         }
 

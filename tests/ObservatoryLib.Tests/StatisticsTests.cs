@@ -50,6 +50,8 @@ namespace ObservatoryLib.Tests
             var binned = BinnedValues.Calculate(new[] { 0.2, 0.5, 1.0, 1.9, 3.49, 3.5, 9 }, spec);
 
             Assert.Equal(new double[] { 0, 1, 2, 3, 4 }, spec.EndPoints());
+            // A range inside one bin still gives two whole bins on the same grid.
+            Assert.Equal(new double[] { 0, 1, 2 }, new BinSpec(0, 1, 0.2, 0.7).EndPoints());
             Assert.Equal(new double[] { 1, 2, 0, 1 }, binned.Counts);
             Assert.Equal(1, binned.NumBelow);
             Assert.Equal(2, binned.NumAbove);
