@@ -108,7 +108,7 @@ namespace ObservatoryLib.Tests
         /// C6, C8: a right click opens "Save Screenshot" at the pointer and a left click closes
         /// it; S+drag shows the blue selection, its menu offers Zoom and Cancel, and Zoom shows
         /// just the selected rectangle and ends the selection. The plot has no clear colour, as
-        /// alone in its window it still takes the pointer (issue 33.1).
+        /// alone in its window it still takes the pointer.
         /// </summary>
         [Fact]
         public void RightClickMenuAndRectangleSelectionZoom()
@@ -237,7 +237,7 @@ namespace ObservatoryLib.Tests
         /// <summary>
         /// C12, C13, C8: a click on a bar gives its bin and count, H+2 counts fractions,
         /// Shift+wheel narrows the bins by 1.1, and S+drag then Stats counts the selected range.
-        /// Over a bar the wheel, Shift+wheel, drag and double-click act on the plot (issue 29.3).
+        /// Over a bar the wheel, Shift+wheel, drag and double-click act on the plot.
         /// </summary>
         [Fact]
         public void HistogramKeysWheelBarClickAndStatsOfASelection()
