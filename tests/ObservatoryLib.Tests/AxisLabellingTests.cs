@@ -6,7 +6,7 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// D6: numeric and calendar tick labels, and RealTime's numeric value for dates.
+    /// Numeric and calendar tick labels, and RealTime's numeric value for dates.
     /// </summary>
     public class AxisLabellingTests
     {

@@ -8,8 +8,8 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// C11 colour range on a shown plot; D1 colour maps, D2 colour sequences, D5 moving averages
-    /// and D9 geometry, computed.
+    /// Colour range on a shown plot; colour maps, colour sequences, moving averages and
+    /// geometry, computed.
     /// </summary>
     public class ColorAndGeometryTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// C1, C2, B2: mouse and keys from a window's control, through SyncableInputIdentifier, to the
+    /// Mouse and keys from a window's control, through SyncableInputIdentifier, to the
     /// syncables under the pointer and their user actions.
     /// </summary>
     public class InteractionTests

@@ -20,7 +20,7 @@ namespace ObservatoryLib.Tests
         public InteractiveUiTests() => TestPlatform.EnsureInit();
 
         /// <summary>
-        /// C1, C4, C9: drag pans by the distance dragged, Z+drag and the wheel zoom, the wheel and
+        /// Drag pans by the distance dragged, Z+drag and the wheel zoom, the wheel and
         /// a double click over an axis act on that axis only, a double click resets the view,
         /// Alt+double-click centres it on the point, and Alt+move reads out the point.
         /// </summary>
@@ -74,7 +74,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C2, C16: Ctrl+F turns the view upside down (read back from frames), Ctrl+E makes the
+        /// Ctrl+F turns the view upside down (read back from frames), Ctrl+E makes the
         /// scales equal, and each key action shows its text at the lower left.
         /// </summary>
         [Fact]
@@ -105,7 +105,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C6, C8: a right click opens "Save Screenshot" at the pointer and a left click closes
+        /// A right click opens "Save Screenshot" at the pointer and a left click closes
         /// it; S+drag shows the blue selection, its menu offers Zoom and Cancel, and Zoom shows
         /// just the selected rectangle and ends the selection. The plot has no clear colour, as
         /// alone in its window it still takes the pointer.
@@ -146,7 +146,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C3, C9: drag orbits the 3-D camera, Shift+drag pans, the wheel zooms, a double click
+        /// Drag orbits the 3-D camera, Shift+drag pans, the wheel zooms, a double click
         /// resets, 2+D and 3+D switch the projection, X+Y looks straight at the XY plane, and
         /// Alt+move draws the pixel readout, which a click hides.
         /// </summary>
@@ -200,7 +200,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C5: ticks on good numbers, the axis titles set, and tick labels 2 % of the mean window
+        /// Ticks on good numbers, the axis titles set, and tick labels 2 % of the mean window
         /// size, also after a resize; the axis line is drawn at a small area away from zero.
         /// </summary>
         [Fact]
@@ -235,7 +235,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C12, C13, C8: a click on a bar gives its bin and count, H+2 counts fractions,
+        /// A click on a bar gives its bin and count, H+2 counts fractions,
         /// Shift+wheel narrows the bins by 1.1, and S+drag then Stats counts the selected range.
         /// Over a bar the wheel, Shift+wheel, drag and double-click act on the plot.
         /// </summary>
@@ -297,7 +297,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C14: H+wheel makes the heat map's bins bigger (fewer colour steps across a frame), and
+        /// H+wheel makes the heat map's bins bigger (fewer colour steps across a frame), and
         /// T+1 shows the trend's source points too; a key with no name is passed over. Once
         /// removed, the heat map leaves the plot's zoom and pan as they are without it.
         /// </summary>
@@ -341,7 +341,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C7, C11, C15: the main menu leads to Color Range; Max's text copied into Min gives
+        /// The main menu leads to Color Range; Max's text copied into Min gives
         /// min = max, which Update refuses; the wheel, a double click and a drag over Update leave
         /// the view as it is; bounds typed over a selection (Shift+Home, Ctrl+A),
         /// with an undo between, and committed with Enter are applied, and hold while the colour
@@ -420,7 +420,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C10: Ctrl+S opens the save dialog offering ScreenShot.png and writes the frame where
+        /// Ctrl+S opens the save dialog offering ScreenShot.png and writes the frame where
         /// the dialog says; cancelling the dialog saves nothing and says so, and the plot has the
         /// keys again, as it has after a message box a worker asks for.
         /// </summary>
@@ -466,7 +466,7 @@ namespace ObservatoryLib.Tests
         static IEnumerable<WF.Control> Controls(WF.Control c) => c.Controls.Cast<WF.Control>().SelectMany(k => new[] { k }.Concat(Controls(k)));
 
         /// <summary>
-        /// C17: in a figure whose right plot was replaced after it was shown, a click on the border
+        /// In a figure whose right plot was replaced after it was shown, a click on the border
         /// between two plots closes a pane's menu; dragging the border
         /// moves it by the distance dragged; its hide button collapses the left plot, the unhide
         /// icon brings it back, and the swap button trades the two plots.
@@ -522,7 +522,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C17 split vertically: the first plot is on top, its pane ends where the border is drawn
+        /// Split vertically: the first plot is on top, its pane ends where the border is drawn
         /// as the border is dragged, a border inside the lower pane follows the pointer too, and
         /// the hide button above the border hides it.
         /// </summary>
@@ -564,7 +564,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C16 in a tile figure: each pane's legend takes its own right-click, and its menu opens
+        /// In a tile figure: each pane's legend takes its own right-click, and its menu opens
         /// at the click, whole inside the pane; so does the pane's own menu, one open at a time.
         /// </summary>
         [Fact]
@@ -610,7 +610,7 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
-        /// C18: hovering and clicking a slice raise the pie's events; the image viewer reads out
+        /// Hovering and clicking a slice raise the pie's events; the image viewer reads out
         /// the clicked pixel's value until its check box switches the interactions off.
         /// </summary>
         [Fact]

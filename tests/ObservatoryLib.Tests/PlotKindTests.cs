@@ -11,7 +11,7 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// B1-B12, B14-B17: each kind of plot shown in a window of its own, its frame read back and
+    /// Each kind of plot shown in a window of its own, its frame read back and
     /// checked where the data, images and text must be, found through the plot's own projection;
     /// and the input the plot kinds refuse.
     /// </summary>
@@ -42,31 +42,31 @@ namespace ObservatoryLib.Tests
             var w = Show(plot);
             var f = new Frame(plot);
 
-            // B1: values through the colour map, literal colours as given.
+            // Values through the colour map, literal colours as given.
             var map = plot.ColorRange.GetColorMap();
             foreach (var v in new[] { 0.0, 0.5, 1 })
-                Assert.True(f.Shows(Pixel(plot, v, 0), map.GetColor(v)), $"B1 value point {v}: {f.At(Pixel(plot, v, 0))}");
-            Assert.True(f.Shows(Pixel(plot, 0, 1), Colors.Red), "B1 point");
-            Assert.True(f.Shows(Pixel(plot, 0.5, 0.6), Colors.Orange), "B1 line");
-            Assert.True(f.Shows(Pixel(plot, 0.75, 0.9), Colors.Green), "B1 quad");
+                Assert.True(f.Shows(Pixel(plot, v, 0), map.GetColor(v)), $"value point {v}: {f.At(Pixel(plot, v, 0))}");
+            Assert.True(f.Shows(Pixel(plot, 0, 1), Colors.Red), "point");
+            Assert.True(f.Shows(Pixel(plot, 0.5, 0.6), Colors.Orange), "line");
+            Assert.True(f.Shows(Pixel(plot, 0.75, 0.9), Colors.Green), "quad");
             // Within one drawing, points over lines over fills, whatever order they came in.
-            Assert.True(f.Shows(Pixel(plot, 0.7, 0.95), Colors.Orange, 0) && f.Shows(Pixel(plot, 0.85, 0.85), Colors.Red, 0), "B1 over the quad");
-            Assert.True(f.Shows(Pixel(plot, 0.2, 0.3), Colors.Blue), "B1 point");
+            Assert.True(f.Shows(Pixel(plot, 0.7, 0.95), Colors.Orange, 0) && f.Shows(Pixel(plot, 0.85, 0.85), Colors.Red, 0), "over the quad");
+            Assert.True(f.Shows(Pixel(plot, 0.2, 0.3), Colors.Blue), "point");
 
-            // B2: a named point recoloured and moved, a named quad clicked, then the point cleared.
+            // A named point recoloured and moved, a named quad clicked, then the point cleared.
             plot.Drawing.UpdatePointColors(moving, Colors.Purple);
             plot.Drawing.UpdatePointPosition(moving, new V2<Real, Real>(0.4, 0.3));
             Click(w, Pixel(plot, 0.75, 0.9));
             f = new Frame(plot);
-            Assert.True(f.Shows(Pixel(plot, 0.4, 0.3), Colors.Purple), "B2 moved and recoloured");
-            Assert.False(f.Shows(Pixel(plot, 0.2, 0.3), Colors.Blue, 4), "B2 old place");
+            Assert.True(f.Shows(Pixel(plot, 0.4, 0.3), Colors.Purple), "moved and recoloured");
+            Assert.False(f.Shows(Pixel(plot, 0.2, 0.3), Colors.Blue, 4), "old place");
             Assert.Equal(quad, clicked);
 
             plot.Drawing.Clear(moving);
             f = new Frame(plot);
-            Assert.False(f.Shows(Pixel(plot, 0.4, 0.3), Colors.Purple, 4), "B2 cleared");
+            Assert.False(f.Shows(Pixel(plot, 0.4, 0.3), Colors.Purple, 4), "cleared");
 
-            // B1: a drawing that takes the place of a removed one keeps points over fills, and
+            // A drawing that takes the place of a removed one keeps points over fills, and
             // only it follows the window's resize, not the removed drawing or image.
             Assert.True(plot.Remove(plot.Drawing));
             Assert.True(plot.Images2.RemoveImage(facing));
@@ -78,7 +78,7 @@ namespace ObservatoryLib.Tests
             plot.Camera.SetMinMax(new Vector2d(0, 0), new Vector2d(1, 1), goNow: true);
             w.SetWindowSize(900, 700);
             f = new Frame(plot);
-            Assert.True(f.Shows(Pixel(plot, 0.5, 0.5), Colors.Red, 0) && f.Shows(Pixel(plot, 0.95, 0.95), Colors.Green), "B1 after a removal " + f.At(Pixel(plot, 0.95, 0.95)));
+            Assert.True(f.Shows(Pixel(plot, 0.5, 0.5), Colors.Red, 0) && f.Shows(Pixel(plot, 0.95, 0.95), Colors.Green), "after a removal " + f.At(Pixel(plot, 0.95, 0.95)));
             w.CloseWindow();
         }
 
@@ -100,51 +100,52 @@ namespace ObservatoryLib.Tests
             plot.Camera.SetMinMax(new Vector2d(0, 0), new Vector2d(1, 1), goNow: true);
             var f = new Frame(plot);
 
-            // B6: the lower left of the picture at the lower left corner of its data rectangle.
-            Assert.True(f.Shows(Pixel(plot, 0.125, 0.125), Colors.Blue), "B6 " + f.At(Pixel(plot, 0.125, 0.125)));
-            Assert.True(f.Shows(Pixel(plot, 0.275, 0.275), Colors.Orange), "B6 " + f.At(Pixel(plot, 0.275, 0.275)));
-            // B6: a value image beside the picture, its values 0 and 1 through the whole colour map.
+            // The lower left of the picture at the lower left corner of its data rectangle.
+            Assert.True(f.Shows(Pixel(plot, 0.125, 0.125), Colors.Blue), "picture " + f.At(Pixel(plot, 0.125, 0.125)));
+            Assert.True(f.Shows(Pixel(plot, 0.275, 0.275), Colors.Orange), "picture " + f.At(Pixel(plot, 0.275, 0.275)));
+            // A value image beside the picture, its values 0 and 1 through the whole colour map.
             var map = plot.ColorRange.GetColorMap();
-            Assert.True(f.Shows(Pixel(plot, 0.575, 0.125), map.GetColor(0)) && f.Shows(Pixel(plot, 0.725, 0.125), map.GetColor(1)), "B6 values " + f.At(Pixel(plot, 0.725, 0.125)));
-            // B6: a camera-facing picture hangs from its top left corner, the right way up.
+            Assert.True(f.Shows(Pixel(plot, 0.575, 0.125), map.GetColor(0)) && f.Shows(Pixel(plot, 0.725, 0.125), map.GetColor(1)), "values " + f.At(Pixel(plot, 0.725, 0.125)));
+            // A camera-facing picture hangs from its top left corner, the right way up.
             var corner = Pixel(plot, 0.85, 0.45);
-            Assert.True(f.Shows(corner + new Vector2d(10, 10), Colors.Red) && f.Shows(corner + new Vector2d(30, 30), Colors.Green), "B6 facing " + f.At(corner + new Vector2d(10, 10)));
-            // B15: in window fractions, Y down.
-            Assert.True(f.Shows(new Vector2d(0.23 * f.Width, 0.28 * f.Height), Colors.Red), "B15 " + f.At(new Vector2d(0.23 * f.Width, 0.28 * f.Height)));
-            Assert.True(f.Shows(new Vector2d(0.27 * f.Width, 0.32 * f.Height), Colors.Green), "B15 " + f.At(new Vector2d(0.27 * f.Width, 0.32 * f.Height)));
-            // B11, sampled across the view; B14 and B16 by the ink of their text.
-            Assert.True(f.Shows(Pixel(plot, 0.5, 0.625), Colors.Purple), "B11");
-            Assert.True(f.Ink(title.Location, title.ContentSize()) > 20, "B14 title");
-            Assert.True(f.Ink(Pixel(plot, 0.6, 0.3), new Vector2d(40, 16)) > 20, "B14 label");
-            Assert.True(f.Any(legend.Location, legend.ContentSize(), Colors.Orange), "B16 swatch");
-            Assert.True(f.Ink(legend.Location, legend.ContentSize()) > 20, "B16 label");
-            // B16: the legend's menu shows only on a right-click, where the click was.
+            Assert.True(f.Shows(corner + new Vector2d(10, 10), Colors.Red) && f.Shows(corner + new Vector2d(30, 30), Colors.Green), "facing " + f.At(corner + new Vector2d(10, 10)));
+            // In window fractions, Y down.
+            Assert.True(f.Shows(new Vector2d(0.23 * f.Width, 0.28 * f.Height), Colors.Red), "window fractions " + f.At(new Vector2d(0.23 * f.Width, 0.28 * f.Height)));
+            Assert.True(f.Shows(new Vector2d(0.27 * f.Width, 0.32 * f.Height), Colors.Green), "window fractions " + f.At(new Vector2d(0.27 * f.Width, 0.32 * f.Height)));
+            // The function graph, sampled across the view; title, label and legend by the ink of
+            // their text.
+            Assert.True(f.Shows(Pixel(plot, 0.5, 0.625), Colors.Purple), "function graph");
+            Assert.True(f.Ink(title.Location, title.ContentSize()) > 20, "title");
+            Assert.True(f.Ink(Pixel(plot, 0.6, 0.3), new Vector2d(40, 16)) > 20, "label");
+            Assert.True(f.Any(legend.Location, legend.ContentSize(), Colors.Orange), "swatch");
+            Assert.True(f.Ink(legend.Location, legend.ContentSize()) > 20, "label");
+            // The legend's menu shows only on a right-click, where the click was.
             var menu = Descendants(legend).OfType<RightClickMenu>().Single();
-            Assert.False(menu.IsVisible, "B16 menu before a right-click");
+            Assert.False(menu.IsVisible, "menu before a right-click");
             var at = legend.Location + new Vector2d(10, 10);
             foreach (var name in new[] { "MouseMove", "MouseDown", "MouseUp" })
                 Raise(w, name, new MouseEventArgs(MouseButtons.Right, 1, (int)at.X, (int)at.Y, 0));
             var hide = Descendants(menu).OfType<ScreenString>().Single(s => s.Text == "Hide");
             var box = Descendants(menu).OfType<ScreenCanvas>().First();
             var near = at.ComponentWiseMax(box.Location).ComponentWiseMin(box.Location + box.ContentSize());
-            Assert.True((near - at).Length < 5 && new Frame(plot).Ink(hide.Location, hide.ContentSize()) > 20, "B16 menu at " + box.Location);
-            // B16: the settings' check box lays the legend out in a row, and Hide hides it.
+            Assert.True((near - at).Length < 5 && new Frame(plot).Ink(hide.Location, hide.ContentSize()) > 20, "menu at " + box.Location);
+            // The settings' check box lays the legend out in a row, and Hide hides it.
             Click(w, Descendants(menu).OfType<ScreenString>().Single(s => s.Text == "Legend Settings...").Location + new Vector2d(5, 5));
             Click(w, Descendants(legend).OfType<ScreenCheckBox>().Single().Location + new Vector2d(8, 8));
-            Assert.True(legend.IsHorizontal, "B16 settings");
+            Assert.True(legend.IsHorizontal, "settings");
             at = legend.Location + new Vector2d(10, 10);
             foreach (var name in new[] { "MouseMove", "MouseDown", "MouseUp" })
                 Raise(w, name, new MouseEventArgs(MouseButtons.Right, 1, (int)at.X, (int)at.Y, 0));
             Click(w, hide.Location + new Vector2d(5, 5));
-            Assert.False(legend.IsVisible, "B16 hidden");
-            // B17: both ends of the colour map in the bar.
-            Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.02)), "B17 low end");
-            Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.98)), "B17 high end");
+            Assert.False(legend.IsVisible, "hidden");
+            // Both ends of the colour map in the bar.
+            Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.02)), "low end");
+            Assert.True(f.Any(bar.Location, bar.ContentSize(), map.GetColor(0.98)), "high end");
 
-            // B11 again in a view far from the first.
+            // The function graph again, in a view far from the first.
             plot.Camera.SetMinMax(new Vector2d(4, 1.4), new Vector2d(5, 1.8), goNow: true);
             f = new Frame(plot);
-            Assert.True(f.Shows(Pixel(plot, 4.5, 1.625), Colors.Purple), "B11 resampled");
+            Assert.True(f.Shows(Pixel(plot, 4.5, 1.625), Colors.Purple), "resampled");
             w.CloseWindow();
         }
 
@@ -176,7 +177,7 @@ namespace ObservatoryLib.Tests
             var w = Show(plot);
             var f = new Frame(plot);
 
-            Assert.True(f.Shows(Pixel(plot, new RealTime(new DateTime(2024, 3, 15)).Value, 3), Colors.Purple), "B3 point");
+            Assert.True(f.Shows(Pixel(plot, new RealTime(new DateTime(2024, 3, 15)).Value, 3), Colors.Purple), "point");
             Assert.Contains(Texts(plot), t => System.Text.RegularExpressions.Regex.IsMatch(t, "Feb|Mar|Apr|May"));
             w.CloseWindow();
         }
@@ -194,22 +195,22 @@ namespace ObservatoryLib.Tests
             var w = Show(plot);
             var f = new Frame(plot);
             var before = plot.Sync.View.ToPixels(new Vector3d(1, 1, 1));
-            Assert.True(f.Shows(before, Colors.Red), "B4 point " + f.At(before));
+            Assert.True(f.Shows(before, Colors.Red), "point " + f.At(before));
             var map = plot.ColorRange.GetColorMap();
             foreach (var x in new[] { 0.25, 1.75 })
             {
                 var cell = plot.Sync.View.ToPixels(new Vector3d(x, 0.5, 0));
-                Assert.True(f.Shows(cell, map.GetColor(x / 2), 2, 40), $"B5 surface at x {x}: {f.At(cell)}");
+                Assert.True(f.Shows(cell, map.GetColor(x / 2), 2, 40), $"surface at x {x}: {f.At(cell)}");
             }
 
             surface.SetSurfaceColor(Colors.Green);
             plot.Camera.RotateRelative(0.5, 0.2, goNow: true);
             f = new Frame(plot);
             var after = plot.Sync.View.ToPixels(new Vector3d(1, 1, 1));
-            Assert.True((after - before).Length > 20, "B4 camera " + before + after);
-            Assert.True(f.Shows(after, Colors.Red), "B4 point after rotation");
+            Assert.True((after - before).Length > 20, "camera " + before + after);
+            Assert.True(f.Shows(after, Colors.Red), "point after rotation");
             var green = plot.Sync.View.ToPixels(new Vector3d(1.5, 0.5, 0));
-            Assert.True(f.Shows(green, Colors.Green, 2, 40), "B5 surface colour " + f.At(green));
+            Assert.True(f.Shows(green, Colors.Green, 2, 40), "surface colour " + f.At(green));
             w.CloseWindow();
         }
 
@@ -220,12 +221,12 @@ namespace ObservatoryLib.Tests
             hist.AddHistogram(Enumerable.Repeat(1.0, 30).Concat(Enumerable.Repeat(2.0, 10)).Concat(new[] { 0.0, 3.0 }).ToArray(), Colors.Blue, "a");
             var w = Show(hist);
             var f = new Frame(hist);
-            // B8: the bars' colour tints the fill below each count.
+            // The bars' colour tints the fill below each count.
             Func<Vector2d, bool> tinted = p => f.At(p).B - f.At(p).R > 40;
             // The bin around 2 holds 10: outlined at 10, filled below, empty above.
-            Assert.True(f.Shows(Pixel(hist, 2, 10), Colors.Blue), "B8 bar top " + f.At(Pixel(hist, 2, 10)));
-            Assert.True(tinted(Pixel(hist, 2, 5)) && tinted(Pixel(hist, 1, 20)), "B8 bar fill");
-            Assert.False(tinted(Pixel(hist, 2, 15)), "B8 above the bar");
+            Assert.True(f.Shows(Pixel(hist, 2, 10), Colors.Blue), "bar top " + f.At(Pixel(hist, 2, 10)));
+            Assert.True(tinted(Pixel(hist, 2, 5)) && tinted(Pixel(hist, 1, 20)), "bar fill");
+            Assert.False(tinted(Pixel(hist, 2, 15)), "above the bar");
             Assert.Contains("Counts", Texts(hist));
             w.CloseWindow();
         }
@@ -238,7 +239,7 @@ namespace ObservatoryLib.Tests
             hist.AddHistogram(new RealTime[] { start, start.AddDays(90), start.AddDays(180) }, Colors.Blue);
             hist.ExpandStatsBox(true);
             var w = Show(hist);
-            // B8: dates 90 days apart, so a spread of 90 days and a range of 180.
+            // Dates 90 days apart, so a spread of 90 days and a range of 180.
             Assert.Contains("90.00:00:00", Texts(hist));
             Assert.Contains("180.00:00:00", Texts(hist));
             w.CloseWindow();
@@ -253,13 +254,13 @@ namespace ObservatoryLib.Tests
             heat.Add(new HeatMap(values(), values()));
             var w = Show(heat);
             var f = new Frame(heat);
-            // B9: a denser bin lies further along the colour map.
+            // A denser bin lies further along the colour map.
             var map = heat.ColorRange.GetColorMap();
             double dense = MapFraction(map, f.At(Pixel(heat, 0.225, 0.225))), sparse = MapFraction(map, f.At(Pixel(heat, 0.725, 0.725))), empty = MapFraction(map, f.At(Pixel(heat, 0.5, 0.5)));
-            Assert.True(dense > sparse && sparse > empty, $"B9 colour fractions {dense} {sparse} {empty}");
+            Assert.True(dense > sparse && sparse > empty, $"colour fractions {dense} {sparse} {empty}");
             w.CloseWindow();
 
-            // B10: two values at each x, so the mean is 1 everywhere and the spread about 1.
+            // Two values at each x, so the mean is 1 everywhere and the spread about 1.
             var x = Enumerable.Range(0, 200).Select(i => i / 20.0).ToArray();
             var trend = new Plot2d();
             var tr = new Trend(x.Concat(x).ToArray(), x.Select(_ => 0.0).Concat(x.Select(_ => 2.0)).ToArray());
@@ -267,11 +268,11 @@ namespace ObservatoryLib.Tests
             w = Show(trend);
             f = new Frame(trend);
             foreach (var at in new[] { 2.5, 5.5, 7.5 })
-                Assert.True(f.Ink(Pixel(trend, at, 1) - new Vector2d(1, 2), new Vector2d(3, 5)) > 0, "B10 mean at " + at);
+                Assert.True(f.Ink(Pixel(trend, at, 1) - new Vector2d(1, 2), new Vector2d(3, 5)) > 0, "mean at " + at);
             // Tick lines cross the row halfway to the caps in a few places only.
             var row = Pixel(trend, 0, 1.5);
             int ticks = f.Ink(row, new Vector2d(Pixel(trend, 10, 1.5).X - row.X, 1));
-            Assert.True(ticks > 0 && ticks < 0.5 * (Pixel(trend, 10, 1.5).X - row.X), "B10 ticks " + ticks);
+            Assert.True(ticks > 0 && ticks < 0.5 * (Pixel(trend, 10, 1.5).X - row.X), "ticks " + ticks);
 
             // The mean and the source points lie on layers above the band; a new colour reaches both.
             tr.SetErrorBarStyle(TrendVarianceStyle.Band);
@@ -280,8 +281,8 @@ namespace ObservatoryLib.Tests
             f = new Frame(trend);
             tr.SetColor(Colors.Green);
             f = new Frame(trend);
-            Assert.True(f.Shows(Pixel(trend, 5.5, 1), Colors.Green), "B10 mean over the band " + f.At(Pixel(trend, 5.5, 1)));
-            Assert.True(f.Shows(Pixel(trend, 5.5, 0), Colors.Green), "B10 source points " + f.At(Pixel(trend, 5.5, 0)));
+            Assert.True(f.Shows(Pixel(trend, 5.5, 1), Colors.Green), "mean over the band " + f.At(Pixel(trend, 5.5, 1)));
+            Assert.True(f.Shows(Pixel(trend, 5.5, 0), Colors.Green), "source points " + f.At(Pixel(trend, 5.5, 0)));
             w.CloseWindow();
         }
 
@@ -292,18 +293,18 @@ namespace ObservatoryLib.Tests
             var w = Show(pie);
             var f = new Frame(pie);
             var left = new Vector2d(0.6 * f.Width, f.Height);
-            Assert.True(f.Any(Vector2d.Zero, left, Colors.Blue) && f.Any(Vector2d.Zero, left, Colors.Orange) && f.Any(Vector2d.Zero, left, Colors.Green), "B12 slices");
+            Assert.True(f.Any(Vector2d.Zero, left, Colors.Blue) && f.Any(Vector2d.Zero, left, Colors.Orange) && f.Any(Vector2d.Zero, left, Colors.Green), "slices");
             Assert.Contains("100 of 100", Texts(pie));
 
-            // B12: B's check box takes the slice away and out of the title.
+            // B's check box takes the slice away and out of the title.
             var b = Descendants(pie.Chart).OfType<ScreenCheckBox>().ElementAt(1);
             Click(w, b.Location + b.ContentSize() / 2);
             var clock = Stopwatch.StartNew();
             while (!Texts(pie).Contains("50 of 100") && clock.ElapsedMilliseconds < 5000) Thread.Sleep(50);
             f = new Frame(pie);
             Assert.Contains("50 of 100", Texts(pie));
-            Assert.False(f.Any(Vector2d.Zero, left, Colors.Orange), "B12 slice B still shown");
-            Assert.True(f.Any(Vector2d.Zero, left, Colors.Blue) && f.Any(Vector2d.Zero, left, Colors.Green), "B12 slices A and C");
+            Assert.False(f.Any(Vector2d.Zero, left, Colors.Orange), "slice B still shown");
+            Assert.True(f.Any(Vector2d.Zero, left, Colors.Blue) && f.Any(Vector2d.Zero, left, Colors.Green), "slices A and C");
             w.CloseWindow();
         }
 
@@ -317,13 +318,13 @@ namespace ObservatoryLib.Tests
             var bottom = Pixel(viewer, 1.5, 3.5);
             if (top.Y > bottom.Y) { var t = top; top = bottom; bottom = t; }
             var map = viewer.ColorRange.GetColorMap();
-            Assert.True(f.Shows(top, map.GetColor(0)) && f.Shows(bottom, map.GetColor(1)), $"B7 rows {f.At(top)} {f.At(bottom)}");
+            Assert.True(f.Shows(top, map.GetColor(0)) && f.Shows(bottom, map.GetColor(1)), $"rows {f.At(top)} {f.At(bottom)}");
 
-            // B7: the cell in column 2 of row 1.
+            // The cell in column 2 of row 1.
             Click(w, new Vector2d(Pixel(viewer, 2.5, 0.5).X, top.Y + (bottom.Y - top.Y) / 3));
             f = new Frame(viewer);
             Assert.Matches(@"^Pixel: 2\.\d\d,1\.\d\d \| Value: 1$", viewer.CoordLabel.Text);
-            Assert.True(f.Ink(viewer.CoordLabel.Location, viewer.CoordLabel.ContentSize()) > 20, "B7 label drawn");
+            Assert.True(f.Ink(viewer.CoordLabel.Location, viewer.CoordLabel.ContentSize()) > 20, "label drawn");
             w.CloseWindow();
         }
 

@@ -8,7 +8,7 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// D12 and C11: the built-in glyph atlas with its table, and the published colour-map tables.
+    /// The built-in glyph atlas with its table, and the published colour-map tables.
     /// </summary>
     public class ResourceTests
     {

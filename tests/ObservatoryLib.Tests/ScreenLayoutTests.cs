@@ -6,7 +6,7 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// B13/B16: screen widgets laid out on a screen-only plot (600 x 500 pixels, Y down): label
+    /// Screen widgets laid out on a screen-only plot (600 x 500 pixels, Y down): label
     /// sizes, placements, stacks, clipping and re-layout after a size change.
     /// </summary>
     public class ScreenLayoutTests

@@ -10,7 +10,7 @@ using static ObservatoryLib.Tests.PlotKindTests;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// B13, B18, B19, B20: a screen-only window with a text console, the input visualiser, a
+    /// A screen-only window with a text console, the input visualiser, a
     /// button, a slider and a text box, driven through its control and read back from frames.
     /// </summary>
     public class ScreenWidgetTests
@@ -49,11 +49,11 @@ namespace ObservatoryLib.Tests
             box.TextCommitted += t => committed = t;
             var w = Show(viz, 500, 300);
 
-            // B13: the screen-only view's item at the origin, a widget at its literal place.
+            // The screen-only view's item at the origin, a widget at its literal place.
             Assert.Equal(Vector2d.Zero, console.Location);
             Assert.Equal(new Vector2d(20, 150), button.Location);
 
-            // B18: lines stack upward from the bottom of the console.
+            // Lines stack upward from the bottom of the console.
             console.AddLine("first line");
             console.AddLine("second line");
             Thread.Sleep(500);
@@ -61,32 +61,32 @@ namespace ObservatoryLib.Tests
             var lines = Descendants(console).OfType<MultilineScreenString>().ToList();
             var first = lines.Single(l => l.Text == "first line");
             var second = lines.Single(l => l.Text == "second line");
-            Assert.True(second.Location.Y > first.Location.Y, "B18 newest at the bottom");
+            Assert.True(second.Location.Y > first.Location.Y, "newest at the bottom");
             Assert.Equal(console.Location.Y + console.DisplayHeight, second.Location.Y + second.TotalHeight, 1);
-            Assert.True(f.Ink(first.Location, new Vector2d(60, 16)) > 20 && f.Ink(second.Location, new Vector2d(60, 16)) > 20, "B18 text");
-            Assert.True(f.Ink(button.Location, button.ContentSize()) > 20, "B13 button");
+            Assert.True(f.Ink(first.Location, new Vector2d(60, 16)) > 20 && f.Ink(second.Location, new Vector2d(60, 16)) > 20, "text");
+            Assert.True(f.Ink(button.Location, button.ContentSize()) > 20, "button");
 
-            // B20 and B19: a click on the button and a wheel step, shown by the visualiser.
+            // A click on the button and a wheel step, shown by the visualiser.
             Click(w, button.Location + button.ContentSize() / 2);
             Raise(w, "MouseWheel", new MouseEventArgs(MouseButtons.None, 0, 100, 100, 120));
             f = new Frame(viz);
             var visualiser = Descendants(viz.Stage).OfType<InputVisualizer>().Single();
             var leftClick = Descendants(visualiser).OfType<ScreenFadingLabel>().Single(l => l.Text == "Left-click");
             Assert.Equal(1, clicks);
-            Assert.True(f.Ink(leftClick.Location, leftClick.ContentSize()) > 20, "B19 left-click label");
-            Assert.True(f.Shows(visualiser.Location + new Vector2d(35, 47), Colors.Green), "B19 wheel " + f.At(visualiser.Location + new Vector2d(35, 47)));
+            Assert.True(f.Ink(leftClick.Location, leftClick.ContentSize()) > 20, "left-click label");
+            Assert.True(f.Shows(visualiser.Location + new Vector2d(35, 47), Colors.Green), "wheel " + f.At(visualiser.Location + new Vector2d(35, 47)));
             // A release away from the sliders moves neither.
             Assert.Null(slid);
             Assert.Equal(0, ranged);
 
-            // B19: the right button lights while it is held; B20: a selectable label is clicked.
+            // The right button lights while it is held; a selectable label is clicked.
             Raise(w, "MouseDown", new MouseEventArgs(MouseButtons.Right, 1, 100, 100, 0));
-            Assert.True(new Frame(viz).Shows(visualiser.Location + new Vector2d(48, 38), Colors.Blue), "B19 right button");
+            Assert.True(new Frame(viz).Shows(visualiser.Location + new Vector2d(48, 38), Colors.Blue), "right button");
             Raise(w, "MouseUp", new MouseEventArgs(MouseButtons.Right, 1, 100, 100, 0));
             Click(w, label.Location + label.ContentSize() / 2);
             Assert.Equal("pick", labelled);
 
-            // B20: the knob, grabbed at its centre over the track, dragged by 30 of its 100
+            // The knob, grabbed at its centre over the track, dragged by 30 of its 100
             // pixels, then "hi" and Enter typed into the text box.
             var knob = slider.Location + new Vector2d(60, 10);
             Raise(w, "MouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)knob.X, (int)knob.Y, 0));
@@ -103,14 +103,14 @@ namespace ObservatoryLib.Tests
             while (slid == null && clock.ElapsedMilliseconds < 2000) Thread.Sleep(20);
             Assert.Equal(8, slid.Value, 6);
             // The knob's light disc, drawn over the track, shows where it now is, not where it was.
-            Assert.True(f.Shows(knob + new Vector2d(30, 0), Colors.LightGray, 1) && !f.Shows(knob, Colors.LightGray, 1), "B20 knob");
+            Assert.True(f.Shows(knob + new Vector2d(30, 0), Colors.LightGray, 1) && !f.Shows(knob, Colors.LightGray, 1), "knob");
             Assert.Equal("hi", committed);
-            Assert.True(f.Ink(box.Location, box.ContentSize()) > 20, "B20 typed text");
+            Assert.True(f.Ink(box.Location, box.ContentSize()) > 20, "typed text");
             w.CloseWindow();
         }
 
         /// <summary>
-        /// B20: a label made struck through from the start shows a line across its whole width,
+        /// A label made struck through from the start shows a line across its whole width,
         /// and a colour picker's R, G and B boxes show the colour it starts with.
         /// </summary>
         [Fact]
@@ -123,7 +123,7 @@ namespace ObservatoryLib.Tests
             var w = Show(viz, 300, 300);
             var size = label.ContentSize();
             // The struck text is grey, so the dark ink on the middle rows is the line's.
-            Assert.True(new Frame(viz).Ink(label.Location + new Vector2d(0, size.Y / 2 - 1), new Vector2d(size.X, 3)) > size.X, "B20 strike");
+            Assert.True(new Frame(viz).Ink(label.Location + new Vector2d(0, size.Y / 2 - 1), new Vector2d(size.X, 3)) > size.X, "strike");
             // A click on the line, which lies over the label, takes the strike away.
             Click(w, label.Location + size / 2);
             Assert.NotEqual(Colors.Gray, label.Label.ForeColor);

@@ -6,7 +6,7 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// D7's .obsim image files and phase correlation, and the polygon format written through
+    /// .obsim image files and phase correlation, and the polygon format written through
     /// BytePack.
     /// </summary>
     public class SerializationTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// D8, D10-D13: bitmap files, logging, the configuration file, built-in resources and the
+    /// Bitmap files, logging, the configuration file, built-in resources and the
     /// choice of renderer.
     /// </summary>
     public class ServicesTests : IDisposable

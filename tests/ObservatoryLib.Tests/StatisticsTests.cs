@@ -7,7 +7,7 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// D3: mean, median, spread and standard error from samples, and the cases with too few
+    /// Mean, median, spread and standard error from samples, and the cases with too few
     /// samples or zero weights.
     /// </summary>
     public class StatisticsTests

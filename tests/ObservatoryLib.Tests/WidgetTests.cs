@@ -6,7 +6,7 @@ using Xunit;
 namespace ObservatoryLib.Tests
 {
     /// <summary>
-    /// B17, B14, C7: the colour bar, data-anchored labels and the Viewing menu, on plots run frame
+    /// The colour bar, data-anchored labels and the Viewing menu, on plots run frame
     /// by frame without a window.
     /// </summary>
     public class WidgetTests
