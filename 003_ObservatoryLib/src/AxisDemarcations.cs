@@ -98,13 +98,13 @@ namespace ObservatoryLib {
                         }
                     }
                 }
-                double nowttoAdd = toAdd + scalePerTick;
+                double nextToAdd = toAdd + scalePerTick;
                 // When the step is tiny next to toAdd, adding it leaves the value unchanged; this
                 // check stops an endless loop.
-                if (nowttoAdd == toAdd) {
+                if (nextToAdd == toAdd) {
                     break;
                 } else {
-                    toAdd = nowttoAdd;
+                    toAdd = nextToAdd;
                 }
             }
 

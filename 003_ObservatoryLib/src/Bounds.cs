@@ -25,13 +25,12 @@ namespace ObservatoryLib {
 
 		/// <summary>
 		/// Widens the range by the amount fraction of its span on each side, so [0, 10] with 0.02
-		/// becomes [-0.2, 10.2]; despite their names, newmax holds the low end and newmin the high
-		/// end.
+		/// becomes [-0.2, 10.2].
 		/// </summary>
 		public Bounds<TV> Buffer(double amount = 0.02) {
-			var newmax = MinValue.FracToOther(MaxValue, -amount);
-			var newmin = MaxValue.FracToOther(MinValue, -amount);
-			return new Bounds<TV>(newmax, newmin);
+			var newMin = MinValue.FracToOther(MaxValue, -amount);
+			var newMax = MaxValue.FracToOther(MinValue, -amount);
+			return new Bounds<TV>(newMin, newMax);
 		}
 
 		public static Bounds<TV> FromValues(IEnumerable<TV> values) {

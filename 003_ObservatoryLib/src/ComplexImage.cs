@@ -264,7 +264,7 @@ namespace ObservatoryLib {
 			}
 
 			var half = length / 2;
-			var double_goods = stride * 2;
+			var doubledStride = stride * 2;
 			
 			if (half * 2 != length) { //current length is not divisible by 2, skip divide and conquer
 				DFT1D(inverse, real, imag, start, length, stride, out fftr, out ffti);
@@ -276,9 +276,9 @@ namespace ObservatoryLib {
 			double[] even_r, even_i;
 			// The even samples start at start and the odd ones at start + stride, and both use
 			// double the stride.
-			FFT1D(inverse, real, imag, start, half, double_goods,out even_r,out even_i);
+			FFT1D(inverse, real, imag, start, half, doubledStride,out even_r,out even_i);
 			double[] odd_r, odd_i;
-			FFT1D(inverse, real, imag, start + stride, half, double_goods, out odd_r, out odd_i);
+			FFT1D(inverse, real, imag, start + stride, half, doubledStride, out odd_r, out odd_i);
 
 			for (int i = 0; i < half; i++) {
 				double expl = mult * Math.PI * 2 * i / length;

@@ -141,16 +141,16 @@ namespace ObservatoryLib
 				}
 				else if (Mode == OutOfRangeIndicationMode.Individually)
 				{
-					var stck = new ScreenStackPanel("screenstackpanel", AlignmentType.Low, AlignmentType.Stretch);
-					stck.IsHorizontal = true;
+					var stack = new ScreenStackPanel("screenstackpanel", AlignmentType.Low, AlignmentType.Stretch);
+					stack.IsHorizontal = true;
 					for (int i = 0; i < uniqueIndices; i++)
 					{
 						// Uses the same index order as _Sources, so each count appears in its
 						// source's color.
-						stck.AddToStack(new ScreenLabel($"{binsExceeding[i]}", 16, foreColor: _Sources[i].Color));
+						stack.AddToStack(new ScreenLabel($"{binsExceeding[i]}", 16, foreColor: _Sources[i].Color));
 					}
-					_OutOfRangePlatform.PlaceChildLiteral(stck, pos + offSet, AlignmentType.Low, AlignmentType.High);
-					_LabelsLastTime.Add(stck);
+					_OutOfRangePlatform.PlaceChildLiteral(stack, pos + offSet, AlignmentType.Low, AlignmentType.High);
+					_LabelsLastTime.Add(stack);
 				}
 			}
 
@@ -199,14 +199,14 @@ namespace ObservatoryLib
 				}
 				else if (Mode == OutOfRangeIndicationMode.Individually)
 				{
-					var stck = new ScreenStackPanel("screenstackpanel", AlignmentType.Low, AlignmentType.Stretch);
-					stck.IsHorizontal = true;
+					var stack = new ScreenStackPanel("screenstackpanel", AlignmentType.Low, AlignmentType.Stretch);
+					stack.IsHorizontal = true;
 					for (int i = 0; i < uniqueIndices; i++)
 					{
-						stck.AddToStack(new ScreenLabel($"{binsBelow[i]}", 16, foreColor: _Sources[i].Color));
+						stack.AddToStack(new ScreenLabel($"{binsBelow[i]}", 16, foreColor: _Sources[i].Color));
 					}
-					_OutOfRangePlatform.PlaceChildLiteral(stck, pos + offSet, lbAlign, AlignmentType.High);
-					_LabelsLastTime.Add(stck);
+					_OutOfRangePlatform.PlaceChildLiteral(stack, pos + offSet, lbAlign, AlignmentType.High);
+					_LabelsLastTime.Add(stack);
 				}
 			}
 
@@ -247,14 +247,14 @@ namespace ObservatoryLib
 				}
 				else if (Mode == OutOfRangeIndicationMode.Individually)
 				{
-					var stck = new ScreenStackPanel("screenstackpanel", AlignmentType.Low, AlignmentType.Stretch);
-					stck.IsHorizontal = true;
+					var stack = new ScreenStackPanel("screenstackpanel", AlignmentType.Low, AlignmentType.Stretch);
+					stack.IsHorizontal = true;
 					for (int i = 0; i < uniqueIndices; i++)
 					{
-						stck.AddToStack(new ScreenLabel($"{binsAbove[i]}", 16, foreColor: _Sources[i].Color));
+						stack.AddToStack(new ScreenLabel($"{binsAbove[i]}", 16, foreColor: _Sources[i].Color));
 					}
-					_OutOfRangePlatform.PlaceChildLiteral(stck, pos + offSet, lbAlign, AlignmentType.High);
-					_LabelsLastTime.Add(stck);
+					_OutOfRangePlatform.PlaceChildLiteral(stack, pos + offSet, lbAlign, AlignmentType.High);
+					_LabelsLastTime.Add(stack);
 				}
 			}
 		}
@@ -268,14 +268,14 @@ namespace ObservatoryLib
 			var col = Colors.BrightRed;
 			// Rotates dir by 90 degrees. For example, (-1, 0) becomes (0, 1), which gives the
 			// sideways direction for the barbs.
-			var dire = new Vector2d(dir.Y, -dir.X);
+			var perp = new Vector2d(dir.Y, -dir.X);
 			var wide = 4.0;
 			var thick = 2.0;
 
 			var start = 2 * dir;
 			var end = start + len * dir;
-			var side1 = end - wide * (0.8 * dire + dir);
-			var side2 = end - wide * (-0.8 * dire + dir);
+			var side1 = end - wide * (0.8 * perp + dir);
+			var side2 = end - wide * (-0.8 * perp + dir);
 
 			var shaft = new ScreenLine(start, end, thick, col);
 			var tip1 = new ScreenLine(end, side1, thick, col);

@@ -472,7 +472,7 @@ namespace ObservatoryLib
 			// so cGrid must also have at least that many entries, or indexing below throws.
 			if (zgrid.Length != xvals.Length * yvals.Length)
 				throw new Exception("Z grid must be " + xvals.Length.ToString() + "*" + yvals.Length.ToString() + " = " + (xvals.Length * yvals.Length).ToString() + " elements long, in x-major order.");
-			var verticies = new List<Point3<TX, TY, TZ>>();
+			var vertices = new List<Point3<TX, TY, TZ>>();
 			var triA = new List<Point3<TX, TY, TZ>>();
 			var triB = new List<Point3<TX, TY, TZ>>();
 			// Each cell spans neighbouring grid lines, so the loops stop one short in each
@@ -493,10 +493,10 @@ namespace ObservatoryLib
 					var v3 = new Point3<TX, TY, TZ>(xvals[xi], yvals[yi + 1], zgrid[nextY], cGrid[nextY]);
 					var v4 = new Point3<TX, TY, TZ>(xvals[xi + 1], yvals[yi + 1], zgrid[diagonal], cGrid[diagonal]);
 					// The three lists are filled in step, two entries per cell each. Entry i of
-					// verticies, triA and triB together make one triangle, so all three must stay
+					// vertices, triA and triB together make one triangle, so all three must stay
 					// the same length and in the same order.
-					verticies.Add(v1);
-					verticies.Add(v1);
+					vertices.Add(v1);
+					vertices.Add(v1);
 					// This triangle uses the corners op, x+1 and the diagonal.
 					triA.Add(v2);
 					triA.Add(v4);
@@ -508,7 +508,7 @@ namespace ObservatoryLib
 			}
 			// The triangles are handed over as three parallel corner arrays, not one flat array of
 			// points.
-			b.AddTris(verticies.ToArray(), triA.ToArray(), triB.ToArray(), name, commit);
+			b.AddTris(vertices.ToArray(), triA.ToArray(), triB.ToArray(), name, commit);
 		}
 
 		/// <summary>

@@ -15,13 +15,13 @@ namespace ObservatoryLib
     {
         ScreenFadingLabel _KeysPressedLabel = new ScreenFadingLabel("", 0.5, 1, 16);
         ScreenFadingLabel _LeftClickLabel = new ScreenFadingLabel("", 0.5, 1, 16);
-        ScreenFadingLabel _RiteClickLabel = new ScreenFadingLabel("", 0.5, 1, 16);
+        ScreenFadingLabel _RightClickLabel = new ScreenFadingLabel("", 0.5, 1, 16);
         ScreenFadingLabel _DblClickLabel = new ScreenFadingLabel("", 0.5, 1, 16);
         ScreenFadingLabel _WheelLabel = new ScreenFadingLabel("", 0.5, 1, 16);
         ScreenFadingLabel _KeysLabel = new ScreenFadingLabel("", 0.5, 1, 16);
         ScreenDrawing _MouseDrawing = new ScreenDrawing(8, 2);
         Name _LeftMouseId = Name.NewName();
-        Name _RiteMouseId = Name.NewName();
+        Name _RightMouseId = Name.NewName();
         Name _WheelMouseId = Name.NewName();
 
 
@@ -33,7 +33,7 @@ namespace ObservatoryLib
             PlaceChildLiteral(_MouseDrawing, new Vector2d(0, 0));
             PlaceChildLiteral(_LeftClickLabel, new Vector2d(60, 10));
             PlaceChildLiteral(_DblClickLabel, new Vector2d(60, 30));
-            PlaceChildLiteral(_RiteClickLabel, new Vector2d(60, 50));
+            PlaceChildLiteral(_RightClickLabel, new Vector2d(60, 50));
             PlaceChildLiteral(_WheelLabel, new Vector2d(60, 70));
             PlaceChildLiteral(_KeysLabel, new Vector2d(6, 90));
             PlaceChildLiteral(_KeysPressedLabel, new Vector2d(6, 110));
@@ -50,12 +50,12 @@ namespace ObservatoryLib
             Actions.MouseUpRightOccurred += _ =>
             {
                 DrawRightMouseButtonDown();
-                _RiteClickLabel.Reset("Right-click");
+                _RightClickLabel.Reset("Right-click");
             };
             Actions.KeyUpOccurred += k => _KeysPressedLabel.Reset("Pressed: " + ActivationPrecondition.KeyString(k.KeyCode));
             // Right-button and wheel highlights clear when their labels start fading; the left
             // highlight instead follows the button state in UpdateMouse.
-            _RiteClickLabel.StartedFading += () => DoAtSync(()=>ClearRiteMouseDown());
+            _RightClickLabel.StartedFading += () => DoAtSync(()=>ClearRightMouseDown());
             _WheelLabel.StartedFading += () => DoAtSync(() => ClearMouseWheel());
         }
 
@@ -95,9 +95,9 @@ namespace ObservatoryLib
             _MouseDrawing.Clear(_LeftMouseId);
         }
 
-        void ClearRiteMouseDown()
+        void ClearRightMouseDown()
         {
-            _MouseDrawing.Clear(_RiteMouseId);
+            _MouseDrawing.Clear(_RightMouseId);
         }
 
         void ClearMouseWheel()
@@ -151,7 +151,7 @@ namespace ObservatoryLib
                     semiCircle.Select(i => new Vector2d(-i.X, i.Y)).ToList();
             }
             semiCircle = semiCircle.Select(i => Scale(i)).ToList();
-            Name nm= isLeft? _LeftMouseId : _RiteMouseId;
+            Name nm= isLeft? _LeftMouseId : _RightMouseId;
             var v0 = new List<Point2<Real, Real>>();
             var v1 = new List<Point2<Real, Real>>();
             var v2 = new List<Point2<Real, Real>>();

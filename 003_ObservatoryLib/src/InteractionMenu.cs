@@ -60,7 +60,7 @@ namespace ObservatoryLib
         {
             DoAtSync(() =>
             {
-                // Only headers that were wired through AddAvailabeOptions or kept on the stack are
+                // Only headers that were wired through AddAvailableOptions or kept on the stack are
                 // registered; other sources would throw.
                 ExpanderButton thisExpander = _AllKnownExpanders[args.Source];
                 var hasBeenLinked = _SelectedStack.Contains(thisExpander);
@@ -131,11 +131,11 @@ namespace ObservatoryLib
             _AvailableOptions.Clear();
             if (exp == null)
             {
-                AddAvailabeOptions(new List<ExpanderButton>() { _MainMenu });
+                AddAvailableOptions(new List<ExpanderButton>() { _MainMenu });
             }
             else if (!exp.IsLeaf)
             {
-                AddAvailabeOptions(exp.SubItems());
+                AddAvailableOptions(exp.SubItems());
             }
             else
             {
@@ -145,7 +145,7 @@ namespace ObservatoryLib
             }
         }
 
-        private void AddAvailabeOptions(List<ExpanderButton> items)
+        private void AddAvailableOptions(List<ExpanderButton> items)
         {
             foreach (var item in items)
             {

@@ -40,7 +40,7 @@ namespace ObservatoryLib
 
                 float[] ptSizeArr = new float[1] { (float)pointSize };
 
-                float[] isVisibleArr = new float[1] { isVisible ? (float)1f : (float)0f };
+                float[] isVisibleArr = new float[1] { isVisible ? 1f : 0f };
 
                 // Stencil layout is MinX, MaxX, MinY, MaxY, the same order
                 // CalculateSingleSourceArrays writes.
@@ -258,15 +258,14 @@ namespace ObservatoryLib
 
                 int nanForeColorCount = 0;
 
-                Vector3 tempcId = clickId.Color.ToVector3d().ToVector3();
-                float tmpCk0 = (float)tempcId.X;
-                float tmpCk1 = (float)tempcId.Y;
-                float tmpCk2 = (float)tempcId.Z;
+                Vector3 clickColor = clickId.Color.ToVector3d().ToVector3();
+                float tmpCk0 = clickColor.X;
+                float tmpCk1 = clickColor.Y;
+                float tmpCk2 = clickColor.Z;
 
                 int loopIndex = 0;
-                // Despite its name, this flag is true when otherVerts is null, and each vertex
-                // then uses its own position as its other.
-                bool otherArrayDefinedFor1 = otherVerts == null;
+                // With no otherVerts, each vertex uses its own position as its other.
+                bool useOwnPositionAsOther = otherVerts == null;
                 bool stenciledGroupUsingSingleStencil = stencils.Length == 1;
                 bool visibleGroupOnUsingSingleVisCriterion = isVisible.Length == 1;
 
@@ -333,7 +332,7 @@ namespace ObservatoryLib
                     stnArray[_indexStnArray++] = s1.MinY;
                     stnArray[_indexStnArray++] = s1.MaxY;
 
-                    Vector3 other = otherArrayDefinedFor1 ? t : otherVerts[loopIndex];
+                    Vector3 other = useOwnPositionAsOther ? t : otherVerts[loopIndex];
                     otherArray[_indexOtherArray++] = other.X;
                     otherArray[_indexOtherArray++] = other.Y;
                     otherArray[_indexOtherArray++] = other.Z;

@@ -111,10 +111,10 @@ namespace ObservatoryLib
 		}
 		private static Placement OnScreen(bool isBody)
 		{
-			var vertAligt = isBody ? AlignmentType.Low : AlignmentType.High;
+			var vertAlign = isBody ? AlignmentType.Low : AlignmentType.High;
 			// When shown, the body hangs below the 30% height mark and the header sits above it,
 			// both right-aligned to the parent's right edge.
-			return Placement.Fractional(new Vector2d(1, 0.3), new Vector2d(0, 0), AlignmentType.High, vertAligt);
+			return Placement.Fractional(new Vector2d(1, 0.3), new Vector2d(0, 0), AlignmentType.High, vertAlign);
 		}
 	}
 }

@@ -56,9 +56,9 @@ namespace ObservatoryLib
             // Corner list follows the lower-left, lower-right, upper-right, upper-left order with
             // y = Height as "lower", so pixel row 0 ends at the top. A 40x30 image gives (0,30),
             // (40,30), (40,0), (0,0).
-            var altoids = new List<Vector2d>() { new Vector2d(0, source.Height), new Vector2d(source.Width, source.Height), new Vector2d(source.Width, 0), new Vector2d(0, 0) };
+            var corners = new List<Vector2d>() { new Vector2d(0, source.Height), new Vector2d(source.Width, source.Height), new Vector2d(source.Width, 0), new Vector2d(0, 0) };
             var factory = new TypeFactory<TX, TY>();
-            var items = altoids.Select(i => factory.GetV2(i)).ToList();
+            var items = corners.Select(i => factory.GetV2(i)).ToList();
             return new PlotImage2<TX, TY>(source, new RectangleFrame<V2<TX, TY>>(items));
         }
         private PlotImage2<TX, TY> GetPlotImage2(IImageSource source, V2<TX, TY> lowerLeft, V2<TX, TY> lowerRight, V2<TX, TY> upperRight, V2<TX, TY> upperLeft)

@@ -16,7 +16,7 @@ namespace ObservatoryLib
     /// but all other values in the index are left unchanged.
     ///
     /// This buffer type might not be preferable for vertex arrays storing geometry because it is not conducive to geometry modification,
-    /// where any actual changes to the number of verticies can be subsequently used elsewhere. 
+    /// where any actual changes to the number of vertices can be subsequently used elsewhere. 
     /// </summary>
     public class RegularReusableBuffer
     {

@@ -32,7 +32,7 @@ namespace ObservatoryLib
         private float[] _Siz { get { return _AllArrays[3]; } set { _AllArrays[3] = value; } }
         private float[] _Viz { get { return _AllArrays[4]; } set { _AllArrays[4] = value; } }
         private float[] _Stn { get { return _AllArrays[5]; } set { _AllArrays[5] = value; } }
-        private float[] _Opp { get { return _AllArrays[6]; } set { _AllArrays[6] = value; } }
+        private float[] _OtherArray { get { return _AllArrays[6]; } set { _AllArrays[6] = value; } }
 
         #region Constructors
         public RegularScreenPrimSerializer(
@@ -117,7 +117,7 @@ namespace ObservatoryLib
                     if (_Points[i] != points[i])
                     {
                         _Pos = null;
-                        _Opp = null;
+                        _OtherArray = null;
                         _Points = points.ToList();
                         _Others = points.ToList();
                         return;
@@ -226,11 +226,11 @@ namespace ObservatoryLib
                     if (_Stn == null) { _Stn = _Stencils.SelectMany(i => i.Components()).ToArray(); }
                     return _Stn;
                 case 6:
-                    if (_Opp == null)
+                    if (_OtherArray == null)
                     {
-                        _Opp = _Others.SelectMany(i => i.Components()).Select(i => (float)i).ToArray();
+                        _OtherArray = _Others.SelectMany(i => i.Components()).Select(i => (float)i).ToArray();
                     }
-                    return _Opp;
+                    return _OtherArray;
                 default:
                     throw new ArgumentOutOfRangeException("Array Index");
             } // switch

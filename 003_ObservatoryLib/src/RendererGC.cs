@@ -104,16 +104,16 @@ public class RendererGC
         {
             // The hash set collapses an id queued twice, or both queued and existing, so GL never
             // receives the same name twice in one call.
-            var buuff = _ToDeleteBuffers.ToHashSet();
+            var buffers = _ToDeleteBuffers.ToHashSet();
             if (deleteAll)
-                buuff = buuff.Concat(_ExistingBuffers).ToHashSet();
+                buffers = buffers.Concat(_ExistingBuffers).ToHashSet();
             // Skipping the call on an empty set avoids a GL call with a zero count.
-            if (buuff.Count > 0)
-                _GL.DeleteBuffers(buuff.Count, buuff.ToArray());
+            if (buffers.Count > 0)
+                _GL.DeleteBuffers(buffers.Count, buffers.ToArray());
 
             // RemoveAll drops every match, so an id queued twice leaves no copy behind for the
             // next pass.
-            foreach (var id in buuff)
+            foreach (var id in buffers)
             {
                 _ToDeleteBuffers.RemoveAll(x => EqualityComparer<ObsBufferId>.Default.Equals(x, id));
                 _ExistingBuffers.Remove(id);

@@ -99,17 +99,16 @@ namespace ObservatoryLib
             switch (index)
             {
                 case 0: //positions
-                    // Despite the names, limUp and limRt span X and limLft and limDn span Y;
-                    // taking min and max lets a negative DisplaySize still give a correctly
+                    // Taking min and max lets a negative DisplaySize still give a correctly
                     // ordered rectangle.
-                    var limUp = (float)UpperLeft.X;
-                    var limRt = (float)(UpperLeft.X + DisplaySize.X);
-                    var limLft = (float)UpperLeft.Y;
-                    var limDn = (float)(UpperLeft.Y + DisplaySize.Y);
-                    var left = (float)Math.Min(limUp, limRt);
-                    var right = (float)Math.Max(limUp, limRt);
-                    var bottom = (float)Math.Min(limLft, limDn);
-                    var top = (float)Math.Max(limLft, limDn);
+                    var x0 = (float)UpperLeft.X;
+                    var x1 = (float)(UpperLeft.X + DisplaySize.X);
+                    var y0 = (float)UpperLeft.Y;
+                    var y1 = (float)(UpperLeft.Y + DisplaySize.Y);
+                    var left = Math.Min(x0, x1);
+                    var right = Math.Max(x0, x1);
+                    var bottom = Math.Min(y0, y1);
+                    var top = Math.Max(y0, y1);
                     
 
                     // Vertex order is upper-left, lower-left, lower-right, upper-right, matching

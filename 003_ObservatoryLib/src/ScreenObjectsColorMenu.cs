@@ -162,7 +162,7 @@ namespace ObservatoryLib
     public class ColorMapDrawing : ScreenCanvas
     {
         private ColorMap _Map;
-        private bool _IsHoriztonal;
+        private bool _IsHorizontal;
         private double _Length;
         private double _Width;
         private ScreenStage _Source = new ScreenStage(null);
@@ -171,7 +171,7 @@ namespace ObservatoryLib
             double width) : base(null, null, "colormapdrawing" + map.Map.ToString())
         {
             this._Map = map;
-            this._IsHoriztonal = isHoriztonal;
+            this._IsHorizontal = isHoriztonal;
             this._Length = length;
             this._Width = width;
 
@@ -191,16 +191,16 @@ namespace ObservatoryLib
         private void UpdateForeground()
         {
             // Update size.
-            if (_IsHoriztonal)
+            if (_IsHorizontal)
                 _Source.SetMinSize(new Vector2d(_Length, _Width));
             else
                 _Source.SetMinSize(new Vector2d(_Width, _Length));
 
             // Size vector and increment.
-            var size = _IsHoriztonal ? new Vector2d(_Length, 0) : new Vector2d(0, _Length);
+            var size = _IsHorizontal ? new Vector2d(_Length, 0) : new Vector2d(0, _Length);
             // size runs along the bar and inc across it. Horizontal, length 200, width 20: stops
             // at 0.25 and 0.5 give a quad from x 50 to 100, 20 high.
-            var inc = _IsHoriztonal ? new Vector2d(0, _Width) : new Vector2d(_Width, 0);
+            var inc = _IsHorizontal ? new Vector2d(0, _Width) : new Vector2d(_Width, 0);
 
             // Rebuild each edition.
             _Source.ClearChildren();

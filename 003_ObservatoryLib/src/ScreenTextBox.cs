@@ -390,13 +390,13 @@ namespace ObservatoryLib
             if (!preserveHighlight) { HighlightIndex = CursorIndex; }
 
             double preferred = String.PositionAtIndex(CursorIndex);
-            double higpos = String.PositionAtIndex(HighlightIndex);
+            double highlightPos = String.PositionAtIndex(HighlightIndex);
 
 
             double currViewStart = _ViewStartChaser.Target;
 
             double pos = preferred - currViewStart;
-            double highpos = higpos - currViewStart;
+            double highpos = highlightPos - currViewStart;
             double newViewStart = currViewStart;
             // Visible width inside margin and padding, less 2 for the border.
             double width = _LastAllocatedSize.X - _Margin.Add(_Padding).LeftRight() - 2;
@@ -419,7 +419,7 @@ namespace ObservatoryLib
             // Uses the current, not target, view start because the chaser moves toward the target
             // over 0.2 seconds.
             pos = preferred - _ViewStart;
-            highpos = higpos - _ViewStart;
+            highpos = highlightPos - _ViewStart;
             Cursor.SetHorizontalPosition(
                 pos,
                 highpos);
@@ -436,10 +436,10 @@ namespace ObservatoryLib
 
 
             double preferred = String.PositionAtIndex(CursorIndex);
-            double higpos = String.PositionAtIndex(HighlightIndex);
+            double highlightPos = String.PositionAtIndex(HighlightIndex);
 
             double pos = preferred - _ViewStart;
-            double highpos = higpos - _ViewStart;
+            double highpos = highlightPos - _ViewStart;
             Cursor.SetHorizontalPosition(pos, highpos);
         }
 

@@ -21,7 +21,7 @@ namespace ObservatoryLib
         private bool _LocInvalid = true;
         private bool _ColInvalid = true;
         private bool _PsInvalid = true;
-        private bool _VsInvaild = true;
+        private bool _VsInvalid = true;
         private bool _ClickInvalid = true;
         private bool _StencilInvalid = true;
 
@@ -80,7 +80,7 @@ namespace ObservatoryLib
                     return;
 
                 _IsVisible = value;
-                _VsInvaild = true;
+                _VsInvalid = true;
             }
         }
         public PickId Click
@@ -193,11 +193,11 @@ namespace ObservatoryLib
                     }
                     return _Ps;
                 case 4:
-                    if ( _VsInvaild )
+                    if ( _VsInvalid )
                     {
                         // One float, 1 for visible and 0 for hidden.
                         _Viz[0] = IsVisible ? 1 : 0;
-                        _VsInvaild = false;
+                        _VsInvalid = false;
                     }
                     return _Viz;
                 case 5:

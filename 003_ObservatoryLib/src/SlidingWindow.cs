@@ -107,21 +107,21 @@ namespace ObservatoryLib
         /// </summary>
         public OrderedDictionary<int, double> VisibleItems(double windowStart)
         {
-            var strt = new OrderedDictionary<int, double>();
+            var visible = new OrderedDictionary<int, double>();
             var windowEnd = windowStart + _DisplayLength;
             for (var i = 0; i < _Items.Count; i++)
             {
-                var isin = _Items[i];
-                var A = isin.StartPos >= windowStart && isin.StartPos <= windowEnd;
-                var B = isin.EndPos >= windowStart && isin.EndPos <= windowEnd;
+                var item = _Items[i];
+                var A = item.StartPos >= windowStart && item.StartPos <= windowEnd;
+                var B = item.EndPos >= windowStart && item.EndPos <= windowEnd;
                 // Covers an item wider than the whole window, whose two ends both lie outside it.
-                var C = isin.StartPos < windowStart && isin.EndPos > windowEnd;
+                var C = item.StartPos < windowStart && item.EndPos > windowEnd;
                 if (A | B | C)
                 {
-                    strt.Add(i, _Items[i].StartPos - windowStart);
+                    visible.Add(i, _Items[i].StartPos - windowStart);
                 }
             }
-            return strt;
+            return visible;
         }
 
         /// <summary>

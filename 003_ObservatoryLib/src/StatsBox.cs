@@ -7,7 +7,7 @@ namespace ObservatoryLib
     /// </summary>
     public abstract class StatsBox : ScreenPlatform
     {
-        #region INITITAL SETUP
+        #region INITIAL SETUP
 
         protected ScreenCanvas _ExpandedCanvas;
         protected ScreenStage _ExpandedStage;

@@ -570,7 +570,7 @@ namespace ObservatoryLib
             for (int y = 0; y < _NumY; y++)
             {
                 // The last row has no row below it, so it gets no vertical edges.
-                var xnotend = y < _NumY - 1;
+                var hasRowBelow = y < _NumY - 1;
                 for (int x = 0; x < _NumX; x++)
                 {
                     // The last vertex in a row has no right neighbour, so it gets no horizontal
@@ -581,7 +581,7 @@ namespace ObservatoryLib
                         l1[c] = Make(i + 1, _GridColors);  // right
                         c++;
                     }
-                    if (xnotend) // this is not the end of the column
+                    if (hasRowBelow) // this is not the end of the column
                     {
                         l0[c] = Make(i, _GridColors);    // top
                         l1[c] = Make(i + _NumX, _GridColors);  // bottom

@@ -183,11 +183,10 @@ namespace ObservatoryLib
         public bool DetermineViewableVolume()
         {
             var vv = VisibleVolumeData();
-            // True when the volume changed. The name holds the negation of IsEqual, so the return
-            // value means changed, not equal.
-            var isEqual = !vv.IsEqual(_ViewableVolume);
+            // True when the volume changed.
+            var changed = !vv.IsEqual(_ViewableVolume);
             _ViewableVolume = vv;
-            return isEqual;
+            return changed;
         }
 
         /// <summary>

@@ -212,11 +212,10 @@ namespace ObservatoryLib {
         public RectangularArea PixelArea() {
             var beginningArea = Camera.ScreenArea;
 
-            var axis_mag_3d_x = beginningArea.SideLengths.X * _Viewer.ViewSizeFractionFree.X * _Viewer.AxisSizeFactor.X;
-            var axis_mag_3d_y = beginningArea.SideLengths.Y * _Viewer.ViewSizeFractionFree.Y * _Viewer.AxisSizeFactor.Y;
+            var width = beginningArea.SideLengths.X * _Viewer.ViewSizeFractionFree.X * _Viewer.AxisSizeFactor.X;
+            var height = beginningArea.SideLengths.Y * _Viewer.ViewSizeFractionFree.Y * _Viewer.AxisSizeFactor.Y;
 
-            var imageRingArea3d = new RectangularArea(beginningArea.Center, new Vector2d(axis_mag_3d_x, axis_mag_3d_y));
-            return imageRingArea3d;
+            return new RectangularArea(beginningArea.Center, new Vector2d(width, height));
         }
 
         /// <summary>
