@@ -194,8 +194,7 @@ namespace ObservatoryLib
             bm.UnlockBits(bmData);
             // OpenGL returns rows bottom-up; the flip puts the first row at the top of the image.
             bm.RotateFlip(RotateFlipType.RotateNoneFlipY);
-            var o = new Bitmap(bm, (int) width, (int)height, true);
-            return o;
+            return new Bitmap(bm, width, height, true);
         }
 
 
@@ -203,8 +202,7 @@ namespace ObservatoryLib
         {
             float[] pixels = new float[1];
             GL.ReadPixels(x, y, 1, 1, PixelFormat.DepthComponent, PixelType.Float, ref pixels[0]);
-            var value = pixels[0];
-            return value;
+            return pixels[0];
         }
 
         public void LoadProjMatrix(Matrix4 mat)

@@ -612,8 +612,7 @@ namespace ObservatoryLib
             var fov = CameraZoom3d / CamHeightLow;
 
             // Height at which the default FOV reproduces the current visible height.
-            var height = ZoomInvariant / (2 * Math.Tan(fov / 2));
-            return height;
+            return ZoomInvariant / (2 * Math.Tan(fov / 2));
         }
 
         public Stencil MakeStencil(RectangularArea area)
@@ -623,8 +622,7 @@ namespace ObservatoryLib
             var bottom = area.Min.Y - ViewPortTop;
             var right = area.Max.X + ViewPortLeft;
             var top = area.Max.Y - ViewPortTop;
-            var stencil = new Stencil(left, right, bottom, top);
-            return stencil;
+            return new Stencil(left, right, bottom, top);
         }
 
         /// <summary>

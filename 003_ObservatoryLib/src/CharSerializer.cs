@@ -209,7 +209,7 @@ namespace ObservatoryLib
                 case 5: // IsVisible (Could just pick one)
                     if (_Viz == null)
                     {
-                        float viz = IsVisible ? (float)1f : (float)0f;
+                        float viz = IsVisible ? 1f : 0f;
                         _Viz = new float[] { viz, viz, viz, viz };
                     }
                     return _Viz;

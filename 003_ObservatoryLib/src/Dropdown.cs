@@ -28,7 +28,7 @@ namespace ObservatoryLib
 
         Vector2d HeaderSize { get { return new Vector2d(_Width, _HeaderHeight); } }
 
-        public Dropdown(string[] items, double dropdownHeight, int selectedIndex = -1, DropdownMode mode = DropdownMode.Auto, double fontSize = 16)
+        public Dropdown(string[] items, double dropdownHeight, int selectedIndex = -1, DropdownMode mode = DropdownMode.Auto, double fontSize = ScreenString.DefaultFontSize)
             :base(null)
         {
             // Width is the widest item label; an empty list gives width 0.

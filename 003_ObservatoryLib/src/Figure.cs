@@ -161,8 +161,7 @@ namespace ObservatoryLib
         {
             // Every sync gets the full canvas, drawn in registration order, and the last one is
             // the screenshot source. With no syncs, Last() throws InvalidOperationException.
-            var msr  = new SyncRectangles(_Syncs.ToDictionary(i => i, i => new Rectangle(new Point(0, 0), size)), _Syncs.ToArray(), _Syncs.Last());
-            return msr;
+            return new SyncRectangles(_Syncs.ToDictionary(i => i, i => new Rectangle(new Point(0, 0), size)), _Syncs.ToArray(), _Syncs.Last());
         }
 
         //hack while figures and libraries don't have proper dependencies

@@ -254,8 +254,7 @@ namespace ObservatoryLib
 			{
 				var rr = _ConvertToGl(point.Point);
 				var f = _ToGlColors(point.Color);
-				var s = new Vertex3(rr, f);
-				return s;
+				return new Vertex3(rr, f);
 			}
 			catch (Exception e)
 			{

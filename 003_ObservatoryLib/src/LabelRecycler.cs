@@ -126,8 +126,7 @@ namespace ObservatoryLib
                 ScreenString ss;
                 if (!_Items[def.Spec].TryGet(out ss))
                 {
-                    PrintingSpec makeit = def.Spec;
-                    ss = makeit.MakeString();
+                    ss = def.Spec.MakeString();
                     _Items[def.Spec].Add(ss);
                     // A new string is placed once at the origin with layer -2. Every later use
                     // only updates its position.

@@ -133,8 +133,7 @@ namespace ObservatoryLib
         {
             lock (_Baton)
             {
-                var result = _ItemLayers.TryGetValue(id, out layer);
-                return result;
+                return _ItemLayers.TryGetValue(id, out layer);
             }
         }
 

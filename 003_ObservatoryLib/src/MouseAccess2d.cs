@@ -64,8 +64,7 @@ namespace ObservatoryLib
             // If the view is not an IViewer2d, the cast yields null and this throws a
             // NullReferenceException.
             var world = (_Sync.View as IViewer2d).PixelToDataCoords(_Sync.View.Camera.WindowPixelToScreenPixel(new Vector2d(obj.X, obj.Y)));
-            var args = new Mouse2dEventArgs(obj, world);
-            return args;
+            return new Mouse2dEventArgs(obj, world);
         }
 
         public event Action<Mouse2dEventArgs> Moved;

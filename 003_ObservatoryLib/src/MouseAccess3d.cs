@@ -74,8 +74,7 @@ namespace ObservatoryLib
                 // because the converter may scale axes unevenly; e.g. if x is scaled by 2,
                 // direction (1,0,0) becomes (2,0,0) before unitizing to (1,0,0).
                 var world = new Ray3(dataW1, (dataW2 - dataW1).Unitize());
-                var ret = new Mouse3dEventArgs(obj, world, 0);
-                return ret;
+                return new Mouse3dEventArgs(obj, world, 0);
             }
         }
 

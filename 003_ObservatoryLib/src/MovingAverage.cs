@@ -58,8 +58,7 @@ namespace ObservatoryLib
 			// Both bin width and spacing are the range divided by sqrt(count). For example, 100
 			// points spanning 0..50 give 50/10 = 5. An empty range makes Max throw.
 			var den = (pts.Max() - pts.Min()) / Math.Sqrt(pts.Count());
-			var rst = new MovingAverage(TrendType.AverageWithStdDev, WindowType.BoxCar, raw, den, den, min, max);
-			return rst;
+			return new MovingAverage(TrendType.AverageWithStdDev, WindowType.BoxCar, raw, den, den, min, max);
 		}
 		public static MovingAverage FromDefault(Vector2d[] raw)
 		{

@@ -39,7 +39,7 @@ namespace ObservatoryLib
         public Color ForeColor { get; private set; }
         public Color BackColor { get; private set; }
 
-        public MultilineScreenString(string text, double maxWidth, double fontSize = 16, Color? foreColor = null, 
+        public MultilineScreenString(string text, double maxWidth, double fontSize = ScreenString.DefaultFontSize, Color? foreColor = null, 
             Color? backColor = null, bool isVertical = false, TextJustification justify = TextJustification.Left)
             :base(null)
         {

@@ -9,7 +9,7 @@ namespace ObservatoryLib
     /// </summary>
     public class NumericTextBox : ScreenTextBox
     {
-        public NumericTextBox(double value, double fontSize = 16, bool isTransparent = false) : base(AxisDemarcations.GoodString(value), fontSize, isTransparent)
+        public NumericTextBox(double value, double fontSize = ScreenString.DefaultFontSize, bool isTransparent = false) : base(AxisDemarcations.GoodString(value), fontSize, isTransparent)
         {
             this.TextChanged += _ => OnValueChanged();
             this.TextCommitted += _ => OnValueCommitted();

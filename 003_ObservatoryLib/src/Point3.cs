@@ -109,8 +109,7 @@ namespace ObservatoryLib
         /// </summary>
         public Point3<TX,TY,TZ> Sanitize(bool upDown, Point3<TX,TY,TZ> other)
         {
-            var rtn = new Point3<TX, TY, TZ>(X.Sanitize(upDown, other.X), Y.Sanitize(upDown, other.Y), Z.Sanitize(upDown, other.Z), Color.Sanitize(upDown, other.Color));
-            return rtn;
+            return new Point3<TX, TY, TZ>(X.Sanitize(upDown, other.X), Y.Sanitize(upDown, other.Y), Z.Sanitize(upDown, other.Z), Color.Sanitize(upDown, other.Color));
         }
         public bool IsNasty()
         {

@@ -16,7 +16,7 @@ namespace ObservatoryLib
                   PrimType.Tris,
                   new List<Vertex2> { p1, p2, p3, p4 },
                   new List<PickId> { click, click, click, click },
-                  (double)0.0,
+                  0.0,
                   stencil,
                   isVisible)
         {

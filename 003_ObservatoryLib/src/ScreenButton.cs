@@ -28,7 +28,7 @@ namespace ObservatoryLib
                 new TargetStateSet<ObservatoryLib.Drawing.Color>(Colors.FaintGray, Colors.Gray, Colors.Blue),
                 2);
         }
-        public ScreenButton(string text, double fontSize = 16)
+        public ScreenButton(string text, double fontSize = ScreenString.DefaultFontSize)
             : this(new ScreenString(text, fontSize), null)
         {
             // Margin and padding are a quarter of the font size, 4 pixels at size 16.

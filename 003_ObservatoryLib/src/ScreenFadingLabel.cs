@@ -27,7 +27,7 @@ namespace ObservatoryLib
         /// colour to take alpha from.
         /// </summary>
         public ScreenFadingLabel(string text, double holdSeconds=1, double fadeSeconds=1, 
-            double fontSize = 16, bool selectable = false,
+            double fontSize = ScreenString.DefaultFontSize, bool selectable = false,
             bool isTransparent = false, bool textIsVertical = false,
             Color? foreColor = null, Color? backColor = null, CharPool pool = null) 
             : base(text, fontSize, selectable, isTransparent, textIsVertical, foreColor, 

@@ -16,7 +16,7 @@ namespace ObservatoryLib
         public Color ForeColor { get { return String.ForeColor; } }
         public Color BackColor { get { return String.BackColor; } }
 
-        public ScreenLabel(string text, double fontSize = 16, bool selectable = false, bool isTransparent = false, bool textIsVertical = false, Color? foreColor = null, Color? backColor = null, CharPool pool = null) : base(null, null, "label: " + text)
+        public ScreenLabel(string text, double fontSize = ScreenString.DefaultFontSize, bool selectable = false, bool isTransparent = false, bool textIsVertical = false, Color? foreColor = null, Color? backColor = null, CharPool pool = null) : base(null, null, "label: " + text)
         {
             String = new ScreenString(text, fontSize, textIsVertical, foreColor, backColor, pool);
             SetMargin(fontSize / 4);

@@ -21,7 +21,7 @@ namespace ObservatoryLib
         private readonly Func<double, string> _FormatLabel;
         private bool _NeverSet = true;
 
-        public ScreenRangeSliderForm(string name, double min, double max, double fontSize=16, double lblWidth=150, double inputWidth=150, double slidePix=300, Func<double, string> formatLabel=null)
+        public ScreenRangeSliderForm(string name, double min, double max, double fontSize=ScreenString.DefaultFontSize, double lblWidth=150, double inputWidth=150, double slidePix=300, Func<double, string> formatLabel=null)
             : base("screenstackpanel", AlignmentType.Low, AlignmentType.Stretch)
         {
             this.Name = name;

@@ -32,7 +32,7 @@ namespace ObservatoryLib
         /// 18 is the width kept for the scroll bar; ContentWidth is never less than the minimum
         /// width minus that.
         /// </summary>
-        double ContentWidth => Math.Max(_MaxItemWidth, _MinSize.X - 18);
+        double ContentWidth => Math.Max(_MaxItemWidth, _MinSize.X - ScrollBar.Thickness);
 
         public ScreenScrollWindow1d(double displayLength, bool isHorizontal = false, bool showShadow = true, string name = "scroller") : base(name)
         {
@@ -166,7 +166,7 @@ namespace ObservatoryLib
 
             // Without a scroll bar its 18 units go to the items, so items fill the full container
             // width.
-            var itemWidth = needScroll ? ContentWidth : ContentWidth + 18;
+            var itemWidth = needScroll ? ContentWidth : ContentWidth + ScrollBar.Thickness;
             foreach (var i in _Items)
             {
                 if (i is ScreenCanvas)
@@ -250,7 +250,7 @@ namespace ObservatoryLib
                 // The shading and clip length shrink to the content when it is shorter than the
                 // display.
                 var displayLen = Math.Min(_DisplayLength, _StackWindow.MaxEndPos);
-                var containerTotalWidth = ContentWidth + 18;
+                var containerTotalWidth = ContentWidth + ScrollBar.Thickness;
                 // Only items in the visible range are placed again; the rest leave the stage until
                 // they scroll into view.
                 _ItemStage.ClearChildren();
@@ -290,7 +290,7 @@ namespace ObservatoryLib
         /// </summary>
         public override Vector2d CalculateContentSize()
         {
-            return ScrollExtensions.ScrollMethods.Tr(new Vector2d(ContentWidth + 18, _DisplayLength), _Horiz);
+            return ScrollExtensions.ScrollMethods.Tr(new Vector2d(ContentWidth + ScrollBar.Thickness, _DisplayLength), _Horiz);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace ObservatoryLib
         public ToggleButtonForm(
             string name,
             bool on,
-            double fontSize = 16,
+            double fontSize = ScreenString.DefaultFontSize,
             double lblWidth = 150
             ) : base("screenstackpanel", AlignmentType.Low, AlignmentType.Stretch)
         {

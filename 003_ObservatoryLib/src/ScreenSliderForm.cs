@@ -37,7 +37,7 @@ namespace ObservatoryLib
             string name,
             double min,
             double max,
-            double fontSize = 16,
+            double fontSize = ScreenString.DefaultFontSize,
             double lblWidth = 150,
             double inputWidth = 150,
             double slidePix = 100,

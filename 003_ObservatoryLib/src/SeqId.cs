@@ -224,8 +224,8 @@ namespace ObservatoryLib
         /// Static initializers run in textual order, so UnNamedName and MissName already exist when
         /// these are built.
         /// </summary>
-        private static PickId _UnNamed = new PickId(0, UnNamedName);
-        private static PickId _Miss = new PickId(16777215, MissName);
+        private static PickId _UnNamed = new PickId(UnNamedIndex, UnNamedName);
+        private static PickId _Miss = new PickId(MissIndex, MissName);
 
         public readonly int Id;
         public readonly Name Name;

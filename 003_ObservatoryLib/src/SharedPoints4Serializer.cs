@@ -19,7 +19,7 @@ namespace ObservatoryLib
         private GlConditions _Conditions;
         private VaoRenderInstructions _Instructions;
 
-        public SharedPoints4Serializer(): base(ElementPattern, 4, BufferStrides)
+        public SharedPoints4Serializer(): base(ElementPattern, NumVertices, BufferStrides)
         {
         }
 
@@ -38,7 +38,7 @@ namespace ObservatoryLib
             var cond = new GlConditions(true, true, renderer.ColorMapTextureId);
             var inst = new VaoRenderInstructions(PrimType.Points);
             // Draws only this item's four vertices, starting at its index in the shared buffer.
-            inst.Slots = new Slot[] { new Slot(GetIndexOfItem(id), 4) };
+            inst.Slots = new Slot[] { new Slot(GetIndexOfItem(id), (int)NumVertices) };
             renderer.RenderVao(_Vao, cond, inst);
         }
     }

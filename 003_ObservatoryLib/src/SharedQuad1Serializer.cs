@@ -19,7 +19,7 @@ namespace ObservatoryLib
         private GlConditions _Conditions;
         private VaoRenderInstructions _Instructions;
 
-        public SharedQuad1Serializer(): base(ElementPattern, 4, BufferStrides)
+        public SharedQuad1Serializer(): base(ElementPattern, NumVerts, BufferStrides)
         {
         }
 

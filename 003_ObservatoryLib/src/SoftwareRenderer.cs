@@ -85,8 +85,7 @@ namespace ObservatoryLib
 
 			_MyGC.BindVertexArray(nv, type, bufs, elBuf);
 
-			var vao = new Vao(type, nv, elBuf, bufs.ToArray());
-			return vao;
+			return new Vao(type, nv, elBuf, bufs.ToArray());
 		}
 
 		SoftwareGC _MyGC = new SoftwareGC();
@@ -437,8 +436,7 @@ namespace ObservatoryLib
 			// Normalises into the buffered range. For example, with min 10 and max 20, a value of
 			// 15 gives 0.5.
 			float scl = (value - _ColorMinB)/(_ColorMaxB - _ColorMinB);
-			var c = _ColorMap.GetColor(scl);
-			return c;
+			return _ColorMap.GetColor(scl);
 		}
 
 		void GlVertex3(float[] xyzxyz, int ordinal)
@@ -720,8 +718,7 @@ namespace ObservatoryLib
 			{
 				if(!_Control.IsCurrent) _Control.MakeCurrent();
 
-				var bmp = _GL.ReadPixels(x, y, width, height);
-				return bmp;
+				return _GL.ReadPixels(x, y, width, height);
 			}
 		}
 

@@ -25,7 +25,7 @@ namespace ObservatoryLib
         Color _OriginalColor = Colors.Black;
         Color _FadeColor = Colors.Gray;
 
-        public StrikeLabel(string label, double fontSize = 16, bool showStrike = false)
+        public StrikeLabel(string label, double fontSize = ScreenString.DefaultFontSize, bool showStrike = false)
             : this(new ScreenLabel(label, fontSize), showStrike)
         { }
 

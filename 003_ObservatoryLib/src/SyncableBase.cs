@@ -254,8 +254,7 @@ namespace ObservatoryLib
         }
         private static string GetStackTrace(int skipFrames)
         {
-            var stackTrace = new StackTrace(skipFrames).ToString();
-            return stackTrace;
+            return new StackTrace(skipFrames).ToString();
         }
         protected void ForgetStackTrace(Guid? g)
         {

@@ -63,8 +63,7 @@ public class TrigTable
       var index = Index(t, out isNeg, out dt);
       
       // Cosine is even, so the sign flag is not needed.
-      double ret = COS[index] - SIN[index]*dt - COS[index]*.5*dt*dt;
-      return ret;
+      return COS[index] - SIN[index]*dt - COS[index]*.5*dt*dt;
     }
     
     private int Index(double t, out bool isNeg, out double dt)

@@ -174,7 +174,7 @@ namespace ObservatoryLib
             if (cosAngle > 1) cosAngle = 1;
             else if (cosAngle < -1) cosAngle = -1;
 
-            return (double)Math.Acos(cosAngle);
+            return Math.Acos(cosAngle);
         }
 
         /// <summary>Finds the angle between two vectors.</summary>
@@ -185,7 +185,7 @@ namespace ObservatoryLib
             if (cosAngle > 1) cosAngle = 1;
             else if (cosAngle < -1) cosAngle = -1;
 
-            return (double)Math.Acos(cosAngle);
+            return Math.Acos(cosAngle);
         }
 
         /// <summary>Finds the angle between two vectors.</summary>
@@ -197,7 +197,7 @@ namespace ObservatoryLib
             if (cosAngle > 1) cosAngle = 1;
             else if (cosAngle < -1) cosAngle = -1;
 
-            return (double)Math.Acos(cosAngle);
+            return Math.Acos(cosAngle);
         }
 
 

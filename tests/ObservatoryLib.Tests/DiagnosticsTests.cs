@@ -31,7 +31,7 @@ namespace ObservatoryLib.Tests
             {
                 DateTime before = DateTime.UtcNow;
                 var w = new SplitFigure(true, new Plot2d(), new Hist()).Display(new Size(400, 300), "Diagnostics");
-                Assert.True(w.WaitForDisplay.Wait(10000), "the window was not drawn");
+                Assert.True(w.WaitForDisplay.Wait(FigureTests.Timeout), "the window was not drawn");
                 w.CloseWindow();
 
                 DiagnosticEvent usage = Next(received, e => e.Type == DiagnosticType.CompositionUsage);
