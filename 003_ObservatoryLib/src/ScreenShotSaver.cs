@@ -13,7 +13,10 @@ namespace ObservatoryLib
     {
         bool _ScreenShotRequested = false;
         string _ScreenShotFilename;
-        IResetWaiter _ScreenShotReset;
+        /// <summary>
+        /// The waiters of the requests armed for the next capture, released together after it.
+        /// </summary>
+        List<IResetWaiter> _ScreenShotResets = new List<IResetWaiter>();
         Action<Drawing.Bitmap> _Callback;
         IRenderer _Renderer;
 
@@ -42,13 +45,18 @@ namespace ObservatoryLib
         public void SaveScreenShot(string filename, bool wait)
         {
             // A null filename asks the user for one through a save dialog when the bitmap arrives.
-            _ScreenShotFilename = filename;
-            ObtainScreenShot(wait, SaveScreenshotIfDesired);
+            // It is set with the bitmap, so each request saves to its own name.
+            ObtainScreenShot(wait, bmp =>
+            {
+                _ScreenShotFilename = filename;
+                SaveScreenshotIfDesired(bmp);
+            });
         }
 
         public void ObtainScreenShot(bool wait, Action<Drawing.Bitmap> callback)
         {
             W("Obtaining a screenshot!");
+            IResetWaiter waiter;
             lock (_Baton)
             {
                 // While disabled, the callback gets a null bitmap at once, so callers waiting on
@@ -61,21 +69,23 @@ namespace ObservatoryLib
                     return;
                 }
                 // Arming is deferred to the end of the next readable frame, so the captured frame
-                // is rendered after this request.
+                // is rendered after this request. Requests armed for the same capture each get
+                // its bitmap and are each released.
+                waiter = new ResetWaiter();
                 _FrameComplete.Enqueue(() => {
                     _ScreenShotRequested = true;
-                    _Callback = callback;
+                    _Callback += callback;
+                    _ScreenShotResets.Add(waiter);
                 });
                 // A figure at rest draws no frames, so the two frames the request needs (one to
                 // arm it, one to capture) are asked for here and when it is armed.
                 _Renderer?.Control?.Invalidate();
-                _ScreenShotReset = new ResetWaiter();
                 // When not waiting, the waiter is set before Wait below, so this call returns at
                 // once.
                 if (!wait)
-                    _ScreenShotReset.Set();
+                    waiter.Set();
             }
-            _ScreenShotReset.Wait();
+            waiter.Wait();
         }
 
         string GetFilenameFromDialog()
@@ -128,16 +138,17 @@ namespace ObservatoryLib
                         if (_Callback != null)
                         {
                             _Callback(bmp);
-                            _Callback = null;
                         }
                     }
                     finally
                     {
-                        // Released also when the callback throws (saving into a directory that
-                        // does not exist), so the caller waiting for the shot goes on.
-                        if (_ScreenShotReset != null)
-                            _ScreenShotReset.Set();
-                        _ScreenShotReset = null;
+                        // Released also when a callback throws (saving into a directory that
+                        // does not exist), so the callers waiting for the shot go on, and the
+                        // callbacks are not run again at the next capture.
+                        _Callback = null;
+                        foreach (var waiter in _ScreenShotResets)
+                            waiter.Set();
+                        _ScreenShotResets.Clear();
                     }
                 }
                 while (_FrameComplete.Count > 0)
