@@ -51,10 +51,10 @@ namespace ObservatoryLib
 						// The index is clamped before use, so going past either end keeps working
 						// on the first or last item. An empty list would still index out of range
 						// here.
+						firstIx--;
 						firstIx = Clamp(firstIx, 0, strikes.Count - 1);
 						strikes[firstIx].Unstrike();
 						lastWasStrike = true;
-						firstIx--;
 					}
 					else
 					{

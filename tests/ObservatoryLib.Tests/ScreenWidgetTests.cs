@@ -6,6 +6,7 @@ using ObservatoryLib;
 using ObservatoryLib.Drawing;
 using Xunit;
 using static ObservatoryLib.Tests.PlotKindTests;
+using WF = System.Windows.Forms;
 
 namespace ObservatoryLib.Tests
 {
@@ -130,6 +131,25 @@ namespace ObservatoryLib.Tests
             var shown = Descendants(picker).OfType<NumericTextBox>().Select(b => b.Text);
             Assert.Equal(new[] { Colors.Blue.R, Colors.Blue.G, Colors.Blue.B }.Select(c => c.ToString()), shown);
             w.CloseWindow();
+        }
+
+        /// <summary>
+        /// Shift+Right opens a to-do list and then strikes its items in turn (Ctrl keeps it
+        /// open), and Shift+Left takes the last strike away.
+        /// </summary>
+        [Fact]
+        public void AToDoListStrikesItsItemsInTurnAndTakesTheLastStrikeAway()
+        {
+            var pin = PinButton.ToDoList("one", "two", "three", "four");
+            var plot = new Plot2d();
+            plot.Screen.PlaceLiteral(pin, new Vector2d(250, 100));
+            using (var user = new InteractiveUiTests.User(plot, new Size(600, 400), "to-do list"))
+            {
+                var items = Descendants(pin).OfType<StrikeLabel>().ToList();
+                foreach (var key in new[] { WF.Keys.Right, WF.Keys.Right, WF.Keys.Right, WF.Keys.Right, WF.Keys.Left })
+                    user.Tap(key, '\0', WF.Keys.ControlKey, WF.Keys.ShiftKey);
+                Assert.Equal(new[] { true, true, false, false }, items.Select(i => i.Label.ForeColor == Colors.Gray));
+            }
         }
     }
 }
