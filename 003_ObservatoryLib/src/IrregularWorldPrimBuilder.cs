@@ -492,11 +492,10 @@ namespace ObservatoryLib
 					_PendingActions.Enqueue(() => UpdateLineWidth(name, lineWidth));
 					return;
 				}
+				// A null name is mapped to the unnamed id first.
+				name = PickId.UnNamedIfNull(name);
+				DoUpdateLineWidth(name, lineWidth);
 			}
-			// The lock is released before the width update runs, so this path runs outside _Baton.
-			// A null name is mapped to the unnamed id first.
-			name = PickId.UnNamedIfNull(name);
-			DoUpdateLineWidth(name, lineWidth);
 		}
 
 		public void UpdateLineWidths(Name name, double?[] lineWidth, bool commit = true)
@@ -508,9 +507,9 @@ namespace ObservatoryLib
 					_PendingActions.Enqueue(() => UpdateLineWidths(name, lineWidth));
 					return;
 				}
+				name = PickId.UnNamedIfNull(name);
+				DoUpdateLineWidths(name, lineWidth);
 			}
-			name = PickId.UnNamedIfNull(name);
-			DoUpdateLineWidths(name, lineWidth);
 		}
 
 		private void DoUpdateLineWidths(Name name, double?[] lineWidths)
