@@ -497,6 +497,7 @@ namespace ObservatoryLib
                         }
                     }
 
+                    _Lines.UpdateLinesWidths(name, Enumerable.Repeat((double?)lineWidth, numElements).ToArray());
                     _LineSerializer.UpdatePointSizes(name, pointSizes);
                 }
             }

@@ -480,6 +480,7 @@ namespace ObservatoryLib
 					widths[i] = aS;
 			}
 
+			_Lines.UpdateLinesWidths(name, Enumerable.Repeat((double?)lineWidth, totalSections).ToArray());
 			_LineSerializer.UpdatePointSizes(name, widths);
 		}
 
@@ -532,6 +533,7 @@ namespace ObservatoryLib
 				widths[ii++] = a0;
 			}
 
+			_Lines.UpdateLinesWidths(name, lineWidths);
 			_LineSerializer.UpdatePointSizes(name, widths);
 		}
 

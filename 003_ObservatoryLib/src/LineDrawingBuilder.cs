@@ -204,6 +204,23 @@ namespace ObservatoryLib
             _Points[i1] = _Points[i1].WithPosition(v1);
             _Points[i2] = _Points[i2].WithPosition(v2);
         }
+        /// <summary>
+        /// Gives both ends of segment c its width widths[c], so the segments read back for a
+        /// rebuild keep it. Like NumLinesWithName, an unknown name has no segments.
+        /// </summary>
+        public void UpdateLinesWidths(Name name, double?[] widths)
+        {
+            lock(_Baton)
+            {
+                if (!_Elements.TryGetValue(name, out var lines))
+                    return;
+                for (var c = 0; c < lines.Count; c++)
+                {
+                    _Sizes[lines[c].P1] = widths[c];
+                    _Sizes[lines[c].P2] = widths[c];
+                }
+            }
+        }
 
         /// <summary>
         /// Both ids are drawn before either point is stored, so one segment always gets two

@@ -134,6 +134,27 @@ namespace ObservatoryLib.Tests
         }
 
         /// <summary>
+        /// A screen drawing's lines keep a width given to them all when a resize of the window
+        /// moves the drawing.
+        /// </summary>
+        [Fact]
+        public void AScreenDrawingsLinesKeepTheirNewWidthWhenTheDrawingMoves()
+        {
+            var drawing = new ScreenDrawing();
+            drawing.AddLines(new[] { new Point2(0, 10, Colors.Red) }, new[] { new Point2(100, 10, Colors.Red) });
+            var plot = new Plot2d();
+            plot.Screen.PlaceFractional(drawing, new Vector2d(0.5, 0.5));
+            var w = Show(plot, 500, 400);
+            drawing.UpdateLineWidth(20);
+            w.SetWindowSize(600, 500);
+            Thread.Sleep(500);
+            var f = new Frame(plot);
+            var below = drawing.Location + new Vector2d(50, 18);
+            Assert.True(f.Shows(below, Colors.Red, 0), "line width " + f.At(below));
+            w.CloseWindow();
+        }
+
+        /// <summary>
         /// Shift+Right opens a to-do list and then strikes its items in turn (Ctrl keeps it
         /// open), and Shift+Left takes the last strike away.
         /// </summary>
