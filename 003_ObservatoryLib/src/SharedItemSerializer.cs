@@ -31,10 +31,14 @@ namespace ObservatoryLib
         protected Dictionary<Name, T> _Items = new Dictionary<Name, T>();
         private NTree<Name> _Owners = new NTree<Name>();
         /// <summary>
-        /// Set by every change and cleared only after an upload, so the GPU copy is refreshed at
-        /// most once per change batch.
+        /// Set by every change and cleared when FinalizeFrame serializes it, so the buffers are
+        /// serialized at most once per change batch.
         /// </summary>
         private bool _OutOfDate = true;
+        /// <summary>
+        /// Set when FinalizeFrame serializes and cleared by the upload of what it serialized.
+        /// </summary>
+        private bool _NotUploaded = true;
 
 
         /// <summary>
@@ -204,7 +208,7 @@ namespace ObservatoryLib
                     }
                     // Uploads what FinalizeFrame last serialized; changes made after that are
                     // drawn only after the next FinalizeFrame.
-                    if (_OutOfDate)
+                    if (_NotUploaded)
                     {
                         UploadBuffersToGPU(renderer);
                     }
@@ -219,9 +223,10 @@ namespace ObservatoryLib
         /// </summary>
         public void RenderItem(IRenderer renderer, Name id)
         {
-            // _Baton is not taken here; callers such as RenderItemsByOwner already hold it, and
-            // the lock is reentrant.
+            // _Baton is taken after the renderer's global lock, in the order RenderAll keeps;
+            // callers such as RenderItemsByOwner already hold it, and the lock is reentrant.
             lock (renderer.GlobalLock)
+            lock (_Baton)
             {
                 if (_LastRenderer == null)
                 {
@@ -238,7 +243,7 @@ namespace ObservatoryLib
                         throw new Exception("Cannot render unknown image.");
                     }
                 }
-                if (_OutOfDate)
+                if (_NotUploaded)
                 {
                     UploadBuffersToGPU(renderer);
                 }
@@ -293,6 +298,8 @@ namespace ObservatoryLib
                     return;
                 }
                 _Serialized = _Buffers.SerializeBuffers(out var numItems);
+                _OutOfDate = false;
+                _NotUploaded = true;
                 // The element list depends only on the item count, so it is rebuilt only when the
                 // count changes; a negative count means nothing was serialized.
                 if (numItems < 0 || numItems == _LastMaxIndex)
@@ -320,7 +327,7 @@ namespace ObservatoryLib
             lock (_Baton)
             {
                 renderer.BufferVao(_Vao, _Serialized, _AllElements);
-                _OutOfDate = false;
+                _NotUploaded = false;
             }
         }
 
