@@ -113,9 +113,12 @@ namespace ObservatoryLib
         {
             lock (_Baton)
             {
-                // Keyed by owner, not by item id: a second point from the same owner replaces the
-                // first, and the old one is not released.
-                SinglePoints[new Name(ownerId)] = item;
+                // Keyed by owner, not by item id: a second point serializer from the same owner
+                // replaces the first, whose items are released.
+                var owner = new Name(ownerId);
+                if (SinglePoints.TryGetValue(owner, out var old) && old != item)
+                    old.Clear();
+                SinglePoints[owner] = item;
             }
         }
 
