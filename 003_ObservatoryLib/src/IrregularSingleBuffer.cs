@@ -373,14 +373,15 @@ namespace ObservatoryLib
         }
 
         /// <summary>
-        /// The maximum index ot the underlying buffer (not necessarily all filled) plus one.
+        /// The maximum index of the underlying buffer (not necessarily all filled) plus one, or 0
+        /// before the first serialization allocates it.
         /// </summary>
         /// <returns></returns>
         public int MaxIndexUpperBound()
         {
             lock (_Baton)
             {
-                return _Buffer.Length;
+                return _Buffer == null ? 0 : _Buffer.Length;
             }
         }
 
