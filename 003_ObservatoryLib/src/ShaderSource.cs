@@ -132,7 +132,8 @@ namespace ObservatoryLib
         /// <summary>
         /// The half-texel offset dz comes from the texture's height, so a 256-texel scale gives dz
         /// = 1/256. The fraction is reversed before the lookup, so the highest value maps near the
-        /// bottom of the texture.
+        /// bottom of the texture; past that bottom lie values above the range, and past the top
+        /// values below it.
         /// </summary>
         protected static string ColorNumeric()
         {
@@ -153,9 +154,9 @@ else
     frac = 0.5*dz + (1.0-frac) * (1 - dz);
 
     if (frac > 1)
-        frag_color = toohi;
-    else if (frac < 0)
         frag_color = toolo;
+    else if (frac < 0)
+        frag_color = toohi;
     else
     {
         frag_color = texture2D(ctxt, vec2(0.0,frac));
