@@ -336,8 +336,7 @@ namespace ObservatoryLib
         private BinInfo? BinAt(double x, double y)
         {
             Vector2d data_pos = _PlotSync.ToDataCoords<TX, Real>(new Vector2d(x, y));
-            // Bins are ordered by X, so the first one whose Max lies past the point holds it. Only
-            // the first ticks.Length - 1 entries are filled by UpdateDrawingSources.
+            // Bins are ordered by X, so the first one whose Max lies past the point holds it.
             for (int i = 0; i < _BinInfos.Length; i++)
             {
                 // Pick the first bin whose max value is greater than the clicked
@@ -369,9 +368,9 @@ namespace ObservatoryLib
             _SelectedBin = target_bin.Value;
 
             // Totals per histogram and overall are passed to the counting mode so it can turn raw
-            // counts into fractions or densities. These are indexed in the same order as
-            // _Hists.Values, and CountsByHist is expected to match that order.
-            int[] hist_sizes = _Hists.Values.Select(i => i.NumPoints).ToArray();
+            // counts into fractions or densities. These are indexed like CountsByHist, by the bar
+            // histograms the bins were counted from.
+            int[] hist_sizes = _BarHists.Select(i => i.NumPoints).ToArray();
             int grand = hist_sizes.Sum();
 
             DoAtSync(() =>
@@ -452,7 +451,7 @@ namespace ObservatoryLib
                         hist_sizes[i],
                         grand
                     );
-                    var color = _Hists.Values[i].Settings.EdgeColor;
+                    var color = _BarHists[i].Settings.EdgeColor;
                     // The count line runs from the left edge of the view to the bin at the height
                     // of the displayed value.
                     var line_3d = _Factory.GetV2(new Vector2d(left, count_disp));
@@ -816,11 +815,19 @@ namespace ObservatoryLib
                     names.Add(keys[i]);
                 }
             }
-            // With no bar histograms there is nothing to bin, and the method returns before any
-            // drawing is refreshed.
+            // With no bar histograms there is nothing to bin: the bars and their out-of-range
+            // markers are cleared, and the method returns before the binning.
             int N = names.Count;
             if (N == 0)
+            {
+                _VertexTris.Reset(new Point2<TX, Real>(default(TX), 0, Colors.BrightRed.ToObsColor()));
+                _VertexLins.Reset(new Point2<TX, Real>(default(TX), 0, Colors.BrightRed.ToObsColor()));
+                _VertexLins.Commit(_DrawingLins);
+                _VertexTris.Commit(_DrawingTris);
+                OutOfRange.UpdateSourceData(new HistOutOfRangeSource[0], x => _PlotSync.ToPixels(ToTX(x), (Real)maxY));
+                Shorthand.Stop("UpdateDrawingSources");
                 return;
+            }
 
             // Get binned values for data
             var spec = _BinSpec.Value();
@@ -830,7 +837,8 @@ namespace ObservatoryLib
             // Compute the bins at the current viewing resolution
             var ticks = spec.EndPoints();
 
-            _BinInfos = new BinInfo[ticks.Length];
+            _BinInfos = new BinInfo[ticks.Length - 1];
+            _BarHists = hists;
             // Create an array of doubles from the points
 
             for (int i = 0; i < ticks.Length - 1; i++)
@@ -1052,6 +1060,10 @@ namespace ObservatoryLib
         }
 
         private BinInfo[] _BinInfos;
+        /// <summary>
+        /// The bar histograms that _BinInfos counted, in the order of their CountsByHist.
+        /// </summary>
+        private List<IHistogram> _BarHists;
 
         private void UpdateFilteringRangeIcon(double maxY)
         {

@@ -245,6 +245,9 @@ namespace ObservatoryLib.Tests
             var r = new Random(1);
             var values = Enumerable.Range(0, 2000).Select(i => r.NextDouble() * 10).ToArray();
             var hist = new Hist();
+            // A hidden histogram ahead of the shown one has no part in its bins' counts.
+            hist.AddHistogram(values.Take(500).ToArray(), Colors.Green, "hidden");
+            hist.ShowHideHistogram("hidden", false);
             hist.AddHistogram(values, Colors.Blue, "u");
             using (var user = new User(hist, new Size(800, 600), "histogram"))
             {
@@ -274,6 +277,8 @@ namespace ObservatoryLib.Tests
                 user.Hold(WF.Keys.ShiftKey, () => user.Wheel(400, 400, 1));
                 ClickBar();
                 Assert.Equal(width / 1.1, bin.Max.Value - bin.Min.Value, 6);
+                var fraction = AxisDemarcations.GoodString(bin.CountsByHist[0] / 2000.0);
+                Assert.True(SpinWait.SpinUntil(() => VisibleTexts(hist).Contains(fraction), 5000), "fraction " + fraction);
                 var view = (IViewer2d)hist.Sync.View;
                 var start = view.VisibleAreaData();
                 user.Wheel(400, 400, 1);

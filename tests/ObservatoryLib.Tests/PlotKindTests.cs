@@ -228,6 +228,13 @@ namespace ObservatoryLib.Tests
             Assert.True(tinted(Pixel(hist, 2, 5)) && tinted(Pixel(hist, 1, 20)), "bar fill");
             Assert.False(tinted(Pixel(hist, 2, 15)), "above the bar");
             Assert.Contains("Counts", Texts(hist));
+            // Hidden, the only histogram takes its bars away; shown again, they come back.
+            hist.ShowHideHistogram("a", false);
+            f = new Frame(hist);
+            Assert.False(tinted(Pixel(hist, 1, 20)), "hidden");
+            hist.ShowHideHistogram("a", true);
+            f = new Frame(hist);
+            Assert.True(tinted(Pixel(hist, 1, 20)), "shown again");
             w.CloseWindow();
         }
 
